@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class BlockIconChanger : MonoBehaviour 
+{
+    [SerializeField]
+    SpriteRenderer icon;
+
+    /// <summary>
+    /// The sprite comes from the given block.
+    /// </summary>
+    public void SetIcon(Block block)
+    {
+        var c = block.GetIcon();
+        icon.sprite = c;
+    }
+}

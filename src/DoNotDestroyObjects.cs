@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DoNotDestroyObjects : MonoBehaviour
+{
+
+    private void Awake()
+    {
+        DontDestroyOnLoad(this);
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+public class GetEpisodeObjectInfo : MonoBehaviour
+{
+    /// <summary>
+    /// Logs each direct child's sprite name and local position, sorted by name. Every child needs
+    /// an Image with a sprite, and duplicate sprite names throw on Add.
+    /// </summary>
+    public void ShowInfo()
+    {
+        var tr = transform;
+        var list = new SortedDictionary<string, Vector3>();
+        for(var i=0;i< tr.childCount; i++)
+        {
+            var child = tr.GetChild(i);
+            list.Add(child.GetComponent<Image>().sprite.name, child.localPosition);
+        }
+
+        foreach(var key in list.Keys)
+        {
+            Debug.LogFormat("{0} {1}", key, list[key]);
+        }
+    }
+}

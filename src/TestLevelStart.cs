@@ -1,0 +1,9 @@
+using DG.Tweening;
+using NorlaNex;
+using NorlaNex.Popup;
+using UniRx;
+using UnityEngine;
+
+public class TestLevelStart : PopUpForIngame
+{
+}

@@ -1,0 +1,140 @@
+using UnityEngine;
+using UniRx;
+using System;
+
+/// <summary>
+/// Goal floor tile whose icon depends on whether splash tiles sit directly above and below in the
+/// same column.
+/// </summary>
+public class TileSplash : Tile
+{
+    public SPLASH_LOCATION_TYPE lastLocationType;
+    public override void OnAttchedTile(TileSlot slot)
+    {
+        AudioController.Play("pm_sfx_ob_floor_tile");
+    }
+
+    public void PlaySplashEffect(SPLASH_LOCATION_TYPE t)
+    {
+        this.GetComponent<TileSplashEffectControl>().Play(t, this);
+    }
+
+    public void PlaySplashEffect(TileSlot slot)
+    {
+        this.HideIcon();
+        var effectTransform = EffectFactory.Instance.GetEffectByName("FX_Splashmode");
+        GameObjectUtil.SetParentWithZeroPos(slot.transform, effectTransform.transform);
+
+        Observable.Timer(TimeSpan.FromSeconds(0.8f)).Subscribe(
+            __ =>
+            {
+                this.ShowIcon();
+                EffectFactory.Instance.ReturnEffect(effectTransform.gameObject);
+            }
+        );
+    }
+
+    //폭발함으로써 발생하는 결과.
+    void CheckTopSplashChange()
+    {
+        var top = GetSplash(this.col, this.row + 1);
+        if (top is TileSplash)
+        {
+            var topSplash = top as TileSplash;
+            if (topSplash.lastLocationType == SPLASH_LOCATION_TYPE.ONLY)
+            {
+                topSplash.PlaySplashEffect(SPLASH_LOCATION_TYPE.BRIDGE);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Missing top only gives TOP, missing bottom only gives BOTTOM, both missing gives ONLY, both
+    /// present gives MID.
+    /// </summary>
+    SPLASH_LOCATION_TYPE GetLocationType()
+    {
+        var res = IsTopSplash(this.col, this.row);
+        var res2 = IsDownSplash(this.col, this.row);
+        
+        if(!res && !res2)
+        {
+            return SPLASH_LOCATION_TYPE.ONLY;
+        }
+        else if(!res)
+        {
+            return SPLASH_LOCATION_TYPE.TOP;
+        }
+        else if(!res2)
+        {
+            return SPLASH_LOCATION_TYPE.BOTTOM;
+        }
+
+        return SPLASH_LOCATION_TYPE.MID;
+    }
+    
+    //폭발함으로써 발생하는 아이콘 결과.
+    public void ReplaceIconTopDownAndMe()
+    {
+        var top = GetSplash(this.col, this.row + 1) as TileSplash;
+        var down = GetSplash(this.col, this.row - 1) as TileSplash;
+        if(GameObjectUtil.ISNotNull(top))
+        {
+            ReplaceIcon(top);
+        }
+        if(GameObjectUtil.ISNotNull(down))
+        {
+            ReplaceIcon(down);
+        }
+        ReplaceIcon(this);
+    }
+
+    void ReplaceIcon(TileSplash tile)
+    {
+        var t = IsTopSplash(tile.col, tile.row);
+        var d = IsDownSplash(tile.col, tile.row);
+        string s = string.Empty;
+        if(!t && !d)
+        {
+            s = "tsp";
+        }
+        else if(!t)
+        {
+            s = "tsp3";
+        }
+        else if(!d)
+        {
+            s = "tsp2";
+        }
+        else
+        {
+            s = "tsp4";
+        }
+        tile.SetIcon(s);
+    }
+
+    //위에 블록이 있는가
+    public bool IsTopSplash(int tCol, int tRow)
+    {
+        var top = GetSplash(tCol, tRow + 1);
+        return (top is TileSplash);
+    }
+    //아래 블록이 있는가
+    public bool IsDownSplash(int tCol, int tRow)
+    {
+        var down = GetSplash(tCol, tRow - 1);
+        return (down is TileSplash);
+    }
+
+    /// <summary>
+    /// Returns null for coordinates off the board, so edge rows count as having no neighbour.
+    /// </summary>
+    Tile GetSplash(int col, int row)
+    {
+        if(MapDataManager.IsInBoard(col, row))
+        {
+            return MapDataManager.Instance.getTileSlot(col, row).GetConnectedTile();
+        }
+        return null;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Bomb item button; behaviour comes from UIHardItem.
+/// </summary>
+public class UIBomb : UIHardItem
+{
+}

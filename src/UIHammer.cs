@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Hammer item button; behaviour comes from UIHardItem.
+/// </summary>
+public class UIHammer : UIHardItem
+{
+}

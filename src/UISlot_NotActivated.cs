@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+using Unity.Notifications.Android;
+using ICSharpCode.SharpZipLib.Zip;
+
+using NorlaNex;
+using NorlaNex.Pooling;
+using NorlaNex.UI;
+using NorlaNex.SqliteFramework;
+using NorlaNex.FSM;
+
+/// <summary>
+/// Locked slot: both icons are hidden, and with no OnAction override the enabled button does
+/// nothing here.
+/// </summary>
+public class UISlot_NotActivated : UISlotBase
+{
+    public UISlot_NotActivated(UIEpisodeSlotItem di, EnumEpisodeSlotState slotState)
+        : base(di, slotState)
+    {
+
+    }
+
+    public override void OnEnter()
+    {
+        uiSlotItem.goIconActivated.SetActive(false);
+        uiSlotItem.goIconSelectable.SetActive(false);
+        uiSlotItem.slotButton.enabled = true;
+    }
+}
