@@ -203,7 +203,7 @@ public class Block  : EventDispatcher
     /// <summary>
     /// Stores the current layer and order before overwriting them.
     /// </summary>
-    public void ChangeLayer(string layerName, int order)
+    public void ChangeLayer(string layerName, int order = 0)
     {
         if (_icon != null)
         {

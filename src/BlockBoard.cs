@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using AnimationHelper;
 
 public class BlockBoard : Singleton<BlockBoard>{
 

@@ -1,3 +1,4 @@
+using RotaryHeart.Lib.SerializableDictionary;
 using UnityEngine;
 using UnityEngine.U2D;
 

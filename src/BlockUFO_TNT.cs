@@ -198,7 +198,7 @@ public class BlockUFO_TNT : BlockUFOMix
         {
             // Rockets pick R0 or R1 by direction, so a horizontal and a vertical rocket of the
             // same color play different triggers.
-            if (((BlockRocket)targetBlock).GetDirection() == Direction.HORIZIONTAL)
+            if (((BlockRocket)targetBlock).GetDirection() == BLOCK_ROCKET_DIRECTION.COL)
             {
                 builder.Append("R0");
             }

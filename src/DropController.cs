@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using UniRx;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Waits until every tile is unlocked and every block is IDLE, then handles digging TNTs, then

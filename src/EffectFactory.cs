@@ -1,4 +1,3 @@
-using BuildSettings;
 using DG.Tweening;
 using System.Collections.Generic;
 using UniRx;

@@ -5,8 +5,8 @@ using System.Diagnostics;
 using System.IO.Compression;
 using System;
 using UniRx;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using RotaryHeart.Lib.SerializableDictionary;
 using UnityEngine;
 
 /// <summary>

@@ -11,7 +11,7 @@ public class EventDispatcherGeneric<T> : MonoBehaviour
 
     private readonly Dictionary<string, ListenerDelegate<T>> _listeners = new Dictionary<string, ListenerDelegate<T>>();
 
-    public void DispatchEvent(string type, T eventObject)
+    public void DispatchEvent(string type, T eventObject = default)
     {
         if (!_listeners.ContainsKey(type))
         {

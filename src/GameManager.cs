@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using NorlaNex;
-using NorlaNex.Plugin;
 using UniRx;
 using System;
 using NorlaNex.Popup;

@@ -1,3 +1,4 @@
+using RotaryHeart.Lib.SerializableDictionary;
 using UnityEngine;
 
 public class HardItemFactory : Singleton<HardItemFactory>

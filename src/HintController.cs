@@ -623,7 +623,7 @@ public class HintController : MonoBehaviour, IController
 
         if (block is BlockRocket)
         {
-            if ((block as BlockRocket).GetDirection() == BLOCK_ROCKET_DIRECTION.HORIZONTAL)
+            if ((block as BlockRocket).GetDirection() == BLOCK_ROCKET_DIRECTION.COL)
             {
                 _triggerBuilder.Append("R0_");
             }

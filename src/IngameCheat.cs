@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClassDefine;
 using UnityEngine.Events;
 using NorlaNex;
 using DG.Tweening;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NorlaNex.Veggies;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -95,7 +95,7 @@ public class LevelResultChecker : MonoBehaviour, IController, IFlowController
         // Rounds play time up to a multiple of ten seconds: 41 becomes 50, 40 stays 40, 0 stays 0.
         play_time_sec = ((play_time_sec + 9) / 10) * 10;
         // time_gold_given is the finale score minus 500.
-        AppEventManager.AppEvent_LEVEL_CLEARED(gid:loadedLevelData.gid, game_mode:loadedLevelData.game_mode,score:score,time_gold_given:score-500,play_time_sec:play_time_sec);
+        AppEventManager.AppEvent_LEVEL_CLEARED(loadedLevelData.gid, loadedLevelData.game_mode, score, score-500, play_time_sec);
     }
 
     private void LobbySkip()
@@ -167,7 +167,7 @@ public class LevelResultChecker : MonoBehaviour, IController, IFlowController
             var loadedLevelData = Singleton<IngameDataStorage>.Instance.loadedLevelData;
             int play_time_sec = Mathf.RoundToInt(Time.realtimeSinceStartup - loadedLevelData.startTimeStamp);
             play_time_sec = ((play_time_sec + 9) / 10) * 10;
-            AppEventManager.AppEvent_LEVEL_FAILED(gid:loadedLevelData.gid, game_mode:loadedLevelData.game_mode, play_time_sec:play_time_sec);
+            AppEventManager.AppEvent_LEVEL_FAILED(loadedLevelData.gid, loadedLevelData.game_mode, play_time_sec);
         }
 
         AudioController.StopMusic(1f);

@@ -133,7 +133,7 @@ public class LobbyScene : MonoBehaviour
 
 	public void LoadGameData(int level)
 	{
-		var request = new BestHTTP.HTTPRequest(new Uri("http://new01.gameserver.example/caribbeanlife/api.php"), BestHTTP.HTTPMethods.Post, OnLoadComplete);
+		var request = new BestHTTP.HTTPRequest(new Uri(Singleton<SettingValues>.Instance.LevelSpecUrl), BestHTTP.HTTPMethods.Post, OnLoadComplete);
 		JSONObject query = new JSONObject();
 
         query.AddField("cmd", "get_data");

@@ -1,4 +1,3 @@
-using DataStructs;
 using UnityEngine;
 using Unity;
 using Unity.Notifications.Android;

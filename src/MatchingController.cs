@@ -457,7 +457,7 @@ public class MatchingController : MonoBehaviour, IController, IFlowController {
 
         // Only idle blocks match, so blocks still falling or being removed are left out of
         // streaks.
-        if(block.currentState!=Block.BLOCK_STATE.IDLE)
+        if(block.currentState!=BLOCK_STATE.IDLE)
             return false;
 
         return true;

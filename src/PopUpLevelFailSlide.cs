@@ -1,5 +1,4 @@
 using NorlaNex;
-using NorlaNex.Analysis;
 using UnityEngine;
 using UnityEngine.UI;
 

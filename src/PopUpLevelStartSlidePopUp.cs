@@ -1,5 +1,4 @@
 using System;
-using NorlaNex.Veggies;
 using DG.Tweening;
 using UniRx;
 using UnityEngine;

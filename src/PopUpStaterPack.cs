@@ -1,5 +1,4 @@
 using System.Text;
-using NorlaNex.Veggies;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;

@@ -46,7 +46,7 @@ public class ScreenCaptureAndSend : MonoBehaviour
         // Debug button that uploads the current screen as level 2 of a development build.
         if (GUI.Button(new Rect(300f, 100, 100, 100), "Capture"))
         {
-            Uri uploadUri = new Uri("http://upload.example/screens/admin/level_screenshot_upload.php");
+            Uri uploadUri = new Uri(Singleton<SettingValues>.Instance.ScreenshotUploadUrl);
             StartCoroutine(
                 RecordFrame(uploadUri, 2, true, "blc",
                     result =>

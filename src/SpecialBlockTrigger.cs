@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using I2.Loc;
   
 using System.Linq;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using UnityEngine;
-using ClassDefine;
 using DG.Tweening;
 
 public class Test : MonoBehaviour {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClassDefine;
 
 public class TestBlockMaker : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using NorlaNex;
-using NorlaNex.Analysis;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -58,7 +57,7 @@ public  class TestIntro : MonoBehaviour
         txtLoading.text = "로딩중";
 
         // Create the request, we use POST here
-        var req = new BestHTTP.HTTPRequest(new System.Uri("http://spec-data.example/game/api.php"), BestHTTP.HTTPMethods.Post, OnLoadComplete);
+        var req = new BestHTTP.HTTPRequest(new System.Uri(Singleton<SettingValues>.Instance.TestSpecUrl), BestHTTP.HTTPMethods.Post, OnLoadComplete);
 
         JSONObject json = new JSONObject();
         json.AddField("cmd", "get_data");

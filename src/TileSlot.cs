@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using UniRx;
 using DG.Tweening;
-using UnityEngine.EventSystems;
-using AnimationHelper;
 
 public enum TILE_SLOT_STATE
 {
@@ -13,6 +11,7 @@ public enum TILE_SLOT_STATE
     SLEEP,
     OPEN,
     LOCK,
+    NORMAL = OPEN,
 }
 
 /// <summary>
@@ -288,7 +287,7 @@ public class TileSlot : EventDispatcherGeneric<TileSlot>
     {
         if (this._lastConnectedBlock == null) return true;
         if (this._lastConnectedBlock.gameObject.activeSelf == false) return true;
-        if (this._lastConnectedBlock.dropModule._drop_direction == DropModule.DROP_STATE.NONE) return true;
+        if (this._lastConnectedBlock.currentDropState == BLOCK_DROP_STATE.IDLE) return true;
         float distance = Vector2.Distance(this.transform.position, this._lastConnectedBlock.transform.position);
         return distance >= IngameConfig.Instance.Block_Between_Distance;
     }
@@ -340,7 +339,7 @@ public class TileSlot : EventDispatcherGeneric<TileSlot>
         {
             if (UnityEngine.Random.Range(0, 5) < 1)
             {
-                if (this._connectedBlock != null && this._connectedBlock.currentDropState == Block.DROP_STATE.NONE)
+                if (this._connectedBlock != null && this._connectedBlock.currentDropState == BLOCK_DROP_STATE.IDLE)
                 {
                     if (this._connectedBlock is GeneralBlock)
                     {

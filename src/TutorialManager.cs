@@ -37,7 +37,7 @@ public class TutorialManager : MonoBehaviour
         dicTutorialInfo = new Dictionary<Enum_TutorialCode, TutorialSenarioBase>();		
     }
 
-    public void CreateTutorial(Enum_TutorialCode code, GameObject[] objs)
+    public void CreateTutorial(Enum_TutorialCode code, params GameObject[] objs)
     {
         if(code == Enum_TutorialCode.FirstSlot)
         {

@@ -2,18 +2,14 @@ using System;
 
 using DG.Tweening;
 
-using TMPro;
 
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.U2D;
-using UnityEngine.UI.Extensions;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 using NorlaNex;
 using NorlaNex.Pooling;
-using NorlaNex.Utility;
 /// <summary>
 /// One line of a cutscene: a speaker name, localized text and a character portrait, with the
 /// balloon and character scaling in one after the other.

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 using DG.Tweening;
-using TMPro;
 
 using NorlaNex;
 using NorlaNex.Pooling;
-using NorlaNex.UI;
 /// <summary>
 /// Full-screen cutscene: letterbox bars slide in, lines play on tap, and bars slide out on close.
 /// </summary>

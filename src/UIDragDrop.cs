@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 public class UIDragDrop : MonoBehaviour
 {

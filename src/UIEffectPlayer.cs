@@ -3,7 +3,6 @@ using System.Collections;
 using NorlaNex.Pooling;
 
 using UnityEngine;
-using UnityEngine.Rendering;
 
 public class UIEffectPlayer : MonoBehaviour
 {
@@ -27,7 +26,7 @@ public class UIEffectPlayer : MonoBehaviour
     /// <summary>
     /// Effects not created from a pool are destroyed rather than recycled.
     /// </summary>
-    public void PoolSetting(bool createFromPool, bool autoReturn)
+    public void PoolSetting(bool createFromPool, bool autoReturn = true)
     {
         CreatedFromPool = createFromPool;
         AutoReturnToPool = autoReturn;

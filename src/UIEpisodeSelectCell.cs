@@ -1,13 +1,9 @@
 using System;
-using NorlaNex.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.U2D;
-using UnityEngine.UI.Extensions;
 using CoverFlow;
-using AdvancedScrollView;
 using UniRx;
-using NorlaNex.UI;
 using NorlaNex;
 using NorlaNex.Pooling;
 

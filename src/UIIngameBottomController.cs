@@ -1,4 +1,3 @@
-using NorlaNex.Veggies;
 using NorlaNex.Popup;
 using DG.Tweening;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using NorlaNex.Veggies;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,4 +1,3 @@
-using NorlaNex.Veggies;
 using UniRx;
 using RalvizoUtil;
 using UnityEngine;

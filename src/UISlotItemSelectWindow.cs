@@ -1,4 +1,5 @@
 using DG.Tweening;
+using NorlaNex.Pooling;
 using StateMachine;
 using System;
 using UnityEngine;

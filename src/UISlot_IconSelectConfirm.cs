@@ -1,6 +1,5 @@
 using NorlaNex;
 using NorlaNex.Pooling;
-using NorlaNex.UI;
 
 using UnityEngine;
 

@@ -1,15 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 using Unity.Notifications.Android;
 using ICSharpCode.SharpZipLib.Zip;
 
 using NorlaNex;
 using NorlaNex.Pooling;
-using NorlaNex.UI;
-using NorlaNex.SqliteFramework;
-using NorlaNex.FSM;
 
 /// <summary>
 /// Slot state where the player browses items; 999 from the select window confirms and -1 cancels.

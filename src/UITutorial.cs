@@ -1,7 +1,6 @@
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 using DG.Tweening;
 
