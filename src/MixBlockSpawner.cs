@@ -1,4 +1,5 @@
 using DG.Tweening;
+using UniRx;
 using UnityEngine;
 
 /// <summary>

@@ -1,0 +1,6 @@
+public enum BLOCK_DROP_DIRECTION
+{
+    UNDER = 0,
+    LEFT,
+    RIGHT,
+}

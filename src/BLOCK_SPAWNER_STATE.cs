@@ -1,0 +1,5 @@
+public enum BLOCK_SPAWNER_STATE
+{
+    IDLE = 0,
+    LOCK,
+}

@@ -1,0 +1,7 @@
+public enum BRICK_POS_TYPE
+{
+    ONLY = 0,
+    MID,
+    LEFT,
+    RIGHT,
+}

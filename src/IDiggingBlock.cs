@@ -1,0 +1,7 @@
+/// <summary>
+/// A block that blasts a second time once the board has settled (DropController).
+/// </summary>
+public interface IDiggingBlock
+{
+    void BoomDigging();
+}

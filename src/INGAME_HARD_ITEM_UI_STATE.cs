@@ -1,0 +1,6 @@
+public enum INGAME_HARD_ITEM_UI_STATE
+{
+    USE = 0,
+    LOCK,
+    BUY,
+}

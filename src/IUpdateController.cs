@@ -1,0 +1,7 @@
+/// <summary>
+/// A controller that GameManager updates every frame.
+/// </summary>
+public interface IUpdateController
+{
+    void OnUpdate();
+}

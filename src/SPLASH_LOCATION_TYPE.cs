@@ -1,0 +1,8 @@
+public enum SPLASH_LOCATION_TYPE
+{
+    ONLY = 0,
+    MID,
+    BRIDGE,
+    TOP,
+    BOTTOM,
+}

@@ -1,0 +1,5 @@
+public enum TNT_DIGGING_STATE
+{
+    IDLE = 0,
+    DIGGING,
+}

@@ -1,0 +1,4 @@
+public enum TURN_STARTER
+{
+    ITEM = 0,
+}
