@@ -134,9 +134,9 @@ public class DataManager : Singleton<DataManager>
 
     protected override void OnApplicationQuit()
     {
-        base.OnApplicationQuit();
-
         SaveAllDataToFile();
+
+        base.OnApplicationQuit();
     }
 
     private void SaveAllDataToFile()

@@ -137,6 +137,7 @@ public class LoginScene : TGFMonoBehaviour
 		NetworkMessageFunctions.Net_EpisodeProgressInfo((bool result) =>
 		{
 			Debug.Log("Net_EpisodeProgressInfo finish result :" + result.ToString());
+            SceneController.SwitchScene(EnumSceneNames._2_Lobby);
 		});
 	}
 
@@ -146,7 +147,6 @@ public class LoginScene : TGFMonoBehaviour
 		{
 			Debug.Log("Net_Login finish. IsSuccess? : " + result.ToString());
             AppEventManager.AppEvent_INITIAL_LAUNCH_FUNNEL("02. Game Start Button Clicked");
-            SceneController.SwitchScene(EnumSceneNames._2_Lobby);
 
             DataManager.UserInfo.lifeData.UpdateLifeInfo();
             Singleton<LifeSystem>.Instance.Init(ref DataManager.UserInfo.lifeData);

@@ -35,6 +35,7 @@ namespace BestHTTP
         // The callback gets the response, or null when the server could not be reached.
         public HTTPRequest Send()
         {
+            Engine.BeginWork();
             Task.Run(async () =>
             {
                 HTTPResponse response = null;
@@ -46,11 +47,11 @@ namespace BestHTTP
                     using (var answer = await client.SendAsync(message))
                         response = new HTTPResponse((int)answer.StatusCode, await answer.Content.ReadAsStringAsync());
                 }
-                catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
+                catch (Exception)
                 {
                     response = null;
                 }
-                Engine.Post(() => callback?.Invoke(this, response));
+                Engine.EndWork(() => callback?.Invoke(this, response));
             });
             return this;
         }

@@ -119,7 +119,9 @@ namespace GameServerStandIn
                 else if (api.TryGetValue(path, out Func<JObject, JObject> handler))
                 {
                     recorded = form == null ? recorded : form["data"].Text;
-                    answer = handler(JObject.Parse(recorded)).ToString(Formatting.None);
+                    JObject result = handler(JObject.Parse(recorded));
+                    status = result == null ? 401 : 200;
+                    answer = result == null ? "unknown account" : result.ToString(Formatting.None);
                 }
                 else
                 {

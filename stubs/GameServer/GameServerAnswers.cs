@@ -94,6 +94,9 @@ namespace GameServerStandIn
         private JObject Login(JObject request)
         {
             string deviceId = (string)request["device_id"] ?? "";
+            string caUid = (string)request["ca_uid"];
+            // An account this server run has no record of is refused (401), so the client keeps its own copy.
+            if (!string.IsNullOrEmpty(caUid) && !usersByCaUid.ContainsKey(caUid)) return null;
             if (!usersByDevice.TryGetValue(deviceId, out User user)) user = NewUser(deviceId);
             lastLogin = user;
             JObject answer = Result(true);
@@ -104,8 +107,9 @@ namespace GameServerStandIn
         private JObject EpisodeInfo(JObject request)
         {
             User user = FindUser(request);
-            JObject answer = Result(user != null);
-            answer["data"] = user == null ? null : Progress(user);
+            if (user == null) return null;
+            JObject answer = Result(true);
+            answer["data"] = Progress(user);
             return answer;
         }
 

@@ -41,6 +41,7 @@ namespace UnityEngine
             frame++;
             timeD = frame * (double)FixedStep;
             Input.NextFrame();
+            SpinWait.SpinUntil(() => Volatile.Read(ref pendingWork) <= 0, 30000);
             for (int n = posted.Count; n > 0 && posted.TryDequeue(out Action a); n--)
             {
                 try { a(); }
@@ -81,6 +82,16 @@ namespace UnityEngine
         // Thread-safe; runs on the frame loop at the start of the next Step().
         public static void Post(Action action) => posted.Enqueue(action);
 
+        // Work started off the frame loop (an HTTP call). Step waits for it, so that its answer
+        // lands on the next frame and a run is repeatable.
+        static int pendingWork;
+        public static void BeginWork() => Interlocked.Increment(ref pendingWork);
+        public static void EndWork(Action action)
+        {
+            posted.Enqueue(action);
+            Interlocked.Decrement(ref pendingWork);
+        }
+
         // Every live, non-prefab GameObject (scenes and DontDestroyOnLoad), in creation order.
         public static List<GameObject> SceneObjects() => live.Where(g => !g.destroyed && !g.inPrefab).ToList();
 
@@ -118,6 +129,7 @@ namespace UnityEngine
             doomed.Clear();
             startQueue.Clear();
             posted.Clear();
+            pendingWork = 0;
             Coroutines.Clear();
             frame = 0;
             timeD = 0;

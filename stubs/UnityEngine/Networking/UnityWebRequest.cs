@@ -43,6 +43,7 @@ namespace UnityEngine.Networking
         {
             var op = new UnityWebRequestAsyncOperation { webRequest = this };
             if (timeout > 0) cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
+            Engine.BeginWork();
             Task.Run(async () =>
             {
                 long code = 0;
@@ -76,7 +77,7 @@ namespace UnityEngine.Networking
                 {
                     failure = "Cannot connect to destination host (" + e.Message + ")";
                 }
-                Engine.Post(() =>
+                Engine.EndWork(() =>
                 {
                     responseCode = code;
                     isNetworkError = code == 0;
