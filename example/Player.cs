@@ -26,6 +26,7 @@ namespace Example
             SceneManager.RegisterScene(InitSceneBuilder.Name, InitSceneBuilder.Build);
             SceneManager.RegisterScene(LoginSceneBuilder.Name, LoginSceneBuilder.Build);
             SceneManager.RegisterScene(LobbySceneBuilder.Name, LobbySceneBuilder.Build);
+            SceneManager.RegisterScene(IngameSceneBuilder.Name, IngameSceneBuilder.Build);
         }
 
         // The server addresses, as the settings object of a scene would hold them.

@@ -381,7 +381,7 @@ public class ComboChecker : MonoBehaviour, IController
         data.addParams(new SpecialBlockMakeData
         {
             keySlot = _keySlot,
-            matchingSlots = _matchingSlots,
+            matchingSlots = new List<TileSlot>(_matchingSlots),
             colStreak = _colStreak,
             rowStreak = _rowStreak,
             match_type = _matching_type,

@@ -137,6 +137,7 @@ public class GeneralBlock  : Block
         else
         {
            ChangeState(BLOCK_STATE.ON_DAMAGE);
+            ObtainDefaultScore();
             if (useEfffect)
             {
                 PlayBreakEffect();

@@ -13,6 +13,8 @@ public class HSPoolManager : Singleton<HSPoolManager>
 
     void Awake()
     {
+        CreateBlockPool();
+        CreateEffectPool();
     }
 
     #region Block
@@ -63,6 +65,8 @@ public class HSPoolManager : Singleton<HSPoolManager>
         // The block pool is held in the effectPool field too, and CreateEffectPool overwrites it.
         effectPool = PoolManager.Pools.Create(GameDefine.BLOCK_POOL_NAME);
         effectPool.group.parent = transform;
+        SpawnPool tilePool = PoolManager.Pools.Create("TilePool");
+        tilePool.group.parent = transform;
 
         List<string> listNames = new List<string>();
 
@@ -86,7 +90,7 @@ public class HSPoolManager : Singleton<HSPoolManager>
                     prefabPool.preloadAmount = 5;
                 }
 
-                effectPool.CreatePrefabPool(prefabPool);
+                (pTransform.GetComponent<Tile>() != null ? tilePool : effectPool).CreatePrefabPool(prefabPool);
                 listNames.Add(pTransform.name);
             }
         }

@@ -222,14 +222,16 @@ public class LevelResultChecker : MonoBehaviour, IController, IFlowController
                 .GetComponent<PopUpIngameMoveRewardAD>();
             popup.OnPopupClosedAction = () =>
             {
-                // If no ad reward is added, nothing is called here, so the level is not finished
-                // on this path.
                 if (popup.isAdded)
                 {
                     // The rewarded ad adds 3 moves, while the bought continue in PlayAddMoveEffect
                     // adds 5.
                     Singleton<IngameDataStorage>.Instance.moveCount.Value += 3;
                     NextLogic();
+                }
+                else
+                {
+                    PlayDisappearBoardEffect();
                 }
             };
             return;
