@@ -27,6 +27,7 @@ namespace Example
             SceneManager.RegisterScene(LoginSceneBuilder.Name, LoginSceneBuilder.Build);
             SceneManager.RegisterScene(LobbySceneBuilder.Name, LobbySceneBuilder.Build);
             SceneManager.RegisterScene(IngameSceneBuilder.Name, IngameSceneBuilder.Build);
+            SceneManager.RegisterScene(TestIntroSceneBuilder.Name, TestIntroSceneBuilder.Build);
         }
 
         // The server addresses, as the settings object of a scene would hold them.
@@ -114,6 +115,11 @@ namespace Example
         string Click(string name)
         {
             Button button = FindButton(name, out string error);
+            if (button == null && GUI.Drawn.Contains(name))
+            {
+                GUI.Pressed = name;
+                return null;
+            }
             if (button == null)
                 return error;
             try
@@ -371,6 +377,8 @@ namespace Example
                     }
                 }
             }
+            foreach (string gui in GUI.Drawn)
+                sb.Append("button ").Append(gui).Append(" (gui)\n");
             if (BoardPrinter != null)
             {
                 string board = BoardPrinter();

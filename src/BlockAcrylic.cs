@@ -100,7 +100,7 @@ public class BlockAcrylic : BlockCover, IMatchingAroundObs, IHPBlock
 
     private void Collecting()
     {
-        Singleton<IngameDataStorage>.Instance.CollectGoal(specData.goal_code, false);
+        Singleton<IngameDataStorage>.Instance.CollectGoal(specData.goal_code, true);
     }
 
     private string GetNextSpriteName()

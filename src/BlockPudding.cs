@@ -123,6 +123,7 @@ public class BlockPudding : BlockCover, IMatchingAroundObs, IHPBlock
         if (_connectedBlock as BlockCherry != null)
             (_connectedBlock as BlockCherry).Die();
 
+        Collecting();
         _connectedBlock.DestroyBlockCover();
 
         var connectedSlot = _connectedBlock.getConnectedSlot();
@@ -140,7 +141,7 @@ public class BlockPudding : BlockCover, IMatchingAroundObs, IHPBlock
 
     private void Collecting()
     {
-        IngameDataStorage.Instance.CollectGoal(specData.goal_code, false);
+        IngameDataStorage.Instance.CollectGoal(specData.goal_code, true);
     }
 
     private string GetNextSpriteName()

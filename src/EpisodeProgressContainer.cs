@@ -219,11 +219,13 @@ public class EpisodeProgressContainer : DataContainerBase
     public void SetAsPlayedEpilogueCutscene()
     {
         CurrentEpisodeProgressInfo.SetAsPlayedEpilogueCutscene();
+        NetworkMessageFunctions.Net_EpisodeStartEnd(currentEpisodeNo, currentEpisodeSubNo, 1, (bool result) => { });
     }
 
     public void SetAsPlayedPrologueCutscene()
     {
         CurrentEpisodeProgressInfo.SetAsPlayedPrologueCutscene();
+        NetworkMessageFunctions.Net_EpisodeStartEnd(currentEpisodeNo, currentEpisodeSubNo, 0, (bool result) => { });
     }
 
     public int GetCurrentEpisodeIndex()

@@ -123,7 +123,7 @@ public static class GameDefine
     public const float SWAP_DURATION = 0.2f;
     public const float ROCKET_INTERVAL = 0.05f;
     public const float ROCKET_LOCK_TIME = 0.5f;
-    public const float TNT_LOCK_TIME = 0.6f;
+    public const float TNT_LOCK_TIME = 1f;
     public const float TNT_ROCKET_LOCK_TIME = 0.8f;
     public const float WILD_LINE_EFFECT_DURATION = 0.4f;
     public const float WILD_SHOOT_EFFECT_DURATION = 0.5f;

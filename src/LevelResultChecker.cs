@@ -96,6 +96,7 @@ public class LevelResultChecker : MonoBehaviour, IController, IFlowController
         play_time_sec = ((play_time_sec + 9) / 10) * 10;
         // time_gold_given is the finale score minus 500.
         AppEventManager.AppEvent_LEVEL_CLEARED(loadedLevelData.gid, loadedLevelData.game_mode, score, score-500, play_time_sec);
+        NetworkMessageFunctions.Net_GamePlayEnd(loadedLevelData.gid, Singleton<ScoreManager>.Instance.totalScore.Value, true, (bool result) => { });
     }
 
     private void LobbySkip()
@@ -168,6 +169,7 @@ public class LevelResultChecker : MonoBehaviour, IController, IFlowController
             int play_time_sec = Mathf.RoundToInt(Time.realtimeSinceStartup - loadedLevelData.startTimeStamp);
             play_time_sec = ((play_time_sec + 9) / 10) * 10;
             AppEventManager.AppEvent_LEVEL_FAILED(loadedLevelData.gid, loadedLevelData.game_mode, play_time_sec);
+            NetworkMessageFunctions.Net_GamePlayEnd(loadedLevelData.gid, Singleton<ScoreManager>.Instance.totalScore.Value, false, (bool result) => { });
         }
 
         AudioController.StopMusic(1f);

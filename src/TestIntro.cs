@@ -13,6 +13,8 @@ public  class TestIntro : MonoBehaviour
 
     private void Start()
     {
+        Singleton<DataManager>.Instance.Init();
+        Singleton<DataManager>.Instance.InitAllData();
         CreateLevelButton();
         txtLoading.text = "대기";
 
@@ -89,6 +91,6 @@ public  class TestIntro : MonoBehaviour
 
         Debug.Log(data);
 
-        SceneController.SwitchScene( EnumSceneNames.Ingame_LandScape );
+        UnityEngine.SceneManagement.SceneManager.LoadScene( EnumSceneNames.Ingame_LandScape.ToString() );
     }
 }

@@ -38,7 +38,7 @@ public class UIHardItem : EventDispatcher
     protected INGAME_HARD_ITEM_UI_STATE _currentState;
     public bool isTutorialLevel;
     
-    void Start ()
+    void Awake ()
     {
         _currentState = INGAME_HARD_ITEM_UI_STATE.USE;
     }

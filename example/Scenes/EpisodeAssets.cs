@@ -1,5 +1,6 @@
 // The episode assets under Resources/EpisodeData: two home-story episodes with plain generated
-// decoration slots (small prices, 3 items each: the select window shows three), their cutscenes and placeholder art.
+// decoration slots (small prices but for the theme park's roller coaster, 3 items each: the select window
+// shows three), their cutscenes and placeholder art.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.U2D;
@@ -33,10 +34,13 @@ namespace Example
             };
             // Episode 1-1 (code 10011): the first slot tutorial targets slot 1001113 at view position 17.
             Resources.Register(Path(1, 1), Episode(1, 1, Episode1Slots, slotAtlas, characters, 12));
-            Resources.Register(Path(1, 2), Episode(1, 2, Episode2Slots, slotAtlas, new[]
+            EpisodeData themePark = Episode(1, 2, Episode2Slots, slotAtlas, new[]
             {
                 new CutsceneScript { characterName = "Coco", textKey = "The theme park is closed. Let's bring the visitors back!", type = (EnumCharacter)1, pos = 1 },
-            }, -1));
+            }, -1);
+            // The roller coaster costs more coins than the starting purse: it waits for coins won in levels.
+            themePark.listDecorationSlots[5].price = 1000;
+            Resources.Register(Path(1, 2), themePark);
         }
 
         public static string Path(int no, int sub) => $"EpisodeData/EpisodeData{no:D3}-{sub}";

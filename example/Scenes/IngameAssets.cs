@@ -46,6 +46,22 @@ namespace Example
                 yield return (code, type, "", 0);
             yield return (GameDefine.BLOCK_WOOD_DEFAULT_CODE, typeof(BlockWood), GameDefine.BLOCK_WOOD_DEFAULT_CODE, Wind | BooTarget);
             yield return (GameDefine.TILE_COVER_ICE, typeof(TileHideCover), "", 0);
+            // Obstacles and covers (their goal keys as LevelDataParser normalises them), the
+            // flamingo, and the floor tiles.
+            yield return (GameDefine.BLOCK_BRICK_GRAY_DEFAULT_CODE, typeof(BlockBrick), "", Wind | BooTarget);
+            yield return (GameDefine.BLOCK_BRICK_RED_DEFAULT_CODE, typeof(BlockBrickRed), "", Wind | BooTarget);
+            yield return (GameDefine.BLOCK_CUSHION, typeof(BlockCushion), GameDefine.BLOCK_CUSHION, Wind | BooTarget);
+            yield return (GameDefine.BLOCK_TOASTER_DEFAULT_CODE, typeof(BlockToaster), GameDefine.BLOCK_TOASTER_DEFAULT_CODE + "b", Wind);
+            yield return ("ch", typeof(BlockCherry), "ch", 0);
+            yield return (GameDefine.BLOCK_PUDDING_DEFAULT_CODE, typeof(BlockPudding), GameDefine.BLOCK_PUDDING_DEFAULT_CODE + "1", Wind);
+            yield return (GameDefine.BLOCK_ROPE_DEFAULT_CODE, typeof(BlockRope), GameDefine.BLOCK_ROPE_DEFAULT_CODE + "1", Match);
+            yield return (GameDefine.BLOCK_ACRYLIC_DEFAULT_CODE, typeof(BlockAcrylic), GameDefine.BLOCK_ACRYLIC_DEFAULT_CODE, Wind);
+            yield return (GameDefine.BLOCK_FLAMINGO, typeof(BlockFlamingo), GameDefine.BLOCK_FLAMINGO, Drop | BooTarget);
+            yield return (GameDefine.TILE_SPLASH_CODE, typeof(TileSplash), GameDefine.TILE_SPLASH_CODE, 0);
+            yield return (GameDefine.TILE_HIDE_SOFA_CODE1, typeof(TileHideSofa), GameDefine.TILE_HIDE_SOFA_CODE1 + "g", 0);
+            yield return (GameDefine.TILE_HIDE_SOFA_CODE2, typeof(TileHideSofa), GameDefine.TILE_HIDE_SOFA_CODE2 + "g", 0);
+            yield return ("tpi", typeof(TilePipe), "", 0);
+            yield return ("twa", typeof(TileWater), "", 0);
         }
 
         // Effect name and the components beside its Effector.
@@ -61,6 +77,10 @@ namespace Example
             ("FX_Block_RxR", new[] { typeof(MixBlockChangeIcons) }), ("FX_Block_TxT", new[] { typeof(MixBlockChangeIcons) }),
             ("FX_Block_BxB", new[] { typeof(MixBlockChangeIcons) }), ("FX_Block_WxW", new[] { typeof(MixBlockChangeIcons) }),
             ("FX_WoodA", null), ("FX_WoodB", null), ("FX_IceTile", null),
+            ("FX_BrickA", null), ("FX_BrickB", null), ("FX_ToasterA", null), ("FX_ToasterB", new[] { typeof(BezierMoveTween) }),
+            ("FX_Pudding", null), ("FX_PuddingCollect", null), ("FX_Tick", new[] { typeof(BlockIconChanger) }), ("FX_Acrylic", null),
+            ("FX_BringDownCoCoB", new[] { typeof(BezierMoveTween) }), ("FX_Sofa", new[] { typeof(PCSortingGroup) }),
+            ("FX_Pipe", null), ("FX_PipeB", new[] { typeof(PipeEntranceOnOff) }), ("FX_Splashmode", null), ("FX_FloorTile", null),
             ("FX_IngameItem5Move", new[] { typeof(BezierMoveTween) }),
         };
 
@@ -145,6 +165,15 @@ namespace Example
             GameObject p = GameObject.CreatePrefab(type.Name);
             p.AddComponent<SpriteRenderer>().sortingLayerName = typeof(Tile).IsAssignableFrom(type) ? "Tile" : "Block";
             p.AddComponent(type);
+            // A red brick shows one child prefab per HP (1..9) from its storage.
+            if (type == typeof(BlockBrickRed))
+            {
+                BlockBrickStorage storage = ScriptableObject.CreateInstance<BlockBrickStorage>();
+                var looks = Ui.Get<List<GameObject>>(storage, "onlyBrickPrefabs");
+                for (int hp = 1; hp <= 9; hp++)
+                    looks.Add(GameObject.CreatePrefab("BrickRed" + hp));
+                Ui.Set(p.GetComponent<BlockBrickRed>(), "prefabStorage", storage);
+            }
             return p;
         }
 
@@ -157,6 +186,13 @@ namespace Example
                 p.AddComponent(t);
             if (name == "FX_Block")
                 Ui.Obj(p.transform, "Block").AddComponent<SpriteRenderer>();
+            if (name == "FX_Tick")
+                Ui.Set(p.GetComponent<BlockIconChanger>(), "icon", Ui.Obj(p.transform, "Icon").AddComponent<SpriteRenderer>());
+            if (name == "FX_PipeB")
+            {
+                Ui.Set(p.GetComponent<PipeEntranceOnOff>(), "topEntrance", Ui.Obj(p.transform, "Top"));
+                Ui.Set(p.GetComponent<PipeEntranceOnOff>(), "botEntrance", Ui.Obj(p.transform, "Bottom"));
+            }
             return p;
         }
 

@@ -107,6 +107,7 @@ namespace Example
             Ui.Set(result, "txtMove", moveText);
 
             HardItems(canvas.transform, hint, input, a);
+            DebugTools(canvas.transform);
 
             PopupLibrary library = Popups.BuildLibrary(canvas.transform);
             library.LevelStartSlidePopUp = LevelStartSlide(a);
@@ -201,8 +202,8 @@ namespace Example
 
             Ui.Set(main, "_uiTopController", topController);
             Ui.Set(main, "_uiBottomController", bottomController);
-            Ui.Set(main, "_btnCheat", Ui.Btn(mainGo.transform, "CheatButton", null, null, null, 440f, 600f));
-            Ui.Set(main, "_cheat", Ui.UI(mainGo.transform, "IngameCheat").AddComponent<IngameCheat>());
+            Ui.Set(main, "_btnCheat", Ui.Btn(mainGo.transform, "CheatButton", main, "ShowCheat", null, 440f, 600f));
+            Ui.Set(main, "_cheat", Cheat(mainGo.transform));
             return main;
         }
 
@@ -244,6 +245,31 @@ namespace Example
                 done[i] = Ui.Img(parent, "Goal" + (i + 1) + "Done", x, -60f, 60f, 60f);
                 done[i].gameObject.AddComponent<PrintedImage>();
             }
+        }
+
+        // ---- the makers' debug tools ----
+
+        // The cheat panel: one button per IngameCheat method (it hides itself at Start).
+        static IngameCheat Cheat(Transform parent)
+        {
+            IngameCheat cheat = Ui.UI(parent, "IngameCheat", 0f, 0f, W, H).AddComponent<IngameCheat>();
+            string[] methods = { "CreateBoomerang", "CreateUFO", "CreateTNT", "CreateRocket", "CreateRope",
+                "CreateAcrylic", "CreatePudding", "CreateCushion", "CreateCement", "MoveCountTo3" };
+            for (int i = 0; i < methods.Length; i++)
+                Ui.Btn(cheat.transform, "Cheat" + methods[i].Replace("Create", ""), cheat, methods[i], null, 420f, 450f - 100f * i);
+            return cheat;
+        }
+
+        // Test's buttons, the block maker (no buttons: its methods take a cell) and the screenshot uploader.
+        static void DebugTools(Transform canvas)
+        {
+            Test test = Ui.UI(canvas, "Test", -420f, 0f).AddComponent<Test>();
+            Ui.Set(test, "inputLevel", Ui.UI(test.transform, "InputLevel").AddComponent<InputField>());
+            string[] methods = { "CreateUFO", "CreateRocket", "CreateTNT", "LevelStart" };
+            for (int i = 0; i < methods.Length; i++)
+                Ui.Btn(test.transform, "Test" + methods[i].Replace("Create", ""), test, methods[i], null, 0f, 300f - 100f * i);
+            Ui.Obj(null, "TestBlockMaker").AddComponent<TestBlockMaker>();
+            Ui.Obj(null, "ScreenCaptureAndSend").AddComponent<ScreenCaptureAndSend>();
         }
 
         // ---- popups ----
@@ -292,8 +318,9 @@ namespace Example
             Ui.Set(popup, "_uiGoals", GoalLayouts(popup.transform, a));
             GameObject boost = Ui.UI(popup.transform, "FreeBoost", 0f, -250f);
             Ui.Txt(boost.transform, "FreeBoostText", "Start with a booster!", 0f, 60f);
-            Ui.Btn(boost.transform, "BoostByJewelButton", popup, "BoostByJewel", null, -150f, 0f, collider: true);
-            Ui.Btn(boost.transform, "BoostByADButton", popup, "BoostByAD", null, 150f, 0f, collider: true);
+            // No colliders: this popup's own slide-in never enables them again.
+            Ui.Btn(boost.transform, "BoostByJewelButton", popup, "BoostByJewel", null, -150f, 0f);
+            Ui.Btn(boost.transform, "BoostByADButton", popup, "BoostByAD", null, 150f, 0f);
             Ui.Set(popup, "_freeBoostRoot", boost);
             return popup.gameObject;
         }
@@ -387,7 +414,11 @@ namespace Example
         // ---- the board as text ----
 
         // Level, moves, score and goals left, then the board's block codes, row 8 at the top:
-        // ".." an empty cell, "##" no cell; "~" marks an ice cover on the cell's tile.
+        // ".." an empty cell, "##" no cell, "||" a sleeping (pipe) cell; HP after the code; a
+        // block cover (rope, pudding, acrylic) shows in place of its block, which the line under
+        // the board names. Marks on the cell's tiles: "~" ice cover (then its HP if above 1),
+        // "^" hidden goal (sofa), "*" splash paint, "_" water; last "!" while the hint pulses the
+        // block (scaled below 1).
         public static string PrintBoard()
         {
             if (SceneManager.GetActiveScene().name != Name)
@@ -421,25 +452,39 @@ namespace Example
             }
             for (int col = 0; col < GameDefine.MAX_COL; col++)
                 cells[col] = col.ToString().PadRight(4);
-            return sb.Append("   ").Append(string.Join(" ", cells).TrimEnd()).Append('\n').ToString();
+            sb.Append("   ").Append(string.Join(" ", cells).TrimEnd()).Append('\n');
+            var covered = new List<string>();
+            foreach (TileSlot slot in map.GetAllSlots())
+                if (slot.GetCover() != null)
+                    covered.Add(slot.col + "," + slot.row + " " + slot.getBlock().code);
+            if (covered.Count > 0)
+                sb.Append("under covers: ").Append(string.Join("; ", covered)).Append('\n');
+            return sb.ToString();
         }
 
         static string Cell(TileSlot slot)
         {
             if (slot == null || slot.currentState == TILE_SLOT_STATE.BLOCKING)
                 return "##";
-            string ice = slot.GetConnectedTileCover() != null ? "~" : "";
+            if (slot.IsSleep)
+                return "||";
+            Tile tile = slot.GetConnectedTile();
+            string ice = (slot.GetConnectedTileCover() is TileHideCover cover ? "~" + (cover.hp > 1 ? cover.hp.ToString() : "") : "")
+                + (slot.GetTileModeGoalTile() != null ? "^" : "")
+                + (tile is TileSplash ? "*" : tile is TileWater ? "_" : "");
             Block block = slot.getBlock();
             if (block == null)
                 return ".." + ice;
+            if (block.GetBlockCover() != null)
+                block = block.GetBlockCover();
             string code = block.code;
             if (block is BlockRocket rocket)
                 code += (rocket.GetDirection() == BLOCK_ROCKET_DIRECTION.COL ? "0" : "1") + rocket.Matching_Code;
             else if (block is SpecialBlock && !(block is BlockUFO))
                 code += block.Matching_Code;
-            else if (block is IHPBlock hp && hp.GetHP() > 1)
+            else if (block is IHPBlock hp && (hp.GetHP() > 1 || block is BlockCover))
                 code += hp.GetHP();
-            return code + ice;
+            return code + ice + (block.transform.localScale.x < 1f ? "!" : "");
         }
     }
 }

@@ -27,7 +27,6 @@ namespace Example
             scaler.desiredHeight = 1920f;
 
             GameObject canvas = Ui.Canvas("Canvas_Lobby");
-            LobbyScene lobby = canvas.AddComponent<LobbyScene>();
             Transform root = canvas.transform;
 
             // Episode view: background, then the slots that the container makes from prefSlotItem.
@@ -62,9 +61,9 @@ namespace Example
             Button option = Ui.Btn(top.transform, "OptionButton", main, "OnOptionButton", null, 440f, 860f);
             Button shop = Ui.Btn(top.transform, "JewelShopButton", main, "OnOpenJewelShop", null, 320f, 860f);
 
-            Button levelStart = Ui.Btn(bottom.transform, "LevelStartButton", lobby, "OnLevelStart", null, 0f, -820f);
-            Ui.Set(lobby, "playLevelNo", Ui.Txt(levelStart.transform, "PlayLevelNo"));
-            Button episodeSelect = Ui.Btn(bottom.transform, "EpisodeSelectButton", lobby, "OnOpenEpisodeSelect", null, -380f, -820f);
+            Button levelStart = Ui.Btn(bottom.transform, "LevelStartButton", null, null, null, 0f, -820f);
+            Text playLevelNo = Ui.Txt(levelStart.transform, "PlayLevelNo");
+            Button episodeSelect = Ui.Btn(bottom.transform, "EpisodeSelectButton", null, null, null, -380f, -820f);
             Button bluePrint = Ui.Btn(bottom.transform, "BluePrintButton", main, "OnShowBluePrint", null, 380f, -820f);
             GameObject packGo = Ui.UI(bottom.transform, "StarterPack", -400f, -600f);
             LobbyStaterPackButton pack = packGo.AddComponent<LobbyStaterPackButton>();
@@ -94,6 +93,12 @@ namespace Example
             blocker.goBlocker = Ui.Img(blockerGo.transform, "LoadingBlocker", 0f, 0f, W, H).gameObject;
             blocker.goBlocker.SetActive(false);
 
+            // The lobby controller sits on the last object, so its Start (which may open the starter
+            // pack popup) runs after LobbyStaterPackButton.Start has made the offer's countdown.
+            LobbyScene lobby = Ui.UI(root, "LobbyScene", 0f, 0f, W, H).AddComponent<LobbyScene>();
+            Ui.Wire(levelStart, lobby, "OnLevelStart");
+            Ui.Wire(episodeSelect, lobby, "OnOpenEpisodeSelect");
+            Ui.Set(lobby, "playLevelNo", playLevelNo);
             Ui.Set(lobby, "episodeDataContainer", container);
             Ui.Set(lobby, "uiSlotItemSelectWindow", select);
             Ui.Set(lobby, "prefEpisodeSelectWindow", EpisodeSelectWindowPrefab());
@@ -204,6 +209,7 @@ namespace Example
             ((RectTransform)close.transform).sizeDelta = new Vector2(W, H);
             effect.goBlocker = close.gameObject;
             Image back = Ui.Img(go.transform, "Back", 0f, 0f, 900f, 1200f);
+            back.gameObject.AddComponent<PrintedImage>();
             GameObject backMask = Ui.UI(go.transform, "BackMask", 0f, 0f, 900f, 1200f);
             GameObject grad = Ui.UI(go.transform, "GradOutter", 0f, 0f, 900f, 60f);
             Image front = Ui.Img(go.transform, "Front", 450f, 600f, 900f, 1200f);

@@ -15,7 +15,7 @@ namespace GameServerStandIn
     public partial class GameServer : IDisposable
     {
         private readonly string streamingAssetsDir;
-        private readonly HttpListener listener = new HttpListener();
+        private HttpListener listener;
         private readonly List<string> received = new List<string>();
         private readonly Dictionary<string, Func<JObject, JObject>> api;
         private Thread thread;
@@ -57,19 +57,34 @@ namespace GameServerStandIn
 
             GameServer server = new GameServer(streamingAssetsDir);
             server.BaseUrl = "http://127.0.0.1:" + port;
-            server.listener.Prefixes.Add(server.BaseUrl + "/");
-            server.listener.Start();
-            server.thread = new Thread(server.Loop) { IsBackground = true, Name = "GameServer" };
-            server.thread.Start();
+            server.Listen();
             return server;
         }
 
+        private void Listen()
+        {
+            listener = new HttpListener();
+            listener.Prefixes.Add(BaseUrl + "/");
+            listener.Start();
+            thread = new Thread(Loop) { IsBackground = true, Name = "GameServer" };
+            thread.Start();
+        }
+
+        // Closes the port: requests fail as with no network, until Resume.
         public void Stop()
         {
             if (stopped) return;
             stopped = true;
             listener.Close();
             thread.Join();
+        }
+
+        // Answers again on the same address after Stop; the users and Received are kept.
+        public void Resume()
+        {
+            if (!stopped) return;
+            stopped = false;
+            Listen();
         }
 
         public void Dispose()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -12,16 +13,34 @@ namespace NorlaNex.Network
 	/// Enum_NetMessageType name) and "data" (JsonUtility.ToJson of the event). A 2xx answer hands the
 	/// answer text to onSuccess; an HTTP error or an unreachable server calls onFailed.
 	/// A must-send event that could not reach the server (no answer within REQUEST_TIMEOUT seconds)
-	/// gets onFailed and is kept; kept events are sent again, in order and without their callbacks,
-	/// before the next event and every RETRY_INTERVAL seconds until the server answers them.
+	/// gets onFailed and is kept as offline data (its type, url and payload, in OFFLINE_DATA_FILE in
+	/// the data folder); kept events are sent again, in order and without their callbacks, before the
+	/// next event and every RETRY_INTERVAL seconds until the server answers them. Those left by an
+	/// earlier run are sent again as soon as the client is made, before the login starts the send loop.
 	/// </summary>
 	public class NetworkClient : MonoBehaviour
 	{
 		private const float RETRY_INTERVAL = 10f;
 		private const int REQUEST_TIMEOUT = 10;
+		private const string OFFLINE_DATA_FILE = "offlineData.dat";
+
+		[Serializable]
+		private class KeptEvent
+		{
+			public string type;
+			public string url;
+			public string data;
+		}
+
+		[Serializable]
+		private class KeptEvents
+		{
+			public List<KeptEvent> list = new List<KeptEvent>();
+		}
 
 		private readonly List<NetEvent> sendQueue = new List<NetEvent>();
-		private readonly List<NetEvent> keptEvents = new List<NetEvent>();
+		private KeptEvents kept;
+		private bool isSyncing;
 		private Coroutine sendLoop;
 		private float nextRetryTime;
 
@@ -33,11 +52,25 @@ namespace NorlaNex.Network
 		}
 
 		/// <summary>
-		/// True while must-send events that failed earlier are waiting to be sent again.
+		/// True while kept events are being sent again (until one does not reach the server or all are answered).
 		/// </summary>
 		public bool IsSyncingOfflineData
 		{
-			get { return keptEvents.Count > 0; }
+			get { return isSyncing; }
+		}
+
+		private static string OfflineDataPath
+		{
+			get { return Path.Combine(Application.persistentDataPath, OFFLINE_DATA_FILE); }
+		}
+
+		private void Awake()
+		{
+			kept = File.Exists(OfflineDataPath) ? JsonUtility.FromJson<KeptEvents>(File.ReadAllText(OfflineDataPath)) : new KeptEvents();
+			if (kept.list.Count > 0)
+			{
+				StartCoroutine(CoSendKept());
+			}
 		}
 
 		public void StartNetworkThread()
@@ -62,23 +95,16 @@ namespace NorlaNex.Network
 		{
 			while (true)
 			{
-				if (sendQueue.Count == 0 && (keptEvents.Count == 0 || Time.realtimeSinceStartup < nextRetryTime))
+				if (sendQueue.Count == 0 && (kept.list.Count == 0 || Time.realtimeSinceStartup < nextRetryTime))
 				{
 					yield return null;
 					continue;
 				}
 
 				// 보관된 이벤트가 먼저, 순서대로 나간다
-				while (keptEvents.Count > 0)
+				if (kept.list.Count > 0)
 				{
-					Answer answer = new Answer();
-					yield return CoPost(keptEvents[0], answer);
-					if (answer.reached == false)
-					{
-						nextRetryTime = Time.realtimeSinceStartup + RETRY_INTERVAL;
-						break;
-					}
-					keptEvents.RemoveAt(0);
+					yield return CoSendKept();
 				}
 
 				if (sendQueue.Count > 0)
@@ -90,14 +116,39 @@ namespace NorlaNex.Network
 			}
 		}
 
+		private IEnumerator CoSendKept()
+		{
+			isSyncing = true;
+			while (kept.list.Count > 0)
+			{
+				Answer answer = new Answer();
+				yield return CoPost(kept.list[0].type, kept.list[0].url, kept.list[0].data, answer);
+				if (answer.reached == false)
+				{
+					nextRetryTime = Time.realtimeSinceStartup + RETRY_INTERVAL;
+					break;
+				}
+				kept.list.RemoveAt(0);
+				SaveOfflineData();
+			}
+			isSyncing = false;
+		}
+
+		private void SaveOfflineData()
+		{
+			File.WriteAllText(OfflineDataPath, JsonUtility.ToJson(kept));
+		}
+
 		private IEnumerator CoSendOne(NetEvent netEvent)
 		{
 			Answer answer = new Answer();
-			yield return CoPost(netEvent, answer);
+			string data = JsonUtility.ToJson(netEvent);
+			yield return CoPost(netEvent.type.ToString(), netEvent.url, data, answer);
 
 			if (answer.reached == false && netEvent.isMustSend)
 			{
-				keptEvents.Add(netEvent);
+				kept.list.Add(new KeptEvent { type = netEvent.type.ToString(), url = netEvent.url, data = data });
+				SaveOfflineData();
 			}
 
 			try
@@ -118,13 +169,13 @@ namespace NorlaNex.Network
 			}
 		}
 
-		private IEnumerator CoPost(NetEvent netEvent, Answer answer)
+		private IEnumerator CoPost(string type, string url, string data, Answer answer)
 		{
 			WWWForm form = new WWWForm();
-			form.AddField("type", netEvent.type.ToString());
-			form.AddField("data", JsonUtility.ToJson(netEvent));
+			form.AddField("type", type);
+			form.AddField("data", data);
 
-			using (UnityWebRequest request = UnityWebRequest.Post(new Uri(Singleton<SettingValues>.Instance.GameServerUrl.TrimEnd('/') + netEvent.url), form))
+			using (UnityWebRequest request = UnityWebRequest.Post(new Uri(Singleton<SettingValues>.Instance.GameServerUrl.TrimEnd('/') + url), form))
 			{
 				request.timeout = REQUEST_TIMEOUT;
 				yield return request.SendWebRequest();
@@ -134,7 +185,7 @@ namespace NorlaNex.Network
 				answer.text = answer.ok ? request.downloadHandler.text : request.error;
 				if (answer.ok == false)
 				{
-					Debug.LogWarning(netEvent.url + " failed: " + request.error);
+					Debug.LogWarning(url + " failed: " + request.error);
 				}
 			}
 		}

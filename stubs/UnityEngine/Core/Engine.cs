@@ -67,6 +67,8 @@ namespace UnityEngine
                     catch (Exception e) { Debug.ReportException(e, null); }
                 }
             Broadcast("LateUpdate");
+            GUI.Drawn.Clear();
+            Broadcast("OnGUI");
             Coroutines.Run(true);
             ProcessDestroys();
             Compact();

@@ -88,7 +88,16 @@ namespace UnityEngine
 
     public static class GUI
     {
-        // No immediate-mode GUI is shown, so no button is ever pressed.
-        public static bool Button(Rect position, string text) => false;
+        // The immediate-mode buttons drawn this frame (OnGUI); one is pressed when the player names it.
+        public static readonly List<string> Drawn = new List<string>();
+        public static string Pressed;
+
+        public static bool Button(Rect position, string text)
+        {
+            Drawn.Add(text);
+            if (text != Pressed) return false;
+            Pressed = null;
+            return true;
+        }
     }
 }

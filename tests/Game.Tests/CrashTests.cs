@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Issue 10, crash log: CrashManager writes the errors and exceptions that the game logs to Log/error.txt through Filelogger.
+public class CrashTests
+{
+    [Fact]
+    public void ErrorsAndExceptionsTheGameLogsGoToTheErrorFile()
+    {
+        using var run = new GameRun();
+        run.ToLobby();
+        Debug.Log("crash test: a plain log");
+        Debug.LogWarning("crash test: a warning");
+        Debug.LogError("crash test: an error");
+        Engine.Post(() => throw new InvalidOperationException("crash test: an exception"));
+        run.Do("wait 0.1");
+
+        string log = File.ReadAllText(Path.Combine(Application.temporaryCachePath, "Log", "error.txt"));
+        Assert.Contains(" crash test: an error\n", log);
+        Assert.Contains(" InvalidOperationException: crash test: an exception\n", log);
+        Assert.Contains("StandIn Phone standin Handheld " + SystemInfo.deviceUniqueIdentifier, log);
+        Assert.Contains(", Unity Version " + Application.unityVersion, log);
+        Assert.DoesNotContain("a plain log", log);
+        Assert.DoesNotContain("a warning", log);
+    }
+}

@@ -1,0 +1,113 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using SRDebugger;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Issue 11, the makers' debug tools in the level scene, and SRDebugger.
+public class DebugToolsTests
+{
+    // Level 1 with input open (the first-slot tutorial done, so the lobby offers the level).
+    static GameRun InLevel()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        JObject user = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));
+        user["myInfo"]["ca_uid"] = "local1";
+        user["tutorialProgressList"] = new JArray((int)Enum_TutorialCode.FirstSlot);
+        File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), user.ToString());
+        var run = new GameRun(dataDir: dir);
+        run.ToLobby();
+        run.Do("wait 3", "click CutsceneNext", "click CutsceneNext", "wait 2",
+            "click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
+        return run;
+    }
+
+    static Block At(int col, int row) => Singleton<MapDataManager>.Instance.getTileSlot(col, row).getBlock();
+
+    [Fact]
+    public void TestButtonsPlaceAUfoARocketAndATntAndItsLevelStartAsksForTheLobbyScene()
+    {
+        using var run = InLevel();
+        var logged = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => logged.Add(text);
+
+        string board = run.Do("click TestUFO", "click TestRocket", "click TestTNT");
+        Assert.Contains("5  b1   b5   b3   b2   R0   u2", board);
+        Assert.Contains("6  b3   b3   b1   b4   T ", board);
+        Assert.IsType<BlockTNT>(At(4, 6));
+
+        Debug.unityLogger.logEnabled = true; // a TLog of the game may have turned it off
+        run.Do("click TestLevelStart");
+        Assert.Contains(logged, l => l.StartsWith("Scene 'Lobby' couldn't be loaded"));
+        Assert.Equal("Ingame_LandScape", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void CheatButtonsAndTheBlockMakerSpawnAtTheirCellsAndSetTheMovesToThree()
+    {
+        using var run = InLevel();
+        Assert.DoesNotContain("CheatUFO", run.Do("wait 0"));
+        UnityEngine.Object.FindObjectOfType<UIIngameMain>().ShowCheat();
+
+        string board = run.Do("click CheatBoomerang", "click CheatRocket", "click CheatTNT");
+        Assert.Contains("5  R1b1 R1b1 R1b1 R1b1 b5   Tb1  Bb1", board);
+        board = run.Do("click CheatRope");
+        Assert.Contains("under covers: 5,5 T", board);
+        board = run.Do("click CheatCushion", "click CheatCement", "click CheatMoveCountTo3");
+        Assert.Contains("moves 3,", board);
+        Assert.Contains("5  obr5 obr5 obr5 obr5 obr5 ocu", board);
+
+        TestBlockMaker maker = UnityEngine.Object.FindObjectOfType<TestBlockMaker>();
+        maker.CreateBlock(2, 2, GameDefine.ROCKET);
+        maker.CreateBlock(3, 3, GameDefine.TNT);
+        maker.CreateBlock(6, 6, GameDefine.UFO);
+        board = run.Do("wait 0.5");
+        Assert.Contains("2  b2   b5   R1b1", board);
+        Assert.Contains("3  b5   b5   b3   Tb1", board);
+        Assert.IsType<BlockUFO>(At(6, 6));
+    }
+
+    [Fact]
+    public void TheCaptureUploadsTheScreenAsAJpgWithItsFields()
+    {
+        using var run = InLevel();
+        ScreenCaptureAndSend capture = UnityEngine.Object.FindObjectOfType<ScreenCaptureAndSend>();
+        bool? result = null;
+        // What the "Capture" button of OnGUI starts (GUI buttons can't be pressed here).
+        MethodInfo record = typeof(ScreenCaptureAndSend).GetMethod("RecordFrame", BindingFlags.Instance | BindingFlags.NonPublic);
+        capture.StartCoroutine((IEnumerator)record.Invoke(capture, new object[]
+            { new Uri(Singleton<SettingValues>.Instance.ScreenshotUploadUrl), 2, true, "blc", (Action<bool>)(ok => result = ok) }));
+        run.Do("wait 1");
+
+        Assert.True(result);
+        Assert.Contains(run.Server.Received, r => r.StartsWith(
+            "POST /upload level=2 version=development app_name_abbrev=blc screenshot=[file file.dat, "));
+    }
+
+    [Fact]
+    public void SRDebuggerMakesItsServicesAndTellsOfChangedOptions()
+    {
+        Engine.Reset();
+        SRDebug.Init();
+        SRDebug.Instance.ShowDebugPanel();
+        Assert.True(SRDebug.Instance.IsDebugPanelVisible);
+        var console = SRF.Service.SRServiceManager.GetService<SRDebugger.Services.IConsoleService>();
+        Debug.Log("seen by the console");
+        Assert.Contains("Log: seen by the console", console.Entries);
+
+        var changed = new List<string>();
+        SROptions.Current.PropertyChanged += (sender, name) => changed.Add(name);
+        SROptions.Current.OnPropertyChanged("Speed");
+        Assert.Equal(new[] { "Speed" }, changed);
+
+        Assert.Equal("512 B", SRFileUtil.GetBytesReadable(512));
+        Assert.Equal("1.5 KB", SRFileUtil.GetBytesReadable(1536));
+        Assert.Equal("3 MB", SRFileUtil.GetBytesReadable(3145728));
+    }
+}

@@ -1,0 +1,185 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+// Issue 8, hard items and the item shop: one test a job through the level scene, then the rules.
+public class HardItemTests
+{
+    // A game in the lobby whose user stands at the level (first-slot tutorial done) with the given
+    // gems; edit changes the user file further.
+    internal static GameRun ToLobby(int level, int cash, Action<JObject> edit = null)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        JObject user = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));
+        user["myInfo"]["ca_uid"] = "local1";
+        user["myInfo"]["current_game_level"] = level;
+        user["myInfo"]["cash"] = cash;
+        user["tutorialProgressList"] = new JArray((int)Enum_TutorialCode.FirstSlot);
+        edit?.Invoke(user);
+        File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), user.ToString());
+        var run = new GameRun(dataDir: dir);
+        run.ToLobby();
+        run.Do("wait 3", "click CutsceneNext", "click CutsceneNext", "wait 2");
+        return run;
+    }
+
+    // The same, then into the level until input opens.
+    internal static GameRun AtLevel(int level, int cash, Action<JObject> edit = null)
+    {
+        GameRun run = ToLobby(level, cash, edit);
+        run.Do("click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
+        return run;
+    }
+
+    static Action<JObject> Counts(params int[] counts) => user =>
+    {
+        for (int i = 0; i < counts.Length; i++)
+            user["myInfo"]["myItemList"][i]["item_cnt"] = counts[i];
+    };
+
+    static TileSlot Slot(int col, int row) => Singleton<MapDataManager>.Instance.getTileSlot(col, row);
+    static ItemInfo Item(int iid) => DataManager.UserInfo.myInfo.myItemList[iid - 1];
+    static INPUT_STATE Input => Singleton<GameManager>.Instance.getController<InputController>().CurrentState;
+
+    [Fact]
+    public void ASelectedItemBreaksTheTappedCellAndCostsOneWhileTappingItAgainCancelsIt()
+    {
+        using var run = AtLevel(6, 0);
+
+        Assert.Contains("image Item1Selected", run.Do("click Item1Button"));
+        Assert.Equal(INPUT_STATE.ITEM, Input);
+        string cancelled = run.Do("click Item1Button");
+        Assert.DoesNotContain("Item1Selected", cancelled);
+        Assert.Contains("Item1Count: 3", cancelled);
+        Assert.Equal(INPUT_STATE.DEFAULT, Input);
+
+        run.Do("click Item1Button");
+        Block above = Slot(4, 5).getBlock();
+        string used = run.Do("tap 4 4", "wait 1");
+        Assert.Same(above, Slot(4, 4).getBlock());
+        Assert.Contains("Item1Count: 2", used);
+        Assert.DoesNotContain("Item1Selected", used);
+        Assert.Equal(2, Item(1).item_cnt);
+        Assert.Equal(INPUT_STATE.DEFAULT, Input);
+    }
+
+    [Fact]
+    public void WithNoneLeftTheButtonOpensTheShopWhereABundleCostsGemsOrIsRefusedWhenShort()
+    {
+        using var run = AtLevel(6, 40, Counts(0));
+
+        string shop = run.Do("click Item1Button", "wait 1");
+        Assert.Contains("popup PopUpIngameItemShop", shop);
+        Assert.Contains("ItemName: Hammer", shop);
+        Assert.Contains("Bundle2Count: X5\n  Bundle2Price: 45", shop);
+
+        string refused = run.Do("click Buy2");
+        Assert.Equal(40, DataManager.UserInfo.myInfo.cash);
+        Assert.Equal(0, Item(1).item_cnt);
+        Assert.Contains("popup PopUpJewelStore (waiting)", refused);
+
+        string bought = run.Do("click Buy1", "wait 1");
+        Assert.Equal(10, DataManager.UserInfo.myInfo.cash);
+        Assert.Equal(3, Item(1).item_cnt);
+        Assert.Contains("Item1Count: 3", bought);
+        Assert.DoesNotContain("PopUpIngameItemShop", bought);
+        Assert.Contains("popup PopUpJewelStore", bought);
+    }
+
+    [Fact]
+    public void TheStarterPackPaidForAddsTwoHammersTwoBombsAndGems()
+    {
+        // Offered in the lobby to a user who once bought moves.
+        using var run = ToLobby(6, 10, user => user["statisticInfo"]["boughtMove"] = 1);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopUpStaterPack>());
+
+        BillingService.Paying = true;
+        try
+        {
+            run.Do("click BuyButton", "wait 1");
+        }
+        finally
+        {
+            BillingService.Paying = false;
+        }
+
+        Assert.Equal(new[] { 5, 5, 3, 3 }, DataManager.UserInfo.myInfo.myItemList.ConvertAll(i => i.item_cnt));
+        Assert.Equal(120, DataManager.UserInfo.myInfo.cash);
+        Assert.Equal(1, DataManager.UserInfo.statisticInfo.boughtStartPack);
+        string level = run.Do("click CutsceneNext", "click CutsceneNext", "wait 2",
+            "click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
+        Assert.Contains("Item1Count: 5", level);
+        Assert.Contains("Item2Count: 5", level);
+    }
+
+    [Fact]
+    public void AnItemActsOnlyOnBlocksWhoseSpecListsIt()
+    {
+        using var run = AtLevel(6, 0);
+        Block block = Slot(4, 4).getBlock();
+        block.GetSpecData().AttackEnableHardItemList = new[] { 2, 3, 4 };
+
+        run.Do("click Item1Button");
+        string refused = run.Do("tap 4 4", "wait 1");
+        Assert.Same(block, Slot(4, 4).getBlock());
+        Assert.Contains("image Item1Selected", refused);
+        Assert.Equal(3, Item(1).item_cnt);
+        Assert.Equal(INPUT_STATE.ITEM, Input);
+
+        Assert.NotEqual(block.code, Slot(3, 4).getBlock().code);
+        run.Do("tap 3 4", "wait 1");
+        Assert.Equal(2, Item(1).item_cnt);
+    }
+
+    [Fact]
+    public void TheLastItemUsedTurnsTheButtonIntoTheShop()
+    {
+        using var run = AtLevel(6, 0, Counts(1));
+
+        string empty = run.Do("click Item1Button", "tap 4 4", "wait 1");
+        Assert.Equal(0, Item(1).item_cnt);
+        Assert.Contains("image Item1Plus", empty);
+        Assert.DoesNotContain("Item1Count", empty);
+
+        string shop = run.Do("click Item1Button");
+        Assert.Contains("popup PopUpIngameItemShop", shop);
+        Assert.DoesNotContain("Item1Selected", shop);
+    }
+
+    [Fact]
+    public void ItemsAreLockedBelowLevelSix()
+    {
+        using var run = AtLevel(5, 100);
+
+        string screen = run.Do("click Item1Button");
+        Assert.Contains("image Item1Locked", screen);
+        Assert.DoesNotContain("Item1Count", screen);
+        Assert.DoesNotContain("Item1Selected", screen);
+        Assert.DoesNotContain("popup", screen);
+        Assert.Equal(INPUT_STATE.DEFAULT, Input);
+    }
+
+    [Fact]
+    public void ClosingTheShopOffersAnAdItemOnlyToNonPayersFromLevelFifty()
+    {
+        using var run = AtLevel(6, 0, Counts(0, 0));
+        // The shipped levels stop at 15; the offer reads only the user's level.
+        DataManager.UserInfo.myInfo.current_game_level = 50;
+
+        string offer = run.Do("click Item1Button", "wait 1", "click CloseButton", "wait 1");
+        Assert.Contains("popup PopUpIngameItemRewardAD", offer);
+        Assert.Contains("image RewardItem1", offer);
+        string rewarded = run.Do("click WatchAdButton", "wait 1");
+        Assert.Equal(1, Item(1).item_cnt);
+        Assert.Contains("Item1Count: 1", rewarded);
+
+        DataManager.UserInfo.statisticInfo.isPaymentUser = 1;
+        string payer = run.Do("click Item2Button", "wait 1", "click CloseButton", "wait 1");
+        Assert.DoesNotContain("popup", payer);
+        Assert.Equal(0, Item(2).item_cnt);
+    }
+}

@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using static SpecialBlockTests;
+
+// The rules the special blocks rest on, through the game's own classes in a level scene.
+public class SpecialRuleTests
+{
+    // SpecialBlockSpawner: each shape gives its special, in the colour of the match; a plain match
+    // gives none. (Combo data: the special is placed on the key cell once the merge tween ends.)
+    [Fact]
+    public void ShapeGivesItsSpecial()
+    {
+        using var run = StartLevel(7);
+        var shapes = new (MATCHING_TYPE type, int col, int row, string colour)[]
+        {
+            (MATCHING_TYPE.M_1_BY_4, 0, 8, "b6"), (MATCHING_TYPE.M_4_BY_1, 2, 8, "b7"),
+            (MATCHING_TYPE.M_3_BY_3, 4, 8, "b6"), (MATCHING_TYPE.M_2_BY_2, 6, 8, "b7"),
+            (MATCHING_TYPE.M_5_BY_1, 8, 8, "b6"), (MATCHING_TYPE.M_1_BY_5, 1, 6, "b7"),
+            (MATCHING_TYPE.DEFAULT, 3, 6, "b6"),
+        };
+        foreach (var s in shapes)
+        {
+            var data = new ObserverData();
+            data.addParams(new SpecialBlockMakeData
+            {
+                keySlot = Slot(s.col, s.row), matchingSlots = new List<TileSlot> { Slot(s.col, s.row) },
+                match_type = s.type, matchingCode = s.colour, isCombo = true,
+            });
+            Singleton<GameManager>.Instance.executeLogic(LOGIC_SEQUENCE.SPECIAL_BLOCK_MAKE, data, false);
+        }
+        run.Do("wait 0.5");
+
+        Assert.Equal(BLOCK_ROCKET_DIRECTION.ROW, Assert.IsType<BlockRocket>(At(0, 8)).GetDirection());
+        Assert.Equal(BLOCK_ROCKET_DIRECTION.COL, Assert.IsType<BlockRocket>(At(2, 8)).GetDirection());
+        Assert.IsType<BlockTNT>(At(4, 8));
+        Assert.IsType<BlockBoomerang>(At(6, 8));
+        Assert.IsType<BlockUFO>(At(8, 8));
+        Assert.IsType<BlockUFO>(At(1, 6));
+        Assert.IsType<GeneralBlock>(At(3, 6));
+        foreach (var s in shapes.Where(s => s.type != MATCHING_TYPE.DEFAULT))
+            Assert.Equal(s.colour, At(s.col, s.row).Matching_Code);
+    }
+
+    // BlockFactory and BlockRocket: R + direction ('0' column, '1' row, 'r' either) + colour ("r":
+    // one of the level's drop colours).
+    [Fact]
+    public void RocketDirectionAndColourComeFromItsCode()
+    {
+        using var run = StartLevel(8);
+        Assert.Equal(BLOCK_ROCKET_DIRECTION.COL, Assert.IsType<BlockRocket>(At(6, 6)).GetDirection());
+        Assert.Equal(BLOCK_ROCKET_DIRECTION.ROW, Assert.IsType<BlockRocket>(At(4, 2)).GetDirection());
+
+        var factory = Singleton<BlockFactory>.Instance;
+        var r0 = (BlockRocket)factory.GetBlock("R0b3");
+        var r1 = (BlockRocket)factory.GetBlock("R1b5");
+        Assert.Equal((BLOCK_ROCKET_DIRECTION.COL, "b3"), (r0.GetDirection(), r0.Matching_Code));
+        Assert.Equal((BLOCK_ROCKET_DIRECTION.ROW, "b5"), (r1.GetDirection(), r1.Matching_Code));
+        var seen = new HashSet<BLOCK_ROCKET_DIRECTION>();
+        for (int i = 0; i < 20; i++)
+        {
+            var rr = (BlockRocket)factory.GetBlock("Rrr");
+            seen.Add(rr.GetDirection());
+            Assert.Contains(rr.Matching_Code, new[] { "b1", "b2", "b3", "b4", "b5" });
+            factory.ReturnBlock(rr);
+        }
+        Assert.Equal(2, seen.Count);
+        factory.ReturnBlock(r0);
+        factory.ReturnBlock(r1);
+    }
+
+    // BlockBoomerang in tile mode: a 1-HP ice first; then a block of a goal colour; with no goals
+    // left, an obstacle before plain blocks.
+    [Fact]
+    public void BoomerangPicksIceThenGoalBlocksThenObstacles()
+    {
+        using var run = StartLevel(8);
+        TileSlot Launch()
+        {
+            var boomerang = (BlockBoomerang)Singleton<BlockFactory>.Instance.GetBlock("Bb4");
+            boomerang.Run(4, 4);
+            TileSlot target = Singleton<MapDataManager>.Instance.GetAllSlots().Single(s => s.getBlock() != null && s.getBlock().WasBooTargeted);
+            return target;
+        }
+
+        TileSlot first = Launch();
+        Assert.Equal((8, 8), (first.col, first.row));
+        run.Do("wait 3");
+        Assert.Null(Slot(8, 8).GetConnectedTileCover());
+
+        TileSlot second = Launch();
+        Assert.Contains(second.code, new[] { "b2", "b3" });
+        run.Do("wait 3");
+
+        Singleton<IngameDataStorage>.Instance.goalBlocks.Clear();
+        TileSlot third = Launch();
+        Assert.Equal(GameDefine.BLOCK_CUSHION, third.code);
+    }
+
+    // MixBlockSpawner: whichever of the two was moved, the mix of a UFO and a special takes the
+    // special's colour; a UFO with a plain block takes that block's colour.
+    [Fact]
+    public void UfoTakesTheColourOfWhatItIsSwappedWith()
+    {
+        using var run = StartLevel(9);
+        void Mix(int c1, int r1, int c2, int r2)
+        {
+            var data = new ObserverData();
+            data.addParams(At(c1, r1));
+            data.addParams(At(c2, r2));
+            Singleton<GameManager>.Instance.executeLogic(LOGIC_SEQUENCE.MIX_BLOCK_MAKE, data, false);
+        }
+
+        Mix(3, 3, 4, 3); // UFO moved onto a boomerang of b5
+        Mix(7, 3, 6, 3); // TNT of b1 moved onto a UFO
+        var ufo = (BlockUFO)At(3, 1);
+        Mix(3, 1, 4, 1); // UFO moved onto a b2
+
+        Assert.Equal("b5", Assert.IsType<BlockUFO_Boomerang>(At(3, 3)).Matching_Code);
+        Assert.Equal("b1", Assert.IsType<BlockUFO_TNT>(At(7, 3)).Matching_Code);
+        Assert.Equal("b2", ufo.Matching_Code);
+    }
+}
