@@ -29,7 +29,6 @@ public class LevelPlayRulesTests
         LevelPlayTests.Play(run);
 
         string screen = LevelPlayTests.Swap(run, (c1, r1, c2, r2, "b6"));
-        System.IO.File.WriteAllText($"/tmp/pt/dbgT_{c1}{r1}", screen + run.Do("wait 1") + run.Do("wait 2")+ run.Do("wait 2"));
 
         var map = Singleton<MapDataManager>.Instance;
         var specials = map.GetAllSpecialBlockTiles().Select(slot => slot.getBlock()).Where(block => block.Matching_Code == "b6")

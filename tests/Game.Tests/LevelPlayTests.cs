@@ -25,16 +25,17 @@ public class LevelPlayTests
         "234113442",
     };
 
-    // Level 1 with the given board and the same drop rate in each column.
-    internal static LevelData Crafted(string[] board, string dropRate)
+    // Level 1 with the given board ('.' an empty cell); the drop rates go to the columns in turn.
+    internal static LevelData Crafted(string[] board, params string[] dropRates)
     {
-        var cells = Enumerable.Range(0, 9).SelectMany(col => Enumerable.Range(0, 9).Select(row => "b" + board[8 - row][col]));
+        var cells = Enumerable.Range(0, 9).SelectMany(col => Enumerable.Range(0, 9)
+            .Select(row => board[8 - row][col] == '.' ? "" : "b" + board[8 - row][col]));
         return new LevelData
         {
             gid = 1, game_mode = GameDefine.TILE_MODE, move = 20,
             star_point_1 = 1000, star_point_2 = 2500, star_point_3 = 4000,
             block_data = string.Join("/", cells),
-            drop_rate = string.Join("|", Enumerable.Repeat(dropRate, 9)),
+            drop_rate = string.Join("|", Enumerable.Range(0, 9).Select(col => dropRates[col % dropRates.Length])),
             goal_data = "b1_15/b2_15",
             general_generator = string.Join("/", Enumerable.Range(0, 9).Select(col => col + "_8")),
         };
@@ -86,35 +87,24 @@ public class LevelPlayTests
         return g;
     }
 
-    static bool Same(string[,] g, int c, int r, int c2, int r2) =>
-        c2 >= 0 && r2 >= 0 && c2 < g.GetLength(0) && r2 < g.GetLength(1) && g[c, r] != null && g[c2, r2] == g[c, r];
-
-    static int Line(string[,] g, int c, int r, int dc, int dr)
-    {
-        int n = 1;
-        for (int s = -1; s <= 1; s += 2)
-            for (int k = 1; Same(g, c, r, c + s * k * dc, r + s * k * dr); k++)
-                n++;
-        return n;
-    }
-
-    static bool Square(string[,] g, int c, int r)
-    {
-        for (int x = c - 1; x <= c; x++)
-            for (int y = r - 1; y <= r; y++)
-                if (Same(g, c, r, x, y) && Same(g, c, r, x + 1, y) && Same(g, c, r, x, y + 1) && Same(g, c, r, x + 1, y + 1))
-                    return true;
-        return false;
-    }
-
-    // 0: nothing lines up through the cell; 3: a plain line of 3; 4: a bigger shape.
+    // How the block at a cell lines up with its colour: 0 not at all, 3 a plain line of 3, 4 more.
     static int Match(string[,] g, int c, int r)
     {
-        int h = Line(g, c, r, 1, 0), v = Line(g, c, r, 0, 1);
-        bool square = Square(g, c, r);
-        if (h < 3 && v < 3 && !square)
-            return 0;
-        return h + v == 4 && !square ? 3 : 4;
+        bool Same(int x, int y) => x >= 0 && y >= 0 && x < GameDefine.MAX_COL && y < GameDefine.MAX_ROW && g[x, y] == g[c, r];
+        int Line(int dc, int dr)
+        {
+            int n = 1;
+            for (int s = -1; s <= 1; s += 2)
+                for (int k = 1; Same(c + s * k * dc, r + s * k * dr); k++)
+                    n++;
+            return n;
+        }
+        bool square = false;
+        for (int x = c - 1; x <= c; x++)
+            for (int y = r - 1; y <= r; y++)
+                square |= Same(x, y) && Same(x + 1, y) && Same(x, y + 1) && Same(x + 1, y + 1);
+        int h = Line(1, 0), v = Line(0, 1);
+        return h < 3 && v < 3 && !square ? 0 : h + v == 4 && !square ? 3 : 4;
     }
 
     // Two neighbouring blocks whose swap lines up a plain 3 (of a wanted colour), or lines up nothing.
@@ -138,9 +128,12 @@ public class LevelPlayTests
     }
 
     [Fact]
-    public void StartingALevelUsesALifeShowsTheGoalsAndOpensInputOnAFullBoard()
+    public void StartingALevelUsesALifeShowsTheGoalsAndOpensInputOnceTheFirstDropFillsTheBoard()
     {
         using var run = ToLobbyAtLevel(1);
+        // Level 1 with its top two rows empty and columns that drop b6 and b7 by turns.
+        string[] board = Board.Select((row, i) => i < 2 ? "........." : row).ToArray();
+        DataManager.LevelData.UpdateLevelData(Crafted(board, "b6_100", "b7_100"));
         int lives = Singleton<LifeSystem>.Instance.CurrentLifeCount;
 
         string popup = run.Do("click LevelStartButton");
@@ -154,6 +147,7 @@ public class LevelPlayTests
         Assert.Contains("popup PopUpLevelStartSlidePopUp", level);
         Assert.Contains("image Goal1Icon b1\n  Goal1Left: 15\n  image Goal2Icon b2\n  Goal2Left: 15", level);
         Assert.Contains("board: level 1, moves 20, score 0, goals left b1 15/15 b2 15/15, input locked", level);
+        Assert.Contains("\n8  ..   ..   ..   ..   ..   ..   ..   ..   ..\n7  ..", level);
 
         string closed = run.Do("wait 2", "click TapToClose");
         Assert.DoesNotContain("popup PopUpLevelStartSlidePopUp", closed);
@@ -161,7 +155,8 @@ public class LevelPlayTests
 
         string open = run.Do("wait 3");
         Assert.Contains("moves 20, score 0, goals left b1 15/15 b2 15/15, input open", open);
-        Assert.All(Singleton<MapDataManager>.Instance.GetAllSlots(), slot => Assert.False(slot.IsEmpty()));
+        string dropped = "b6   b7   b6   b7   b6   b7   b6   b7   b6\n";
+        Assert.Contains("\n8  " + dropped + "7  " + dropped + "6  b2   b4   b2   b1", open);
     }
 
     [Fact]
@@ -180,7 +175,7 @@ public class LevelPlayTests
         Assert.True(score > 0);
         Assert.True(storage.collectGoals[hit.colour] <= left - 3);
         int goal = storage.goalBlocks.Keys.ToList().IndexOf(hit.colour) + 1;
-        Assert.Contains($"MovesLeft: 19\n", after);
+        Assert.Contains("MovesLeft: 19\n", after);
         Assert.Contains($"Goal{goal}Left: {storage.collectGoals[hit.colour]}\n", after);
         Assert.Contains($"Score: {score}\n", after);
         Assert.Contains("input open", after);

@@ -38,7 +38,8 @@ public class ObstacleTests
     public void ObstaclesTakeHitsFromMatchesSpecialsAndItems()
     {
         using var run = StartLevel(10);
-        // A match under the toaster (5,8) (and here a cascade beside it): a goal a hit, no toaster lost.
+        // A match under the toaster (5,8), here with a cascade beside it: a goal for each hit, and
+        // the toaster stays.
         run.Do("tap 4 5", "tap 5 5", "wait 3");
         Assert.InRange(Left("otob"), 0, 2);
         Assert.IsType<BlockToaster>(At(5, 8));

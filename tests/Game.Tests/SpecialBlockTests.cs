@@ -212,7 +212,7 @@ public class SpecialBlockTests
     }
 
     // A UFO swapped with a special turns every block of the special's colour into that special and
-    // sets them off; two UFOs hit every cell.
+    // sets them off; two UFOs hit every cell (a UFO takes no damage, so those stay).
     [Theory]
     [InlineData("UxR", 0, 3, 1, 3, typeof(BlockUFO_Rocket), "b4", typeof(BlockRocket))]
     [InlineData("UxB", 3, 3, 4, 3, typeof(BlockUFO_Boomerang), "b5", typeof(BlockBoomerang))]
@@ -229,7 +229,7 @@ public class SpecialBlockTests
         Assert.Contains((c2, r2, piece), watch.Held);
         if (targets != null)
             Assert.All(targets, t => Assert.Contains((t.Item1, t.Item2, turnedInto), watch.Held));
-        else // UFOs take no damage
+        else
             watch.AllHit(notUfos);
     }
 }
