@@ -44,11 +44,6 @@ public class LevelPlayTests
     // A game in the lobby whose user stands at the given level, with the first-slot tutorial done.
     internal static GameRun ToLobbyAtLevel(int level)
     {
-        // The game's signal tables are static: a level an earlier run left unfinished still has its
-        // InputController and goal HUD listening there (a failed swap would be swapped back twice).
-        SignalManager<List<TileSlot>>.RemoveAllListener(MatchingController.MATCHING_FAIL);
-        SignalManager<GoalCollectingData>.RemoveAllListener(SignalTypes.UPDATE_GOAL_BLOCK_DISPLAY);
-        SignalManager<int>.RemoveAllListener(BlockSpawner.SIGNAL_START_CREATE_FLAMINGO);
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         JObject user = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));

@@ -10,19 +10,11 @@ public static class LobbyRun
     // A fresh run at the title.
     public static GameRun Fresh(bool withServer = true, string dataDir = null)
     {
-        Forget();
         AudioController.Reset();
         return new GameRun(withServer, dataDir);
     }
 
-    // The game's statics as a new process has them, before and after each lobby test: PopupManager
-    // would still hold a popup left open by an earlier run, and a quit leaves every singleton type
-    // refusing its instance.
-    public static void Forget()
-    {
-        PopupManager.Instance.ClearAll();
-        ForgetQuit();
-    }
+    public static void Forget() => GameRun.Forget();
 
     // A new player in the lobby after the prologue and the first-slot tutorial (the front door,
     // item 2): the lobby bars are back and the next three slots are open.
@@ -32,15 +24,6 @@ public static class LobbyRun
         run.ToLobby();
         run.FirstSlot();
         return run;
-    }
-
-    // Singleton<T>.applicationIsQuitting is static per T: turned back off for every singleton type.
-    public static void ForgetQuit()
-    {
-        foreach (Type type in typeof(DataManager).Assembly.GetTypes())
-            for (Type t = type.BaseType; t != null; t = t.BaseType)
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Singleton<>) && !t.ContainsGenericParameters)
-                    t.GetField("applicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
     }
 
     public static string FirstSlot(this GameRun run)

@@ -48,7 +48,7 @@ public class NotificationTests
         }
         finally
         {
-            SaveTests.ForgetQuit();
+            GameRun.ForgetQuit();
         }
         Assert.Equal(new[] { LifeText, NewUserText }, AndroidNotificationCenter.Notifications.Select(n => n.Notification.Text));
     }

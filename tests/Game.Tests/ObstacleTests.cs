@@ -19,8 +19,6 @@ public class ObstacleTests
         user["myInfo"]["current_game_level"] = level;
         user["tutorialProgressList"] = new JArray((int)Enum_TutorialCode.FirstSlot);
         File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), user.ToString());
-        // A level left unfinished by an earlier test in this process keeps its HUD listening.
-        SignalManager<GoalCollectingData>.RemoveAllListener(SignalTypes.UPDATE_GOAL_BLOCK_DISPLAY);
         var run = new GameRun(dataDir: dir);
         run.ToLobby();
         run.Do("wait 3", "click CutsceneNext", "click CutsceneNext", "wait 2");

@@ -87,15 +87,6 @@ public class SaveTests
         return (h >= 3 ? h : 0) + (v >= 3 ? v : 0);
     }
 
-    // Singleton<T>.applicationIsQuitting is static per T: after a quit, turned back off for every singleton type.
-    internal static void ForgetQuit()
-    {
-        foreach (Type type in typeof(DataManager).Assembly.GetTypes().Concat(typeof(Example.Player).Assembly.GetTypes()))
-            for (Type t = type.BaseType; t != null; t = t.BaseType)
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Singleton<>) && !t.ContainsGenericParameters)
-                    t.GetField("applicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-    }
-
     static JObject Saved(GameRun run, string file) => JObject.Parse(File.ReadAllText(Path.Combine(run.DataDir, file)));
 
     [Fact]
@@ -122,7 +113,7 @@ public class SaveTests
             }
             finally
             {
-                ForgetQuit();
+                GameRun.ForgetQuit();
             }
             Assert.Equal(coins, (int)Saved(first, "cacheUserInfo.dat")["myInfo"]["coin"]);
             Assert.False(File.Exists(Path.Combine(dir, "cacheLevelData.dat")));
