@@ -77,15 +77,8 @@ public class DebugToolsTests
     public void TheCaptureUploadsTheScreenAsAJpgWithItsFields()
     {
         using var run = InLevel();
-        ScreenCaptureAndSend capture = UnityEngine.Object.FindObjectOfType<ScreenCaptureAndSend>();
-        bool? result = null;
-        // What the "Capture" button of OnGUI starts (GUI buttons can't be pressed here).
-        MethodInfo record = typeof(ScreenCaptureAndSend).GetMethod("RecordFrame", BindingFlags.Instance | BindingFlags.NonPublic);
-        capture.StartCoroutine((IEnumerator)record.Invoke(capture, new object[]
-            { new Uri(Singleton<SettingValues>.Instance.ScreenshotUploadUrl), 2, true, "blc", (Action<bool>)(ok => result = ok) }));
-        run.Do("wait 1");
+        Assert.Contains("button Capture (gui)", run.Do("click Capture", "wait 1"));
 
-        Assert.True(result);
         Assert.Contains(run.Server.Received, r => r.StartsWith(
             "POST /upload level=2 version=development app_name_abbrev=blc screenshot=[file file.dat, "));
     }
