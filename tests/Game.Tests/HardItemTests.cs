@@ -167,7 +167,7 @@ public class HardItemTests
     public void ClosingTheShopOffersAnAdItemOnlyToNonPayersFromLevelFifty()
     {
         using var run = AtLevel(6, 0, Counts(0, 0));
-        // The shipped levels stop at 15; the offer reads only the user's level.
+        // The shipped levels stop at 14; the offer reads only the user's level.
         DataManager.UserInfo.myInfo.current_game_level = 50;
 
         string offer = run.Do("click Item1Button", "wait 1", "click CloseButton", "wait 1");

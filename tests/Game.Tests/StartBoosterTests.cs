@@ -11,7 +11,7 @@ public class StartBoosterTests
     static int[] StartItems => Singleton<IngameDataStorage>.Instance.UseStartItems;
 
     // Into the level until the start slide is in, the user's level raised to where the boost is
-    // offered (23; the shipped levels stop at 15, the offer reads only the user's level).
+    // offered (23; the shipped levels stop at 14, the offer reads only the user's level).
     static string ToSlide(GameRun run)
     {
         run.Do("click LevelStartButton");
