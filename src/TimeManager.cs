@@ -3,23 +3,31 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// Named countdowns (see TimeCounter). They run on the frame loop: the first use hooks
-/// Engine.FrameUpdate and counts Time.deltaTime. After Engine.Reset() the old timers are dropped
-/// and the hook is made again on the next use.
+/// Named countdowns (see TimeCounter). They run on the frame loop: the first use makes a persistent
+/// object whose Update counts Time.deltaTime; if that object is gone (a new engine run), the old
+/// timers are dropped and it is made again.
 /// </summary>
 public static class TimeManager
 {
     private static readonly Dictionary<string, TimeCounter> _counters = new Dictionary<string, TimeCounter>();
     private static readonly List<TimeCounter> _updating = new List<TimeCounter>();
-    private static int _hookedGeneration = -1;
+    private static Ticker _ticker;
+
+    private class Ticker : MonoBehaviour
+    {
+        void Update()
+        {
+            OnFrameUpdate();
+        }
+    }
 
     private static void Hook()
     {
-        if (_hookedGeneration == Engine.Generation)
+        if (_ticker != null)
             return;
         _counters.Clear();
-        _hookedGeneration = Engine.Generation;
-        Engine.FrameUpdate += OnFrameUpdate;
+        _ticker = new GameObject("TimeManager").AddComponent<Ticker>();
+        Object.DontDestroyOnLoad(_ticker.gameObject);
     }
 
     private static void OnFrameUpdate()
