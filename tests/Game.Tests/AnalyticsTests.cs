@@ -33,7 +33,7 @@ public class AnalyticsTests
     public void AFirstPlaySendsTheLaunchFunnelAndTheLevelEventsToFacebook()
     {
         using var run = SaveTests.FirstStartToLobby();
-        SaveTests.StartLevel(run);
+        run.ToLevel();
         SaveTests.PlayLevel(run);
         output.WriteLine(string.Join("\n", FB.LoggedEvents.Select(Show)));
 
@@ -64,11 +64,11 @@ public class AnalyticsTests
     [Fact]
     public void TheFirstOpenFlagInPlayerPrefsMakesALaterStartNoFirstPlay()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+        string dir = GameRun.NewDataDir();
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), new JObject { ["FirstOpen"] = 1 }.ToString());
-        using var run = LocalUser.ToLobby(dataDir: dir);
-        SaveTests.StartLevel(run);
+        using var run = GameRun.AtLevel(1, dataDir: dir);
+        run.ToLevel();
 
         Assert.True(FB.IsInitialized);
         Assert.Equal(new[] { "LEVEL_STARTED" }, FB.LoggedEvents.Select(e => e.Name));

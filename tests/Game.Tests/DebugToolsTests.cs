@@ -1,39 +1,19 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
-using Newtonsoft.Json.Linq;
 using SRDebugger;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static GameRun;
 
 // Issue 11, the makers' debug tools in the level scene, and SRDebugger.
 public class DebugToolsTests
 {
-    // Level 1 with input open (the first-slot tutorial done, so the lobby offers the level).
-    static GameRun InLevel()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        JObject user = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));
-        user["myInfo"]["ca_uid"] = "local1";
-        user["tutorialProgressList"] = new JArray((int)Enum_TutorialCode.FirstSlot);
-        File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), user.ToString());
-        var run = new GameRun(dataDir: dir);
-        run.ToLobby();
-        run.Do("wait 3", "click CutsceneNext", "click CutsceneNext", "wait 2",
-            "click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
-        return run;
-    }
-
-    static Block At(int col, int row) => Singleton<MapDataManager>.Instance.getTileSlot(col, row).getBlock();
-
     [Fact]
     public void TestButtonsPlaceAUfoARocketAndATntAndItsLevelStartAsksForTheLobbyScene()
     {
-        using var run = InLevel();
+        using var run = InLevel(1);
         var logged = new List<string>();
         Application.logMessageReceived += (text, stack, type) => logged.Add(text);
 
@@ -51,7 +31,7 @@ public class DebugToolsTests
     [Fact]
     public void CheatButtonsAndTheBlockMakerSpawnAtTheirCellsAndSetTheMovesToThree()
     {
-        using var run = InLevel();
+        using var run = InLevel(1);
         Assert.DoesNotContain("CheatUFO", run.Do("wait 0"));
         UnityEngine.Object.FindObjectOfType<UIIngameMain>().ShowCheat();
 
@@ -76,7 +56,7 @@ public class DebugToolsTests
     [Fact]
     public void TheCaptureUploadsTheScreenAsAJpgWithItsFields()
     {
-        using var run = InLevel();
+        using var run = InLevel(1);
         Assert.Contains("button Capture (gui)", run.Do("click Capture", "wait 1"));
 
         Assert.Contains(run.Server.Received, r => r.StartsWith(

@@ -1,54 +1,27 @@
 using System;
-using System.IO;
 using Newtonsoft.Json.Linq;
-using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static GameRun;
 
 // Issue 8, hard items and the item shop: one test a job through the level scene, then the rules.
 public class HardItemTests
 {
-    // A game in the lobby whose user stands at the level (first-slot tutorial done) with the given
-    // gems; edit changes the user file further.
-    internal static GameRun ToLobby(int level, int cash, Action<JObject> edit = null)
+    // The user's gems and the counts of the first items.
+    internal static Action<JObject> Gems(int cash, params int[] counts) => user =>
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        JObject user = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));
-        user["myInfo"]["ca_uid"] = "local1";
-        user["myInfo"]["current_game_level"] = level;
         user["myInfo"]["cash"] = cash;
-        user["tutorialProgressList"] = new JArray((int)Enum_TutorialCode.FirstSlot);
-        edit?.Invoke(user);
-        File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), user.ToString());
-        var run = new GameRun(dataDir: dir);
-        run.ToLobby();
-        run.Do("wait 3", "click CutsceneNext", "click CutsceneNext", "wait 2");
-        return run;
-    }
-
-    // The same, then into the level until input opens.
-    internal static GameRun AtLevel(int level, int cash, Action<JObject> edit = null)
-    {
-        GameRun run = ToLobby(level, cash, edit);
-        run.Do("click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
-        return run;
-    }
-
-    static Action<JObject> Counts(params int[] counts) => user =>
-    {
         for (int i = 0; i < counts.Length; i++)
             user["myInfo"]["myItemList"][i]["item_cnt"] = counts[i];
     };
 
-    static TileSlot Slot(int col, int row) => Singleton<MapDataManager>.Instance.getTileSlot(col, row);
     static ItemInfo Item(int iid) => DataManager.UserInfo.myInfo.myItemList[iid - 1];
     static INPUT_STATE Input => Singleton<GameManager>.Instance.getController<InputController>().CurrentState;
 
     [Fact]
     public void ASelectedItemBreaksTheTappedCellAndCostsOneWhileTappingItAgainCancelsIt()
     {
-        using var run = AtLevel(6, 0);
+        using var run = InLevel(6, Gems(0));
 
         Assert.Contains("image Item1Selected", run.Do("click Item1Button"));
         Assert.Equal(INPUT_STATE.ITEM, Input);
@@ -70,7 +43,7 @@ public class HardItemTests
     [Fact]
     public void WithNoneLeftTheButtonOpensTheShopWhereABundleCostsGemsOrIsRefusedWhenShort()
     {
-        using var run = AtLevel(6, 40, Counts(0));
+        using var run = InLevel(6, Gems(40, 0));
 
         string shop = run.Do("click Item1Button", "wait 1");
         Assert.Contains("popup PopUpIngameItemShop", shop);
@@ -94,7 +67,11 @@ public class HardItemTests
     public void TheStarterPackPaidForAddsTwoHammersTwoBombsAndGems()
     {
         // Offered in the lobby to a user who once bought moves.
-        using var run = ToLobby(6, 10, user => user["statisticInfo"]["boughtMove"] = 1);
+        using var run = AtLevel(6, user =>
+        {
+            user["myInfo"]["cash"] = 10;
+            user["statisticInfo"]["boughtMove"] = 1;
+        });
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopUpStaterPack>());
 
         BillingService.Paying = true;
@@ -110,8 +87,8 @@ public class HardItemTests
         Assert.Equal(new[] { 5, 5, 3, 3 }, DataManager.UserInfo.myInfo.myItemList.ConvertAll(i => i.item_cnt));
         Assert.Equal(120, DataManager.UserInfo.myInfo.cash);
         Assert.Equal(1, DataManager.UserInfo.statisticInfo.boughtStartPack);
-        string level = run.Do("click CutsceneNext", "click CutsceneNext", "wait 2",
-            "click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
+        run.Do("click CutsceneNext", "click CutsceneNext", "wait 2");
+        string level = run.ToLevel();
         Assert.Contains("Item1Count: 5", level);
         Assert.Contains("Item2Count: 5", level);
     }
@@ -119,7 +96,7 @@ public class HardItemTests
     [Fact]
     public void AnItemActsOnlyOnBlocksWhoseSpecListsIt()
     {
-        using var run = AtLevel(6, 0);
+        using var run = InLevel(6, Gems(0));
         Block block = Slot(4, 4).getBlock();
         block.GetSpecData().AttackEnableHardItemList = new[] { 2, 3, 4 };
 
@@ -138,7 +115,7 @@ public class HardItemTests
     [Fact]
     public void TheLastItemUsedTurnsTheButtonIntoTheShop()
     {
-        using var run = AtLevel(6, 0, Counts(1));
+        using var run = InLevel(6, Gems(0, 1));
 
         string empty = run.Do("click Item1Button", "tap 4 4", "wait 1");
         Assert.Equal(0, Item(1).item_cnt);
@@ -153,7 +130,7 @@ public class HardItemTests
     [Fact]
     public void ItemsAreLockedBelowLevelSix()
     {
-        using var run = AtLevel(5, 100);
+        using var run = InLevel(5, Gems(100));
 
         string screen = run.Do("click Item1Button");
         Assert.Contains("image Item1Locked", screen);
@@ -166,7 +143,7 @@ public class HardItemTests
     [Fact]
     public void ClosingTheShopOffersAnAdItemOnlyToNonPayersFromLevelFifty()
     {
-        using var run = AtLevel(6, 0, Counts(0, 0));
+        using var run = InLevel(6, Gems(0, 0, 0));
         // The shipped levels stop at 14; the offer reads only the user's level.
         DataManager.UserInfo.myInfo.current_game_level = 50;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -20,21 +18,12 @@ public class HintTests
     // if given, until 3 s after the goal slide closes.
     internal static GameRun PlayLevel14(Func<int, int, string> board = null)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        JObject user = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));
-        user["myInfo"]["ca_uid"] = "local1";
-        user["myInfo"]["current_game_level"] = 14;
-        user["tutorialProgressList"] = new JArray((int)Enum_TutorialCode.FirstSlot);
-        File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), user.ToString());
-        var run = new GameRun(dataDir: dir);
-        run.ToLobby();
-        run.Do("wait 3", "click CutsceneNext", "click CutsceneNext", "wait 2");
+        GameRun run = GameRun.AtLevel(14);
         // Set after the lobby has taken level 14 from the server.
         if (board != null)
             DataManager.LevelData.GetLevelData(14).block_data = string.Join("/",
                 from col in Enumerable.Range(0, 9) from row in Enumerable.Range(0, 9) select board(col, row));
-        run.Do("click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
+        run.ToLevel();
         return run;
     }
 

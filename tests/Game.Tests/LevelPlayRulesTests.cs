@@ -24,9 +24,9 @@ public class LevelPlayRulesTests
             int[] at = cell.Split(',').Select(int.Parse).ToArray();
             board[8 - at[1]][at[0]] = '6';
         }
-        using var run = LevelPlayTests.ToLobbyAtLevel(1);
+        using var run = GameRun.AtLevel(1);
         DataManager.LevelData.UpdateLevelData(LevelPlayTests.Crafted(board.Select(r => new string(r)).ToArray(), "b1_20/b2_20/b3_20/b4_20/b5_20"));
-        LevelPlayTests.Play(run);
+        run.ToLevel();
 
         string screen = LevelPlayTests.Swap(run, (c1, r1, c2, r2, "b6"));
 
@@ -77,8 +77,8 @@ public class LevelPlayRulesTests
     [InlineData(1, 1, "input open")]
     public void GoalsLeftAndMovesLeftDecideWinFailOrPlayOn(int goalLeft, int moves, string shown)
     {
-        using var run = LevelPlayTests.ToLobbyAtLevel(1);
-        LevelPlayTests.Play(run);
+        using var run = GameRun.AtLevel(1);
+        run.ToLevel();
         var storage = Singleton<IngameDataStorage>.Instance;
         foreach (string code in storage.goalBlocks.Keys)
             storage.collectGoals[code] = 0;

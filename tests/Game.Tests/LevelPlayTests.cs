@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -40,26 +37,6 @@ public class LevelPlayTests
             general_generator = string.Join("/", Enumerable.Range(0, 9).Select(col => col + "_8")),
         };
     }
-
-    // A game in the lobby whose user stands at the given level, with the first-slot tutorial done.
-    internal static GameRun ToLobbyAtLevel(int level)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        JObject user = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));
-        user["myInfo"]["ca_uid"] = "local1";
-        user["myInfo"]["current_game_level"] = level;
-        user["tutorialProgressList"] = new JArray((int)Enum_TutorialCode.FirstSlot);
-        File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), user.ToString());
-        var run = new GameRun(dataDir: dir);
-        run.ToLobby();
-        run.Do("wait 3", "click CutsceneNext", "click CutsceneNext", "wait 2");
-        return run;
-    }
-
-    // From the lobby through the start popup and the goal slide until input opens.
-    internal static string Play(GameRun run) =>
-        run.Do("click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
 
     // Taps the two cells, then lets time pass until the turn is over (input open) or a popup shows.
     internal static string Swap(GameRun run, (int c1, int r1, int c2, int r2, string colour) s)
@@ -125,7 +102,7 @@ public class LevelPlayTests
     [Fact]
     public void StartingALevelUsesALifeShowsTheGoalsAndOpensInputOnceTheFirstDropFillsTheBoard()
     {
-        using var run = ToLobbyAtLevel(1);
+        using var run = GameRun.AtLevel(1);
         // Level 1 with its top two rows empty and columns that drop b6 and b7 by turns.
         string[] board = Board.Select((row, i) => i < 2 ? "........." : row).ToArray();
         DataManager.LevelData.UpdateLevelData(Crafted(board, "b6_100", "b7_100"));
@@ -157,8 +134,8 @@ public class LevelPlayTests
     [Fact]
     public void ASwapThatLinesUpThreeScoresSpendsAMoveAndCountsGoals_OneThatDoesNotSwapsBackForFree()
     {
-        using var run = ToLobbyAtLevel(1);
-        string before = BoardPart(Play(run));
+        using var run = GameRun.AtLevel(1);
+        string before = BoardPart(run.ToLevel());
 
         Assert.Equal(before, BoardPart(Swap(run, FindSwap(linesUp: false))));
 
@@ -179,9 +156,9 @@ public class LevelPlayTests
     [Fact]
     public void BlocksFallIntoTheHolesSpawnersRefillByTheDropRateAndCascadesClear()
     {
-        using var run = ToLobbyAtLevel(1);
+        using var run = GameRun.AtLevel(1);
         DataManager.LevelData.UpdateLevelData(Crafted(Board, "b6_50/b7_50"));
-        Play(run);
+        run.ToLevel();
         Assert.Contains("input open", Swap(run, (5, 1, 5, 0, "b1")));
 
         // Old blocks have fallen into the holes of both matches; "*" is what the spawners dropped
@@ -210,10 +187,10 @@ public class LevelPlayTests
     [Fact]
     public void ClearingAllGoalsPaysTheFinaleCoinsAndTheLobbyShowsTheNextLevelWithTheLifeBack()
     {
-        using var run = ToLobbyAtLevel(1);
+        using var run = GameRun.AtLevel(1);
         int lives = Singleton<LifeSystem>.Instance.CurrentLifeCount;
         int coins = DataManager.UserInfo.myInfo.coin;
-        Play(run);
+        run.ToLevel();
 
         // Made reachable: one more block of the swap's colour to collect, nothing else.
         var storage = Singleton<IngameDataStorage>.Instance;
@@ -238,10 +215,10 @@ public class LevelPlayTests
     [Fact]
     public void OutOfMovesTheFailSlideSellsFiveMovesForThirtyGemsRefusesWithoutThemAndOtherwiseEndsTheLevel()
     {
-        using var run = ToLobbyAtLevel(5);
+        using var run = GameRun.AtLevel(5);
         int lives = Singleton<LifeSystem>.Instance.CurrentLifeCount;
         DataManager.UserInfo.EarnCash(30);
-        Play(run);
+        run.ToLevel();
         string fail = null;
         for (int move = 0; move < 3; move++)
             fail = Swap(run, FindSwap(linesUp: true));
@@ -272,9 +249,9 @@ public class LevelPlayTests
     [Fact]
     public void PauseThenQuitLeavesTheLevelForTheLobby()
     {
-        using var run = ToLobbyAtLevel(1);
+        using var run = GameRun.AtLevel(1);
         int lives = Singleton<LifeSystem>.Instance.CurrentLifeCount;
-        Play(run);
+        run.ToLevel();
 
         Assert.Contains("popup PopUpOptionIngame", run.Do("click PauseButton"));
         Assert.Contains("popup PopUpExitIngame", run.Do("click QuitLevelButton"));

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -28,7 +27,7 @@ public class NetworkTests
         using var run = SaveTests.FirstStartToLobby();
         // The server made user 100001 from the shipped file; its copy replaced the cached one.
         Assert.Equal("100001", DataManager.GetCAUID());
-        SaveTests.StartLevel(run);
+        run.ToLevel();
         SaveTests.PlayLevel(run);
         run.Do("click ContinueButton", "wait 4");
         output.WriteLine(string.Join("\n", run.Server.Received.Where(r => !r.Contains("/spec "))));
@@ -48,7 +47,7 @@ public class NetworkTests
     [Fact]
     public void ALoginTheServerRefusesKeepsTheSavedUserAndEpisodes()
     {
-        using var run = LocalUser.ToLobby(coins: 4321, level: 3);
+        using var run = GameRun.AtLevel(3, user => user["myInfo"]["coin"] = 4321);
         Assert.Equal("local1", (string)Last(run, "/auth/login")["ca_uid"]);
         Assert.Equal(("local1", 4321, 3), (DataManager.GetCAUID(), DataManager.UserInfo.myInfo.coin, DataManager.UserInfo.GetCurrentGameLevel()));
         Assert.Equal(10011, DataManager.EpisodeProgress.currentEpisodeCode);
@@ -126,7 +125,7 @@ public class NetworkTests
     [Fact]
     public void TheLobbyDownloadsTheCurrentLevelIntoTheLevelCache()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        string dir = GameRun.NewDataDir();
         Directory.CreateDirectory(dir);
         JObject shipped = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheLevelData.dat")));
         JObject cached = (JObject)shipped.DeepClone();
@@ -134,7 +133,7 @@ public class NetworkTests
         cached["levelDataList"][1]["move"] = 99;
         File.WriteAllText(Path.Combine(dir, "cacheLevelData.dat"), cached.ToString());
 
-        using var run = LocalUser.ToLobby(level: 2, dataDir: dir);
+        using var run = GameRun.AtLevel(2, dataDir: dir);
         Assert.Equal("{\"cmd\":\"get_data\",\"id\":0,\"params\":{\"op\":\"select\",\"from\":\"spec_game\",\"where\":{\"gid\":2}}}",
             run.Server.Received.Single(r => r.StartsWith("POST /spec ")).Split(' ', 3)[2]);
         Assert.Equal((int)shipped["levelDataList"][1]["move"], DataManager.LevelData.GetLevelData(2).move);
@@ -144,7 +143,7 @@ public class NetworkTests
     [Fact]
     public void TheLevelCacheTakesALevelAtItsGidAndRefusesAGidBeyondTheList()
     {
-        using var run = LocalUser.ToLobby();
+        using var run = GameRun.AtLevel(1);
         GameLevelDataContainer cache = DataManager.LevelData;
         int count = cache.levelDataList.Count;
         LevelData first = cache.GetLevelData(1);

@@ -1,9 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using Unity.Notifications.Android;
-using UnityEngine;
 using Xunit;
 
 // Issue 10, local notifications: a save schedules the life and new-user notices, a regained focus cancels them.
@@ -56,14 +53,12 @@ public class NotificationTests
     [Fact]
     public void TheLifeNoticeGoesOnceADayAndTheNewUserNoticeIn12HoursOnceTheFirstDayIsOver()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        JObject user = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));
-        user["is_new"] = false;
-        user["regDate"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 30 * 3600;
-        user["statisticInfo"]["LifeNotificationSendDate"] = DateTime.Now.Day;
-        File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), user.ToString());
-        using var run = LocalUser.ToLobby(dataDir: dir);
+        using var run = GameRun.AtLevel(1, user =>
+        {
+            user["is_new"] = false;
+            user["regDate"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 30 * 3600;
+            user["statisticInfo"]["LifeNotificationSendDate"] = DateTime.Now.Day;
+        });
 
         run.Do("focus off");
         Assert.Single(AndroidNotificationCenter.Notifications);

@@ -1,7 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static ObstacleTests;
+using static GameRun;
 
 // The rules the obstacle and tile jobs rest on, through the game's own classes in a level scene.
 public class ObstacleRuleTests
@@ -17,7 +17,7 @@ public class ObstacleRuleTests
     [Fact]
     public void HpComesFromTheCode()
     {
-        using var run = StartLevel(10);
+        using var run = InLevel(10);
         var factory = Singleton<BlockFactory>.Instance;
         var hp = new (string code, int hp)[] { ("ow", 1), ("ow3", 3), ("obg", 5), ("obg2", 2), ("obr4", 4), ("opu6", 6), ("oro2", 2), ("oac1", 1) };
         foreach (var (code, expected) in hp)
@@ -45,7 +45,7 @@ public class ObstacleRuleTests
     [Fact]
     public void BrickDeathBreaksTheSameBricksBesideIt()
     {
-        using var run = StartLevel(10);
+        using var run = InLevel(10);
         Place<BlockBrick>(5, 0, "obg1");
         var second = Place<BlockBrick>(6, 0, "obg3");
         var red = Place<BlockBrickRed>(7, 0, "obr2");
@@ -66,7 +66,7 @@ public class ObstacleRuleTests
     [Fact]
     public void WindPressesOncePerSpecial()
     {
-        using var run = StartLevel(10);
+        using var run = InLevel(10);
         var factory = Singleton<BlockFactory>.Instance;
         var wood = Place<BlockWood>(8, 0, "ow5");
         var tnt1 = (SpecialBlock)factory.GetBlock("Tb1");
@@ -91,7 +91,7 @@ public class ObstacleRuleTests
     [Fact]
     public void BringDownCountIsCappedByMaxAndGoalLeft()
     {
-        using var run = StartLevel(12);
+        using var run = InLevel(12);
         var turn = Singleton<GameManager>.Instance.getController<TurnCompleteController>();
         var goals = Singleton<IngameDataStorage>.Instance.collectGoals;
         Assert.Equal(1, TurnCompleteController.LEFT_FLAMINGO_COUNT);   // max 2, goal 3, 1 on board
@@ -118,7 +118,7 @@ public class ObstacleRuleTests
     [Fact]
     public void PaintGoesOnOpenMatchableCellsOnce()
     {
-        using var run = StartLevel(13);
+        using var run = InLevel(13);
         int Left() => Singleton<IngameDataStorage>.Instance.collectGoals["tsp"];
         Slot(4, 1).AddSplashTile();   // pipe
         Slot(0, 0).AddSplashTile();   // no cell
@@ -139,7 +139,7 @@ public class ObstacleRuleTests
     [Fact]
     public void SofaIsCollectedWhenAllItsIceIsBroken()
     {
-        using var run = StartLevel(13);
+        using var run = InLevel(13);
         TileHideGoal sofa = Slot(2, 1).GetTileModeGoalTile();
         Assert.All(new[] { (2, 0), (3, 0), (3, 1) }, c => Assert.Same(sofa, Slot(c.Item1, c.Item2).GetTileModeGoalTile()));
 

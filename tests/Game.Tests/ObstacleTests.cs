@@ -1,41 +1,17 @@
-using System;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
-using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // Issue 7, obstacles, covers, bring-down and tile goals, played on the shipped levels 10
 // (obstacles, wind pressure), 11 (covers), 12 (bring-down) and 13 (splash, ice over a sofa, pipes).
 public class ObstacleTests
 {
-    // A game at the given level with input open (first-slot tutorial done).
-    internal static GameRun StartLevel(int level)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        JObject user = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));
-        user["myInfo"]["ca_uid"] = "local1";
-        user["myInfo"]["current_game_level"] = level;
-        user["tutorialProgressList"] = new JArray((int)Enum_TutorialCode.FirstSlot);
-        File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), user.ToString());
-        var run = new GameRun(dataDir: dir);
-        run.ToLobby();
-        run.Do("wait 3", "click CutsceneNext", "click CutsceneNext", "wait 2");
-        string screen = run.Do("click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
-        Assert.Contains("board: level " + level, screen);
-        Assert.Contains("input open", screen);
-        return run;
-    }
-
-    internal static TileSlot Slot(int col, int row) => Singleton<MapDataManager>.Instance.getTileSlot(col, row);
-    internal static Block At(int col, int row) => Slot(col, row).getBlock();
     internal static int Left(string goal) => Singleton<IngameDataStorage>.Instance.collectGoals[goal];
 
     [Fact]
     public void ObstaclesTakeHitsFromMatchesSpecialsAndItems()
     {
-        using var run = StartLevel(10);
+        using var run = InLevel(10);
         // A match under the toaster (5,8), here with a cascade beside it: a goal for each hit, and
         // the toaster stays.
         run.Do("tap 4 5", "tap 5 5", "wait 3");
@@ -66,7 +42,7 @@ public class ObstacleTests
     [Fact]
     public void RopeTakesDirectMatchesAndPuddingAndAcrylicTheOnesBeside()
     {
-        using var run = StartLevel(11);
+        using var run = InLevel(11);
         // Row 2: the roped b3 at (2,2) (1 HP) and (3,2) (2 HP) match with a third b3.
         string screen = run.Do("tap 4 3", "tap 4 2", "wait 3");
         Assert.Equal(1, Left("oro1"));
@@ -92,7 +68,7 @@ public class ObstacleTests
     [Fact]
     public void FlamingoLandingOnWaterIsCollectedAndTheSpawnerMakesAnother()
     {
-        using var run = StartLevel(12);
+        using var run = InLevel(12);
         Assert.IsType<BlockFlamingo>(At(4, 3));
         // Column 4, rows 0..2 match: the flamingo falls onto the water row; the match asks the
         // column 4 spawner for a new one (one on the board of at most 2).
@@ -108,7 +84,7 @@ public class ObstacleTests
     [Fact]
     public void PaintSpreadsFromMatchesAndIceHitsCountTowardTheSofa()
     {
-        using var run = StartLevel(13);
+        using var run = InLevel(13);
         Assert.Equal(13, Left("tsp"));
         Assert.True(Slot(4, 1).IsSleep && Slot(4, 2).IsSleep);
         // Column 5, rows 1..3: the match holds the painted (5,3), so (5,1) and (5,2) are painted.
@@ -126,7 +102,7 @@ public class ObstacleTests
     [Fact]
     public void WindFromOneSpecialPressesAnObstacleOnce()
     {
-        using var run = StartLevel(10);
+        using var run = InLevel(10);
         var wood = (BlockWood)At(1, 5);
         Assert.Equal(5, wood.GetHP());
         // The TNT at (2,5) matched: the match beside the wood takes 1 HP; the first blast hits it

@@ -22,10 +22,6 @@ public class SaveTests
         return run;
     }
 
-    // From the lobby into the level until input opens.
-    internal static string StartLevel(GameRun run) =>
-        run.Do("click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
-
     // Plays the open level greedily (the swap that matches the most, goal colours first) until it ends; the last screen.
     internal static string PlayLevel(GameRun run)
     {
@@ -97,12 +93,12 @@ public class SaveTests
         using (var first = FirstStartToLobby())
         {
             dir = first.DataDir;
-            StartLevel(first);
+            first.ToLevel();
             Assert.Contains("popup PopUpLevelSuccess", PlayLevel(first));
             string lobby = first.Do("click ContinueButton", "wait 4");
             Assert.Contains("PlayLevelNo: 2", lobby);
             first.Do("click OptionButton", "click BGMOnButton", "click CloseButton");
-            StartLevel(first);
+            first.ToLevel();
             first.Do("click PauseButton", "click QuitLevelButton", "wait 1", "click QuitButton", "wait 4");
             Assert.Equal(4, Singleton<LifeSystem>.Instance.CurrentLifeCount);
             coins = DataManager.UserInfo.myInfo.coin;
@@ -135,7 +131,7 @@ public class SaveTests
     {
         string dir;
         var saved = new Dictionary<string, JObject>();
-        using (var first = LocalUser.ToLobby(coins: 4321, level: 3))
+        using (var first = GameRun.AtLevel(3, user => user["myInfo"]["coin"] = 4321))
         {
             dir = first.DataDir;
             DataManager.UserInfo.EarnCash(7);
@@ -177,27 +173,5 @@ public class SaveTests
         JObject user = Saved(run, "cacheUserInfo.dat");
         Assert.False((bool)user["is_new"]);
         Assert.True((long)user["regDate"] > 0);
-    }
-}
-
-// A user that the server stand-in does not know (so the login keeps the data folder's copy), tutorial done, in the lobby;
-// made from the data folder's user file if there is one, else from the shipped one.
-internal static class LocalUser
-{
-    internal static GameRun ToLobby(int coins = 800, int level = 1, string dataDir = null)
-    {
-        string dir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        string file = Path.Combine(dir, "cacheUserInfo.dat");
-        JObject user = JObject.Parse(File.ReadAllText(File.Exists(file) ? file : Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));
-        user["myInfo"]["ca_uid"] = "local1";
-        user["myInfo"]["coin"] = coins;
-        user["myInfo"]["current_game_level"] = level;
-        user["tutorialProgressList"] = new JArray((int)Enum_TutorialCode.FirstSlot);
-        File.WriteAllText(file, user.ToString());
-        var run = new GameRun(dataDir: dir);
-        run.ToLobby();
-        run.Do("wait 3", "click CutsceneNext", "click CutsceneNext", "wait 2");
-        return run;
     }
 }

@@ -1,37 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // Issue 6, special blocks and their mixes, played on the shipped levels 7 (shapes that make
 // specials), 8 (specials set off) and 9 (pairs that mix).
 public class SpecialBlockTests
 {
-    // A game at the given level with input open (first-slot tutorial done).
-    internal static GameRun StartLevel(int level)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        JObject user = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat")));
-        user["myInfo"]["ca_uid"] = "local1";
-        user["myInfo"]["current_game_level"] = level;
-        user["tutorialProgressList"] = new JArray((int)Enum_TutorialCode.FirstSlot);
-        File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), user.ToString());
-        var run = new GameRun(dataDir: dir);
-        run.ToLobby();
-        run.Do("wait 3", "click CutsceneNext", "click CutsceneNext", "wait 2");
-        string screen = run.Do("click LevelStartButton", "click PlayButton", "wait 2", "click TapToClose", "wait 3");
-        Assert.Contains("board: level " + level, screen);
-        Assert.Contains("input open", screen);
-        return run;
-    }
-
-    internal static TileSlot Slot(int col, int row) => Singleton<MapDataManager>.Instance.getTileSlot(col, row);
-    internal static Block At(int col, int row) => Slot(col, row).getBlock();
-
     internal static IEnumerable<(int, int)> Cells(Func<int, int, bool> keep) =>
         from c in Enumerable.Range(0, 9) from r in Enumerable.Range(0, 9) where keep(c, r) select (c, r);
 
@@ -80,7 +57,7 @@ public class SpecialBlockTests
     [InlineData(4, 1, 4, 2, typeof(BlockUFO), null, "b5")]       // row of 5
     public void ShapedMatchMakesItsSpecialOnTheKeyCell(int c1, int r1, int c2, int r2, Type kind, string direction, string colour)
     {
-        using var run = StartLevel(7);
+        using var run = InLevel(7);
         run.Do($"tap {c1} {r1}", $"tap {c2} {r2}", "wait 5");
 
         Block made = At(c2, r2);
@@ -93,7 +70,7 @@ public class SpecialBlockTests
     [Fact]
     public void ShapeMadeByFallingBlocksIsPlacedAtOnce()
     {
-        using var run = StartLevel(7);
+        using var run = InLevel(7);
         // Column 6 rows 4..6 match; the b4 from (6,7) falls to (6,4) and lines up row 4, cols 4..7.
         string screen = run.Do("tap 7 6", "tap 6 6", "wait 0.5");
 
@@ -107,7 +84,7 @@ public class SpecialBlockTests
     [Fact]
     public void RocketSwappedIntoAMatchClearsItsColumnAndShakesTheBoard()
     {
-        using var run = StartLevel(8);
+        using var run = InLevel(8);
         var watch = BoardWatch.Start();
         run.Do("tap 6 6", "tap 7 6", "wait 1");
 
@@ -120,7 +97,7 @@ public class SpecialBlockTests
     [Fact]
     public void TntBlastsStaysAndBlastsAgainAndItsHitSetsOffARocketThatStopsAtTheCushion()
     {
-        using var run = StartLevel(8);
+        using var run = InLevel(8);
         var tnt = Assert.IsType<BlockTNT>(At(4, 1));
         var watch = BoardWatch.Start();
         run.Do("tap 5 0", "tap 5 1", "wait 1");
@@ -140,7 +117,7 @@ public class SpecialBlockTests
     [Fact]
     public void BoomerangMatchedFliesToTheIce()
     {
-        using var run = StartLevel(8);
+        using var run = InLevel(8);
         Assert.NotNull(Slot(8, 8).GetConnectedTileCover());
         run.Do("tap 0 5", "tap 0 6", "wait 2");
 
@@ -151,7 +128,7 @@ public class SpecialBlockTests
     [Fact]
     public void UfoSwappedWithAColourHitsEveryBlockOfThatColour()
     {
-        using var run = StartLevel(8);
+        using var run = InLevel(8);
         var blue = Cells((c, r) => At(c, r).code == "b3").ToList();
         blue.Remove((4, 6));
         blue.Add((4, 5));
@@ -172,7 +149,7 @@ public class SpecialBlockTests
     [InlineData("TxB", 7, 5, 6, 5)]
     public void TwoSpecialsSwappedMix(string mix, int c1, int r1, int c2, int r2)
     {
-        using var run = StartLevel(9);
+        using var run = InLevel(9);
         var ice = Cells((c, r) => Slot(c, r).GetConnectedTileCover() != null).ToList();
         var watch = BoardWatch.Start();
         run.Do($"tap {c1} {r1}", $"tap {c2} {r2}", "wait 3");
@@ -220,7 +197,7 @@ public class SpecialBlockTests
     [InlineData("UxU", 1, 1, 0, 1, typeof(BlockUFOX2), null, null)]
     public void UfoSwappedWithASpecialMixes(string mix, int c1, int r1, int c2, int r2, Type piece, string colour, Type turnedInto)
     {
-        using var run = StartLevel(9);
+        using var run = InLevel(9);
         var targets = colour == null ? null : Cells((c, r) => At(c, r).code == colour).ToList();
         var notUfos = Cells((c, r) => !(At(c, r) is BlockUFO)).ToList();
         var watch = BoardWatch.Start();

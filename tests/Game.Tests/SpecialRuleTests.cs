@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
-using static SpecialBlockTests;
+using static GameRun;
 
 // The rules the special blocks rest on, through the game's own classes in a level scene.
 public class SpecialRuleTests
@@ -11,7 +11,7 @@ public class SpecialRuleTests
     [Fact]
     public void ShapeGivesItsSpecial()
     {
-        using var run = StartLevel(7);
+        using var run = InLevel(7);
         var shapes = new (MATCHING_TYPE type, int col, int row, string colour)[]
         {
             (MATCHING_TYPE.M_1_BY_4, 0, 8, "b6"), (MATCHING_TYPE.M_4_BY_1, 2, 8, "b7"),
@@ -47,7 +47,7 @@ public class SpecialRuleTests
     [Fact]
     public void RocketDirectionAndColourComeFromItsCode()
     {
-        using var run = StartLevel(8);
+        using var run = InLevel(8);
         Assert.Equal(BLOCK_ROCKET_DIRECTION.COL, Assert.IsType<BlockRocket>(At(6, 6)).GetDirection());
         Assert.Equal(BLOCK_ROCKET_DIRECTION.ROW, Assert.IsType<BlockRocket>(At(4, 2)).GetDirection());
 
@@ -74,7 +74,7 @@ public class SpecialRuleTests
     [Fact]
     public void BoomerangPicksIceThenGoalBlocksThenObstacles()
     {
-        using var run = StartLevel(8);
+        using var run = InLevel(8);
         TileSlot Launch()
         {
             var boomerang = (BlockBoomerang)Singleton<BlockFactory>.Instance.GetBlock("Bb4");
@@ -102,7 +102,7 @@ public class SpecialRuleTests
     [Fact]
     public void UfoTakesTheColourOfWhatItIsSwappedWith()
     {
-        using var run = StartLevel(9);
+        using var run = InLevel(9);
         void Mix(int c1, int r1, int c2, int r2)
         {
             var data = new ObserverData();

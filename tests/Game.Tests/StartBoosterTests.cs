@@ -22,7 +22,7 @@ public class StartBoosterTests
     [Fact]
     public void TheBoostForFiveGemsPlacesABoosterOnTheBoardAfterTheFirstDrop()
     {
-        using var run = HardItemTests.ToLobby(6, 5);
+        using var run = GameRun.AtLevel(6, HardItemTests.Gems(5));
         Assert.Contains("button BoostByJewelButton", ToSlide(run));
 
         string closed = run.Do("click BoostByJewelButton");
@@ -46,7 +46,7 @@ public class StartBoosterTests
     [Fact]
     public void ShortOfGemsTheBoostIsRefusedAndTheGemStoreOfferedWhileTheAdBoostIsGranted()
     {
-        using var run = HardItemTests.ToLobby(6, 4);
+        using var run = GameRun.AtLevel(6, HardItemTests.Gems(4));
         ToSlide(run);
 
         string refused = run.Do("click BoostByJewelButton");
@@ -67,7 +67,7 @@ public class StartBoosterTests
     [Fact]
     public void EachStartItemCodePlacesItsOwnBooster()
     {
-        using var run = HardItemTests.ToLobby(6, 0);
+        using var run = GameRun.AtLevel(6, HardItemTests.Gems(0));
         run.Do("click LevelStartButton", "click PlayButton");
         Singleton<IngameDataStorage>.Instance.UseStartItems = new[] { 5, 6, 7 };
         run.Do("wait 2", "click TapToClose", "wait 3");
