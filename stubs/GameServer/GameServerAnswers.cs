@@ -95,8 +95,13 @@ namespace GameServerStandIn
         {
             string deviceId = (string)request["device_id"] ?? "";
             string caUid = (string)request["ca_uid"];
-            // An account this server run has no record of is refused (401), so the client keeps its own copy.
-            if (!string.IsNullOrEmpty(caUid) && !usersByCaUid.ContainsKey(caUid)) return null;
+            // An account this server run has no record of is refused (401), so the client keeps its own copy;
+            // its later messages are answered from a record of this run only, as its own server would.
+            if (!string.IsNullOrEmpty(caUid) && !usersByCaUid.ContainsKey(caUid))
+            {
+                lastLogin = new User { CaUid = caUid, Info = ReadShipped("cacheUserInfo.dat") };
+                return null;
+            }
             if (!usersByDevice.TryGetValue(deviceId, out User user)) user = NewUser(deviceId);
             lastLogin = user;
             JObject answer = Result(true);
@@ -107,7 +112,7 @@ namespace GameServerStandIn
         private JObject EpisodeInfo(JObject request)
         {
             User user = FindUser(request);
-            if (user == null) return null;
+            if (user == null || !usersByCaUid.ContainsKey(user.CaUid)) return null;
             JObject answer = Result(true);
             answer["data"] = Progress(user);
             return answer;

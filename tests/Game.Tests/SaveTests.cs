@@ -127,6 +127,25 @@ public class SaveTests
     }
 
     [Fact]
+    public void ASavedPlayerUnknownToAFreshServerDecoratesWithTheServerOnAndKeepsTheSlotAndCoins()
+    {
+        string dir;
+        using (var first = GameRun.AtLevel(1))
+        {
+            dir = first.DataDir;
+            string screen = first.Decorate("Front door", 2);
+            Assert.StartsWith("slot Front door: ItemSelected price 10 item 2", LobbyRun.SlotLine(screen, "Front door"));
+            Assert.Contains("CoinCount: 790\n", screen);
+            Engine.SetFocus(false);
+        }
+
+        using var second = new GameRun(dataDir: dir);
+        string lobby = second.ToLobby();
+        Assert.StartsWith("slot Front door: ItemSelected price 10 item 2", LobbyRun.SlotLine(lobby, "Front door"));
+        Assert.Contains("CoinCount: 790\n", lobby);
+    }
+
+    [Fact]
     public void FocusOffWritesEachContainerAndTheNextStartReadsTheSameValues()
     {
         string dir;
