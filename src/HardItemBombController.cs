@@ -14,24 +14,18 @@ public class HardItemBombController : HardItemController
         MapDataManager mapData = MapDataManager.Instance;
 		
         List<TileSlot> targetTileSlots = new List<TileSlot>();
-        // The bomb damages the 8 neighbours first, then every neighbour of those that is not yet
-        // hit, giving a 5x5 area around the selected slot.
+        // The bomb damages every neighbour of the 8 neighbours, the 5x5 area around the selected
+        // slot with the slot itself, each once.
         List<TileSlot> cushionTargetTileSlots = mapData.getAround8TileSlot(_selectedSlot);
         for (int i = 0; i < cushionTargetTileSlots.Count; i++) 
         {
             var slot = cushionTargetTileSlots[i];
             var otherSlots = mapData.getAround8TileSlot(slot);
-            slot.LockByTime(GameDefine.TNT_LOCK_TIME);
-            if(this._selectedSlot.IsSplashTile)
-                slot.AddSplashTile();
-            
-            slot.OnDamgeByItem(this);
 
             for (int j = 0; j < otherSlots.Count; j++)
             {
                 slot = otherSlots[j];
-                // AddUnique keeps overlapping neighbourhoods from damaging one slot more than once
-                // in the second pass.
+                // AddUnique keeps overlapping neighbourhoods from damaging one slot more than once.
                 targetTileSlots.AddUnique(slot);
             }
         }
@@ -39,11 +33,6 @@ public class HardItemBombController : HardItemController
         for (int i = 0; i < targetTileSlots.Count; i++) 
         {
             var slot = targetTileSlots[i];
-
-            // The centre slot is skipped here because it is also a neighbour of its neighbours and
-            // would be damaged twice.
-            if (slot == this._selectedSlot)
-                continue;
 
             slot.LockByTime(GameDefine.TNT_LOCK_TIME);
             if(this._selectedSlot.IsSplashTile)

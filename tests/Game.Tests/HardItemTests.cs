@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -61,6 +62,18 @@ public class HardItemTests
         Assert.Contains("Item1Count: 3", bought);
         Assert.DoesNotContain("PopUpIngameItemShop", bought);
         Assert.Contains("popup PopUpJewelStore", bought);
+    }
+
+    [Fact]
+    public void TheBombHitsEachCellOfTheFiveByFiveAroundTheChosenCellOnceTheCentreIncluded()
+    {
+        using var run = InLevel(6, Gems(0));
+        var cells = (from col in Enumerable.Range(2, 5) from row in Enumerable.Range(2, 5) select (col, row)).ToList();
+        foreach (var (col, row) in cells)
+            Slot(col, row).ChangeBlock(Singleton<BlockFactory>.Instance.GetBlock("ow3"));
+
+        run.Do("click Item2Button", "tap 4 4", "wait 2");
+        Assert.All(cells, c => Assert.Equal(2, ((BlockWood)At(c.col, c.row)).GetHP()));
     }
 
     [Fact]
