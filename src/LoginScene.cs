@@ -61,7 +61,7 @@ public class LoginScene : TGFMonoBehaviour
 		{
 			if (Singleton<DataManager>.Instance.IsReady() == true)
 			{
-				if (false == DataManager.GameInfo.Option_BGM)
+				if (false == DataManager.GameInfo.Option_SFX)
 				{
 					AudioController.SetCategoryVolume("SFX", 0f);
 				}

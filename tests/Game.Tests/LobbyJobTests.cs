@@ -39,6 +39,18 @@ public class LobbyJobTests : IDisposable
     }
 
     [Fact]
+    public void TheSavedEffectsSettingAndNotTheMusicSettingMutesTheEffectsAtStart()
+    {
+        string dir = GameRun.NewDataDir();
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "cacheGameInfo.dat"), "{\"Option_BGM\":true,\"Option_SFX\":false}");
+        using var run = LobbyRun.Fresh(dataDir: dir);
+        run.Do("wait 3");
+        Assert.Equal(0f, AudioController.CategoryVolumes["SFX"]);
+        Assert.Equal("BGM_Title", AudioController.CurrentMusic);
+    }
+
+    [Fact]
     public void OutOfLivesTheTimerRunsAndStartingALevelOffersFiveLives()
     {
         using var run = LobbyRun.AfterTutorial();
