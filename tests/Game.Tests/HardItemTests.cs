@@ -51,17 +51,20 @@ public class HardItemTests
         Assert.Contains("ItemName: Hammer", shop);
         Assert.Contains("Bundle2Count: X5\n  Bundle2Price: 45", shop);
 
-        string refused = run.Do("click Buy2");
+        // Short of gems: the gem store opens over the shop, and closing it brings the shop back.
+        string refused = run.Do("click Buy2", "wait 1");
         Assert.Equal(40, DataManager.UserInfo.myInfo.cash);
         Assert.Equal(0, Item(1).item_cnt);
-        Assert.Contains("popup PopUpJewelStore (waiting)", refused);
+        Assert.Contains("popup PopUpIngameItemShop (waiting)", refused);
+        Assert.Contains("popup PopUpJewelStore\n", refused);
+        Assert.Contains("button Buy60\n", refused);
+        Assert.Contains("popup PopUpIngameItemShop\n", run.Do("click CloseButton", "wait 1"));
 
         string bought = run.Do("click Buy1", "wait 1");
         Assert.Equal(10, DataManager.UserInfo.myInfo.cash);
         Assert.Equal(3, Item(1).item_cnt);
         Assert.Contains("Item1Count: 3", bought);
-        Assert.DoesNotContain("PopUpIngameItemShop", bought);
-        Assert.Contains("popup PopUpJewelStore", bought);
+        Assert.DoesNotContain("popup", bought);
     }
 
     [Fact]

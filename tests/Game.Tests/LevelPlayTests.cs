@@ -234,11 +234,13 @@ public class LevelPlayTests
         for (int move = 0; move < 5; move++)
             fail = Swap(run, FindSwap(linesUp: true));
         Assert.Contains("popup PopUpLevelFailSlide", fail);
-        // Too few gems: the slide stays (the gem shop waits behind it) and no move is added.
+        // Too few gems: the gem store opens over the slide, no move is added, and closing it brings the slide back.
         string refused = run.Do("wait 1", "click BuyMovesButton", "wait 1");
-        Assert.Contains("popup PopUpJewelStore (waiting)", refused);
-        Assert.Contains("popup PopUpLevelFailSlide", refused);
+        Assert.Contains("popup PopUpJewelStore\n", refused);
+        Assert.Contains("button Buy60\n", refused);
+        Assert.Contains("popup PopUpLevelFailSlide (waiting)", refused);
         Assert.Contains("board: level 5, moves 0,", refused);
+        Assert.Contains("button GiveUpButton\n", run.Do("click CloseButton", "wait 1"));
 
         string lobby = run.Do("click GiveUpButton", "wait 3");
         Assert.Equal("_2_Lobby", SceneManager.GetActiveScene().name);

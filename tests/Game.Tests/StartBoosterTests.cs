@@ -49,18 +49,20 @@ public class StartBoosterTests
         using var run = GameRun.AtLevel(6, HardItemTests.Gems(4));
         ToSlide(run);
 
-        string refused = run.Do("click BoostByJewelButton");
-        Assert.Contains("popup PopUpLevelStartSlidePopUp", refused);
-        Assert.Contains("popup PopUpJewelStore (waiting)", refused);
+        // The gem store opens over the slide, and closing it brings the slide back.
+        string refused = run.Do("click BoostByJewelButton", "wait 1");
+        Assert.Contains("popup PopUpLevelStartSlidePopUp (waiting)", refused);
+        Assert.Contains("popup PopUpJewelStore\n", refused);
+        Assert.Contains("button Buy60\n", refused);
         Assert.Equal(4, DataManager.UserInfo.myInfo.cash);
         Assert.Equal(new[] { 0, 0, 0 }, StartItems);
+        Assert.Contains("button BoostByADButton\n", run.Do("click CloseButton", "wait 1"));
 
         // No ad is ever ready, and the boost is granted anyway.
         run.Do("click BoostByADButton");
         Assert.InRange(StartItems[0], 5, 7);
         Assert.Equal(4, DataManager.UserInfo.myInfo.cash);
-        Assert.Contains("popup PopUpJewelStore", run.Do("wait 1"));
-        Assert.Contains("input open", run.Do("click CloseButton", "wait 3"));
+        Assert.Contains("input open", run.Do("wait 1", "click TapToClose", "wait 3"));
         Assert.Single(Specials());
     }
 

@@ -47,7 +47,7 @@ namespace NorlaNex.Popup
         /// <param name="showAfterActiveIsClosed">Show after active is closed.</param>
         /// <param name="showLighterBackground">Show background as light.</param>
         /// <param name="readFromPool">Read from pool.</param>
-        public GameObject ShowPopup(GameObject popupPrefab, bool showAfterActiveIsClosed = true, bool showLighterBackground = false, bool readFromPool = false, Action<PopupBase> runBeforePlayIn = null, bool showDarkBackground = true)
+        public GameObject ShowPopup(GameObject popupPrefab, bool showAfterActiveIsClosed = false, bool showLighterBackground = false, bool readFromPool = false, Action<PopupBase> runBeforePlayIn = null, bool showDarkBackground = true)
         {
             AudioController.Play("PopupOpen");
 
