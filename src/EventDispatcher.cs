@@ -12,10 +12,9 @@ public class EventDispatcher : MonoBehaviour
     public delegate void ListenerDelegate(string type);
 
     /// <summary>
-    /// Static, so every dispatcher instance and subclass shares one table. Any component
-    /// dispatching a type reaches all its listeners, and entries outlive scene loads.
+    /// Each dispatcher has its own table: its listeners hear only what it dispatches.
     /// </summary>
-    private static readonly Dictionary<string, ListenerDelegate> _listeners = new Dictionary<string, ListenerDelegate>();
+    private readonly Dictionary<string, ListenerDelegate> _listeners = new Dictionary<string, ListenerDelegate>();
     public GameObject currentTarget;
 
     public void DispatchEvent(string type)

@@ -82,7 +82,7 @@ public sealed class GameRun : IDisposable
     public static Block At(int col, int row) => Slot(col, row).getBlock();
 
     // The game's own statics as a new process has them: PopupManager would still hold a popup left
-    // open by an earlier run, the signal and event tables the listeners of a level left unfinished,
+    // open by an earlier run, the signal tables the listeners of a level left unfinished,
     // and a quit leaves every singleton type refusing its instance.
     public static void Forget()
     {
@@ -90,7 +90,6 @@ public sealed class GameRun : IDisposable
         SignalManager<List<TileSlot>>.RemoveAllListener(MatchingController.MATCHING_FAIL);
         SignalManager<GoalCollectingData>.RemoveAllListener(SignalTypes.UPDATE_GOAL_BLOCK_DISPLAY);
         SignalManager<int>.RemoveAllListener(BlockSpawner.SIGNAL_START_CREATE_FLAMINGO);
-        ((System.Collections.IDictionary)typeof(EventDispatcher).GetField("_listeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         ForgetQuit();
     }
 

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 using static GameRun;
@@ -77,6 +79,20 @@ public class HardItemTests
 
         run.Do("click Item2Button", "tap 4 4", "wait 2");
         Assert.All(cells, c => Assert.Equal(2, ((BlockWood)At(c.col, c.row)).GetHP()));
+    }
+
+    [Fact]
+    public void ABundleBoughtClosesOnlyItsOwnShopOnce()
+    {
+        using var run = InLevel(6, Gems(100, 0, 0));
+        run.Do("click Item2Button", "wait 1", "click CloseButton", "wait 1");
+        var errors = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+
+        string bought = run.Do("click Item1Button", "wait 1", "click Buy1", "wait 1");
+        Assert.Equal(3, Item(1).item_cnt);
+        Assert.DoesNotContain("popup", bought);
+        Assert.Empty(errors);
     }
 
     [Fact]
