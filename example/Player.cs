@@ -30,7 +30,7 @@ namespace Example
             SceneManager.RegisterScene(TestIntroSceneBuilder.Name, TestIntroSceneBuilder.Build);
         }
 
-        // The server addresses, as the settings object of a scene would hold them.
+        // The server addresses, as the settings object of a scene would hold them, and whether the network is up.
         public static void ApplySettings(string serverUrl)
         {
             SettingValues settings = Singleton<SettingValues>.Instance;
@@ -38,6 +38,7 @@ namespace Example
             settings.LevelSpecUrl = serverUrl + "/spec";
             settings.TestSpecUrl = serverUrl + "/spec";
             settings.ScreenshotUploadUrl = serverUrl + "/upload";
+            Application.internetReachability = serverUrl == Program.NoServerUrl ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
         }
 
         // Runs frames for that much simulated time (or until the game quits).

@@ -90,17 +90,18 @@ public class LobbyJobTests : IDisposable
     [Fact]
     public void StarterPackAndGemStoreShowTheirOffersAndAnUnpaidPurchaseGrantsNothing()
     {
-        // A returning player at level 24, offline: the saved user is what the lobby reads.
+        // A returning player at level 24, unknown to the server: the saved user is what the lobby reads.
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         string user = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "cacheUserInfo.dat"));
         string level24 = Regex.Replace(user, "\"current_game_level\": *1,", "\"current_game_level\": 24,");
         level24 = Regex.Replace(level24, "\"tutorialProgressList\": *\\[\\]", "\"tutorialProgressList\": [5]");
+        level24 = level24.Replace("\"ca_uid\": \"\"", "\"ca_uid\": \"local1\"");
         Assert.NotEqual(user, level24);
         File.WriteAllText(Path.Combine(dir, "cacheUserInfo.dat"), level24);
         BillingService.Log.Clear();
 
-        using var run = LobbyRun.Fresh(withServer: false, dataDir: dir);
+        using var run = LobbyRun.Fresh(dataDir: dir);
         string screen = run.ToLobby();
         Assert.Contains("popup PopUpStaterPack", screen);
         Assert.Contains("StarterPackTime: 59m", screen);
@@ -132,6 +133,15 @@ public class LobbyJobTests : IDisposable
         Assert.Contains("button Buy500", screen);
         Assert.Equal(0, DataManager.UserInfo.myInfo.cash);
         Assert.Equal(0, DataManager.UserInfo.statisticInfo.isPaymentUser);
+    }
+
+    [Fact]
+    public void OfflineTheGemStoreButtonShowsTheConnectionLostPopup()
+    {
+        using var run = SaveTests.FirstStartToLobby(withServer: false);
+        string screen = run.Do("click JewelShopButton");
+        Assert.Contains("popup PopUpConnectionLost", screen);
+        Assert.DoesNotContain("PopUpJewelStore", screen);
     }
 
     [Fact]

@@ -43,7 +43,8 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static string unityVersion => "2019.4.40f1";
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        // Set by example/: not reachable with --no-server.
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         // Sets Engine.QuitRequested and sends OnApplicationQuit; example/ ends the run.
         public static void Quit() => Engine.Quit();
