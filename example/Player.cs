@@ -214,7 +214,8 @@ namespace Example
             return go.GetComponentInParent<PopupBase>();
         }
 
-        // The loading blocker covers everything; an open popup (with its dark background) covers what is not in it.
+        // The loading blocker covers everything; an open popup (with its dark background) covers what is not in it,
+        // and the full-screen cutscene what is under it.
         static bool Blocked(GameObject go, out string why)
         {
             why = null;
@@ -228,6 +229,12 @@ namespace Example
             if (top != null && PopupOf(go) != top)
             {
                 why = go.name + " is behind the popup " + Base(top.name);
+                return true;
+            }
+            UICutscene cutscene = UnityEngine.Object.FindObjectOfType<UICutscene>();
+            if (top == null && cutscene != null && go.GetComponentInParent<UICutscene>() != cutscene)
+            {
+                why = go.name + " is behind the cutscene";
                 return true;
             }
             return false;
