@@ -565,10 +565,15 @@ public class ComboChecker : MonoBehaviour, IController
             }
 
             // Only plain matches are popped here. Special shapes are left for the special block
-            // step, which receives the same slots.
+            // step, which receives the same slots; their uncovered blocks leave IDLE now, so a
+            // block of the shape landing in the same frame does not find it again.
             if (_matching_type == MATCHING_TYPE.DEFAULT)
             {
                 targetSlot.OnMatching();
+            }
+            else if (GameObjectUtil.ISNull(targetSlot.getBlock().GetBlockCover()))
+            {
+                targetSlot.getBlock().ChangeState(BLOCK_STATE.ON_DAMAGE);
             }
         }
     }

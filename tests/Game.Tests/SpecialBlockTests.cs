@@ -67,6 +67,24 @@ public class SpecialBlockTests
             Assert.Equal(direction, ((BlockRocket)made).GetDirection().ToString());
     }
 
+    // Blocks of one shape landing in the same frame find it once: a second make would throw.
+    [Fact]
+    public void EachShapeIsMadeOnceInACascadeAndAfterAShuffle()
+    {
+        var thrown = new List<string>();
+        using (var run = InLevel(1))
+        {
+            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text); };
+            run.Do("tap 0 4", "tap 0 5", "wait 3");
+        }
+        using (var run = HintTests.PlayLevel14())
+        {
+            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text); };
+            run.Do("wait 3");
+        }
+        Assert.Empty(thrown);
+    }
+
     [Fact]
     public void ShapeMadeByFallingBlocksIsPlacedAtOnce()
     {
