@@ -1,4 +1,4 @@
-// Stand-in for SRF's service locator: hands out a registered service, or creates the default one once.
+// Stand-in for SRF's service locator: creates each default service once and hands it out.
 using System;
 using System.Collections.Generic;
 using SRDebugger.Services;
@@ -19,11 +19,6 @@ namespace SRF.Service
             if (!services.TryGetValue(typeof(T), out var service) && defaults.TryGetValue(typeof(T), out var create))
                 services[typeof(T)] = service = create();
             return (T)service;
-        }
-
-        public static void RegisterService<T>(T service) where T : class
-        {
-            services[typeof(T)] = service;
         }
     }
 }

@@ -8,7 +8,6 @@ namespace SRDebugger.Services
     {
         bool IsDebugPanelVisible { get; }
         void ShowDebugPanel();
-        void HideDebugPanel();
     }
 
     public interface IConsoleService
@@ -20,7 +19,6 @@ namespace SRDebugger.Services
     {
         public bool IsDebugPanelVisible { get; private set; }
         public void ShowDebugPanel() { IsDebugPanelVisible = true; }
-        public void HideDebugPanel() { IsDebugPanelVisible = false; }
     }
 
     // Keeps every message logged after it was created, as "Type: message".

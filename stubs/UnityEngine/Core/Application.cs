@@ -80,33 +80,21 @@ namespace UnityEngine
         }
     }
 
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
-    }
-
     public static class Screen
     {
-        public static int width { get; private set; } = 1080;
-        public static int height { get; private set; } = 1920;
+        public static int width => 1080;
+        public static int height => 1920;
         public static Rect safeArea => new Rect(0f, 0f, width, height);
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static float dpi => 420f;
         public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-        }
+        // -2: the system's setting, as Unity's SleepTimeout.SystemSetting.
+        public static int sleepTimeout { get; set; } = -2;
 
         internal static void Clear()
         {
-            SetResolution(1080, 1920, true);
-            sleepTimeout = SleepTimeout.SystemSetting;
+            fullScreen = true;
+            sleepTimeout = -2;
         }
     }
 

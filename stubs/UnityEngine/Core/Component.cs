@@ -12,7 +12,6 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.tr;
         public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.CompareTag(t);
 
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
@@ -61,7 +60,6 @@ namespace UnityEngine
                 if (c.routine == routine) Coroutines.Stop(c);
         }
 
-        public void StopAllCoroutines() => Coroutines.StopAll(this);
 
         // Calls the named method (any visibility, no parameters) after time seconds, on the frame loop.
         public void Invoke(string methodName, float time) => Coroutines.Invoke(this, methodName, time);

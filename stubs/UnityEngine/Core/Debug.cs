@@ -58,7 +58,6 @@ namespace UnityEngine
         public static void LogException(Exception exception) => unityLogger.LogException(exception);
         public static void LogException(Exception exception, Object context) => unityLogger.LogException(exception);
         public static void LogFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Log, format, args);
-        public static void LogWarningFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Warning, format, args);
         public static void LogErrorFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Error, format, args);
 
         // Pauses the editor in Unity; a player (this) goes on.

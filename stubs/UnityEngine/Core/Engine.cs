@@ -74,13 +74,6 @@ namespace UnityEngine
             Compact();
         }
 
-        // Steps until that much simulated time has passed.
-        public static void Advance(float seconds)
-        {
-            double target = timeD + seconds;
-            while (timeD < target - 1e-9) Step();
-        }
-
         // Thread-safe; runs on the frame loop at the start of the next Step().
         public static void Post(Action action) => posted.Enqueue(action);
 

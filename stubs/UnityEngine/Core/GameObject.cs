@@ -53,7 +53,6 @@ namespace UnityEngine
             Engine.SyncTree(this);
         }
 
-        public bool CompareTag(string t) => tag == t;
 
         internal void RaiseDestroyed()
         {

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Escape = 27,
     }
 
     public static class Input
@@ -13,7 +13,6 @@ namespace UnityEngine
         static Vector3 mouse, mouseLastFrame, mouseDelta;
         static readonly HashSet<int> held = new HashSet<int>(), down = new HashSet<int>(), up = new HashSet<int>();
         static readonly HashSet<int> pendingDown = new HashSet<int>(), pendingUp = new HashSet<int>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition => mouse;
 
@@ -22,14 +21,11 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => up.Contains(button);
 
         // Keys share the tables with mouse buttons, offset past the button numbers.
-        public static bool GetKey(KeyCode key) => held.Contains(1000 + (int)key);
-        public static bool GetKeyDown(KeyCode key) => down.Contains(1000 + (int)key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(1000 + (int)key);
 
-        // A value given by SetAxis; otherwise "Mouse X"/"Mouse Y" are this frame's pointer movement * 0.1 (Unity's default sensitivity).
+        // "Mouse X"/"Mouse Y" are this frame's pointer movement * 0.1 (Unity's default sensitivity).
         public static float GetAxis(string axisName)
         {
-            if (axes.TryGetValue(axisName, out float v)) return v;
             if (axisName == "Mouse X") return mouseDelta.x * 0.1f;
             if (axisName == "Mouse Y") return mouseDelta.y * 0.1f;
             return 0f;
@@ -38,7 +34,6 @@ namespace UnityEngine
         public static void SetMousePosition(Vector3 position) => mouse = position;
         public static void SetMouseButton(int button, bool pressed) => Set(button, pressed);
         public static void SetKey(KeyCode key, bool pressed) => Set(1000 + (int)key, pressed);
-        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
         // A change shows as Down/Up during the next frame only.
         static void Set(int code, bool pressed)
@@ -64,7 +59,6 @@ namespace UnityEngine
         {
             mouse = mouseLastFrame = mouseDelta = new Vector3(0f, 0f, 0f);
             foreach (var s in new[] { held, down, up, pendingDown, pendingUp }) s.Clear();
-            axes.Clear();
         }
     }
 }

@@ -23,25 +23,18 @@ namespace UnityEngine
                 loadedFrom = path;
                 if (File.Exists(path))
                     foreach (var p in JObject.Parse(File.ReadAllText(path)).Properties())
-                        values[p.Name] = p.Value.Type == JTokenType.Integer ? p.Value.ToObject<int>()
-                                       : p.Value.Type == JTokenType.Float ? p.Value.ToObject<float>()
-                                       : (object)p.Value.ToString();
+                        values[p.Name] = p.Value.Type == JTokenType.Integer ? p.Value.ToObject<int>() : (object)p.Value.ToString();
                 return values;
             }
         }
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 
         public static void SetInt(string key, int value) { Values[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Values[key] = value; Save(); }
-        public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
-        public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));
+        static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));
 
         // Re-read from the file on next use (Engine.Reset).
         internal static void Forget() => values = null;

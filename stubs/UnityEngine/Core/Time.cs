@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public static float time => (float)Engine.timeD;
         public static float deltaTime => Engine.inFixedUpdate ? fixedDeltaTime : Engine.frame == 0 ? 0f : Engine.FixedStep;
-        public static float unscaledDeltaTime => deltaTime;
         public static float realtimeSinceStartup => (float)Engine.timeD;
         public static int frameCount => Engine.frame;
         public static float fixedDeltaTime { get; set; } = 0.02f;

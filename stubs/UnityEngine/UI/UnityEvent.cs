@@ -22,9 +22,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> listeners;
 
         public void AddListener(UnityAction call) { Runtime().Add(call); }
-        public void RemoveListener(UnityAction call) { Runtime().Remove(call); }
-        // Like Unity, this leaves the persistent calls in place.
-        public void RemoveAllListeners() { Runtime().Clear(); }
 
         // What the scene's inspector wiring would be: a parameterless method of a component or
         // object, kept by target and name so that a clone calls its own copy.
@@ -35,10 +32,8 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = call.Method.Name });
         }
 
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
-
-        // Persistent calls first, then runtime listeners, in the order added. A listener added or
-        // removed during the call takes effect from the next Invoke.
+        // Persistent calls first, then runtime listeners, in the order added. A listener added
+        // during the call takes effect from the next Invoke.
         public void Invoke()
         {
             foreach (PersistentCall p in m_PersistentCalls.ToArray())
