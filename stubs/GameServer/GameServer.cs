@@ -35,7 +35,6 @@ namespace GameServerStandIn
             this.streamingAssetsDir = streamingAssetsDir;
             api = new Dictionary<string, Func<JObject, JObject>>
             {
-                { "/auth/device", AuthDevice },
                 { "/auth/version", CheckVersion },
                 { "/auth/login", Login },
                 { "/episode/info", EpisodeInfo },
@@ -43,8 +42,6 @@ namespace GameServerStandIn
                 { "/episode/move", EpisodeMove },
                 { "/episode/startend", EpisodeStartEnd },
                 { "/gameplay/end", GamePlayEnd },
-                { "/level/version", LevelVersion },
-                { "/test/test", TestMessage },
             };
         }
 

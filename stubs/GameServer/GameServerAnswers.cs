@@ -68,17 +68,6 @@ namespace GameServerStandIn
             return null;
         }
 
-        private JObject AuthDevice(JObject request)
-        {
-            string deviceId = (string)request["device_id"] ?? "";
-            bool isNew = !usersByDevice.TryGetValue(deviceId, out User user);
-            if (isNew) user = NewUser(deviceId);
-            JObject answer = Result(true);
-            answer["is_new"] = isNew;
-            answer["ca_uid"] = user.CaUid;
-            return answer;
-        }
-
         private JObject CheckVersion(JObject request)
         {
             JObject answer = Result(true);
@@ -177,22 +166,6 @@ namespace GameServerStandIn
                 myInfo["current_game_level"] = level + 1;
             }
             return Result(true);
-        }
-
-        // The shipped LevelData has no version field, so there is never a newer level to hand out.
-        private JObject LevelVersion(JObject request)
-        {
-            JObject answer = Result(true);
-            answer["newLevelData"] = null;
-            return answer;
-        }
-
-        // /test/test serves Net_TestMessage (test_value) and Net_SendData (value): the value comes back.
-        private JObject TestMessage(JObject request)
-        {
-            JObject answer = Result(true);
-            answer["test_result_value"] = request["test_value"] ?? request["value"];
-            return answer;
         }
 
         // commands: {"cmd":"get_data","id":0,"params":{"op":"select","from":"spec_game","where":{"gid":N}}} (or a list of them).

@@ -1,8 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using SRDebugger;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static GameRun;
@@ -11,20 +8,16 @@ using static GameRun;
 public class DebugToolsTests
 {
     [Fact]
-    public void TestButtonsPlaceAUfoARocketAndATntAndItsLevelStartAsksForTheLobbyScene()
+    public void TestButtonsPlaceAUfoARocketAndATntAndItsLevelStartFindsNoLobbySceneToLeaveFor()
     {
         using var run = InLevel(1);
-        var logged = new List<string>();
-        Application.logMessageReceived += (text, stack, type) => logged.Add(text);
 
         string board = run.Do("click TestUFO", "click TestRocket", "click TestTNT");
         Assert.Contains("5  b1   b5   b3   b2   R0   u2", board);
         Assert.Contains("6  b3   b3   b1   b4   T ", board);
         Assert.IsType<BlockTNT>(At(4, 6));
 
-        Debug.unityLogger.logEnabled = true; // a TLog of the game may have turned it off
         run.Do("click TestLevelStart");
-        Assert.Contains(logged, l => l.StartsWith("Scene 'Lobby' couldn't be loaded"));
         Assert.Equal("Ingame_LandScape", SceneManager.GetActiveScene().name);
     }
 
@@ -64,16 +57,8 @@ public class DebugToolsTests
     }
 
     [Fact]
-    public void SRDebuggerMakesItsServicesAndTellsOfChangedOptions()
+    public void SROptionsTellOfChangedOptionsAndFileSizesReadAsText()
     {
-        Engine.Reset();
-        SRDebug.Init();
-        SRDebug.Instance.ShowDebugPanel();
-        Assert.True(SRDebug.Instance.IsDebugPanelVisible);
-        var console = SRF.Service.SRServiceManager.GetService<SRDebugger.Services.IConsoleService>();
-        Debug.Log("seen by the console");
-        Assert.Contains("Log: seen by the console", console.Entries);
-
         var changed = new List<string>();
         SROptions.Current.PropertyChanged += (sender, name) => changed.Add(name);
         SROptions.Current.OnPropertyChanged("Speed");

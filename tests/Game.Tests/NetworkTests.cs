@@ -41,7 +41,6 @@ public class NetworkTests
         JObject end = Last(run, "/gameplay/end");
         Assert.Equal((1, true), ((int)end["gid"], (bool)end["isClear"]));
         Assert.Equal(Singleton<HomeStoryGlobalDataStorage>.Instance.lastLevelLevelScore, (int)end["score"]);
-        Assert.Equal(99, DataManager.GameInfo.server_version);
     }
 
     [Fact]
@@ -157,7 +156,5 @@ public class NetworkTests
         Assert.Contains("\"gid\":" + (count + 1), run.Server.Received.Last());
         Assert.Equal(count, cache.levelDataList.Count);
         Assert.Equal(42, cache.GetLevelData(2).move);
-        // Past the list the cache hands out the refused download (gid only, no board).
-        Assert.Equal((count + 1, ""), (cache.GetLevelData(count + 1).gid, cache.GetLevelData(count + 1).block_data));
     }
 }

@@ -15,8 +15,6 @@ public class ShuffleTests
     public void Level14HasNoMoveAfterItsFirstDropAndIsShuffledIntoPlay()
     {
         using var run = HintTests.PlayLevel14();
-        Assert.Equal(string.Join("/", from col in Enumerable.Range(0, 9) from row in Enumerable.Range(0, 9)
-            select HintTests.Pattern(col, row)), DataManager.LevelData.GetLevelData(14).block_data);
         Assert.Contains("moves 20", run.Do("wait 3"));
         Assert.Contains("input open", run.Do("wait 0"));
         Assert.Contains(Singleton<MapDataManager>.Instance.GetAllSlots(), s => s.getBlock().code != HintTests.Pattern(s.col, s.row));

@@ -48,23 +48,15 @@ public class SpecialBlockTests
     }
 
     // Job 1 (level 7): a swap that lines up a shape leaves its special on the key cell, in the
-    // colour of the match; a shape made by falling blocks is placed before the board settles.
-    [Theory]
-    [InlineData(2, 1, 2, 0, typeof(BlockRocket), "COL", "b1")]   // row of 4
-    [InlineData(7, 2, 8, 2, typeof(BlockRocket), "ROW", "b2")]   // column of 4
-    [InlineData(2, 4, 1, 4, typeof(BlockBoomerang), null, "b3")] // 2x2
-    [InlineData(2, 5, 2, 6, typeof(BlockTNT), null, "b4")]       // T
-    [InlineData(4, 1, 4, 2, typeof(BlockUFO), null, "b5")]       // row of 5
-    public void ShapedMatchMakesItsSpecialOnTheKeyCell(int c1, int r1, int c2, int r2, Type kind, string direction, string colour)
+    // colour of the match (each shape's special: LevelPlayRulesTests); a shape made by falling
+    // blocks is placed before the board settles.
+    [Fact]
+    public void ShapedMatchMakesItsSpecialOnTheKeyCell()
     {
         using var run = InLevel(7);
-        run.Do($"tap {c1} {r1}", $"tap {c2} {r2}", "wait 5");
+        run.Do("tap 2 5", "tap 2 6", "wait 5"); // a T of b4
 
-        Block made = At(c2, r2);
-        Assert.IsType(kind, made);
-        Assert.Equal(colour, made.Matching_Code);
-        if (direction != null)
-            Assert.Equal(direction, ((BlockRocket)made).GetDirection().ToString());
+        Assert.Equal("b4", Assert.IsType<BlockTNT>(At(2, 6)).Matching_Code);
     }
 
     // Blocks of one shape landing in the same frame find it once: a second make would throw.

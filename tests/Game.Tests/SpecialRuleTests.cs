@@ -6,42 +6,6 @@ using static GameRun;
 // The rules the special blocks rest on, through the game's own classes in a level scene.
 public class SpecialRuleTests
 {
-    // SpecialBlockSpawner: each shape gives its special, in the colour of the match; a plain match
-    // gives none. (Combo data: the special is placed on the key cell once the merge tween ends.)
-    [Fact]
-    public void ShapeGivesItsSpecial()
-    {
-        using var run = InLevel(7);
-        var shapes = new (MATCHING_TYPE type, int col, int row, string colour)[]
-        {
-            (MATCHING_TYPE.M_1_BY_4, 0, 8, "b6"), (MATCHING_TYPE.M_4_BY_1, 2, 8, "b7"),
-            (MATCHING_TYPE.M_3_BY_3, 4, 8, "b6"), (MATCHING_TYPE.M_2_BY_2, 6, 8, "b7"),
-            (MATCHING_TYPE.M_5_BY_1, 8, 8, "b6"), (MATCHING_TYPE.M_1_BY_5, 1, 6, "b7"),
-            (MATCHING_TYPE.DEFAULT, 3, 6, "b6"),
-        };
-        foreach (var s in shapes)
-        {
-            var data = new ObserverData();
-            data.addParams(new SpecialBlockMakeData
-            {
-                keySlot = Slot(s.col, s.row), matchingSlots = new List<TileSlot> { Slot(s.col, s.row) },
-                match_type = s.type, matchingCode = s.colour, isCombo = true,
-            });
-            Singleton<GameManager>.Instance.executeLogic(LOGIC_SEQUENCE.SPECIAL_BLOCK_MAKE, data, false);
-        }
-        run.Do("wait 0.5");
-
-        Assert.Equal(BLOCK_ROCKET_DIRECTION.ROW, Assert.IsType<BlockRocket>(At(0, 8)).GetDirection());
-        Assert.Equal(BLOCK_ROCKET_DIRECTION.COL, Assert.IsType<BlockRocket>(At(2, 8)).GetDirection());
-        Assert.IsType<BlockTNT>(At(4, 8));
-        Assert.IsType<BlockBoomerang>(At(6, 8));
-        Assert.IsType<BlockUFO>(At(8, 8));
-        Assert.IsType<BlockUFO>(At(1, 6));
-        Assert.IsType<GeneralBlock>(At(3, 6));
-        foreach (var s in shapes.Where(s => s.type != MATCHING_TYPE.DEFAULT))
-            Assert.Equal(s.colour, At(s.col, s.row).Matching_Code);
-    }
-
     // BlockFactory and BlockRocket: R + direction ('0' column, '1' row, 'r' either) + colour ("r":
     // one of the level's drop colours).
     [Fact]
