@@ -26,7 +26,6 @@ namespace DG.Tweening
         internal abstract bool Goto(float time);
         internal abstract bool TargetGone();
 
-        public bool IsActive() => active;
         public bool IsPlaying() => active;
 
         public void Kill(bool complete = false)

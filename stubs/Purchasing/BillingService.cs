@@ -72,13 +72,5 @@ namespace UnityEngine.Purchasing
                 }
             });
         }
-
-        public static void Reset()
-        {
-            Paying = false;
-            Log.Clear();
-            offered.Clear();
-            IsInitialized = false;
-        }
     }
 }

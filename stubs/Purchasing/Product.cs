@@ -29,8 +29,6 @@ namespace UnityEngine.Purchasing
     {
         PurchasingUnavailable,
         ProductUnavailable,
-        UserCancelled,
-        PaymentDeclined,
-        Unknown
+        PaymentDeclined
     }
 }

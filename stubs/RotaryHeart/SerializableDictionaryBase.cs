@@ -11,8 +11,6 @@ namespace RotaryHeart.Lib.SerializableDictionary
         [SerializeField] List<TKey> keys = new List<TKey>();
         [SerializeField] List<TValue> values = new List<TValue>();
 
-        public int Count { get { return keys.Count; } }
-
         public TValue this[TKey key]
         {
             get
@@ -33,19 +31,6 @@ namespace RotaryHeart.Lib.SerializableDictionary
                 else
                     values[i] = value;
             }
-        }
-
-        public void Add(TKey key, TValue value)
-        {
-            if (IndexOf(key) >= 0)
-                throw new ArgumentException("An item with the same key has already been added. Key: " + key);
-            keys.Add(key);
-            values.Add(value);
-        }
-
-        public bool ContainsKey(TKey key)
-        {
-            return IndexOf(key) >= 0;
         }
 
         public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()

@@ -11,7 +11,6 @@ namespace UniRx
         bool _disposed;
 
         public ReactiveProperty() { }
-        public ReactiveProperty(T initialValue) { _value = initialValue; }
 
         // A change is stored even after Dispose, but only sent while the property is live.
         public T Value

@@ -7,9 +7,9 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum SystemLanguage { English = 10, Japanese = 22, Korean = 23, Unknown = 42 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum SystemLanguage { English = 10 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+    public enum DeviceType { Handheld }
 
     public static class Application
     {

@@ -11,14 +11,10 @@ namespace UnityEngine
 
         public GameObject gameObject => go;
         public Transform transform => go?.tr;
-        public string tag { get => go.tag; set => go.tag = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -53,18 +49,9 @@ namespace UnityEngine
             if (routine != null) Coroutines.Stop(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (routines == null) return;
-            foreach (Coroutine c in routines.ToArray())
-                if (c.routine == routine) Coroutines.Stop(c);
-        }
-
-
         // Calls the named method (any visibility, no parameters) after time seconds, on the frame loop.
         public void Invoke(string methodName, float time) => Coroutines.Invoke(this, methodName, time);
-        public void CancelInvoke() => Coroutines.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => Coroutines.CancelInvoke(this, methodName);
+        public void CancelInvoke() => Coroutines.CancelInvoke(this);
     }
 
     public class ScriptableObject : Object

@@ -29,13 +29,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    // Simulated time here too: the loop has no other clock.
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
@@ -46,7 +39,6 @@ namespace UnityEngine
         public bool isDone { get; protected internal set; }
         public float progress { get; protected internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     internal static class Coroutines
@@ -95,7 +87,6 @@ namespace UnityEngine
             switch (y)
             {
                 case WaitForSeconds w: c.resumeTime = Engine.timeD + w.seconds; break;
-                case WaitForSecondsRealtime w: c.resumeTime = Engine.timeD + w.seconds; break;
                 case WaitForEndOfFrame _:
                     c.endOfFrame = true;
                     if (!endPhase) c.resumeFrame = Engine.frame;
@@ -150,8 +141,8 @@ namespace UnityEngine
         internal static void Invoke(MonoBehaviour b, string method, float time) =>
             invokes.Add(new Invocation { target = b, method = method, due = Engine.timeD + time, frame = Engine.frame });
 
-        internal static void CancelInvoke(MonoBehaviour b, string method) =>
-            invokes.RemoveAll(i => ReferenceEquals(i.target, b) && (method == null || i.method == method));
+        internal static void CancelInvoke(MonoBehaviour b) =>
+            invokes.RemoveAll(i => ReferenceEquals(i.target, b));
 
         static void RunInvokes()
         {

@@ -8,19 +8,13 @@ namespace UnityEngine
 
     public class UnityException : SystemException
     {
-        public UnityException() { }
-        public UnityException(string message) : base(message) { }
     }
 
     public interface ILogger
     {
         bool logEnabled { get; set; }
-        LogType filterLogType { get; set; }
-        bool IsLogTypeAllowed(LogType logType);
         void Log(LogType logType, object message);
-        void Log(object message);
         void Log(string tag, object message);
-        void LogWarning(string tag, object message);
         void LogError(string tag, object message);
         void LogFormat(LogType logType, string format, params object[] args);
         void LogException(Exception exception);
@@ -35,9 +29,7 @@ namespace UnityEngine
             logEnabled && (logType == LogType.Exception || filterLogType == LogType.Exception || logType <= filterLogType);
 
         public void Log(LogType logType, object message) { if (IsLogTypeAllowed(logType)) Debug.Write(logType, Text(message)); }
-        public void Log(object message) => Log(LogType.Log, message);
         public void Log(string tag, object message) => Log(LogType.Log, tag + ": " + Text(message));
-        public void LogWarning(string tag, object message) => Log(LogType.Warning, tag + ": " + Text(message));
         public void LogError(string tag, object message) => Log(LogType.Error, tag + ": " + Text(message));
         public void LogFormat(LogType logType, string format, params object[] args) => Log(logType, string.Format(format, args));
         public void LogException(Exception exception) { if (logEnabled) Debug.WriteException(exception); }
@@ -50,13 +42,9 @@ namespace UnityEngine
         public static ILogger unityLogger { get; } = new Logger();
 
         public static void Log(object message) => unityLogger.Log(LogType.Log, message);
-        public static void Log(object message, Object context) => unityLogger.Log(LogType.Log, message);
         public static void LogWarning(object message) => unityLogger.Log(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => unityLogger.Log(LogType.Warning, message);
         public static void LogError(object message) => unityLogger.Log(LogType.Error, message);
-        public static void LogError(object message, Object context) => unityLogger.Log(LogType.Error, message);
         public static void LogException(Exception exception) => unityLogger.LogException(exception);
-        public static void LogException(Exception exception, Object context) => unityLogger.LogException(exception);
         public static void LogFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Log, format, args);
         public static void LogErrorFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Error, format, args);
 

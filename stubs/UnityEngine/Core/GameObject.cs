@@ -53,7 +53,6 @@ namespace UnityEngine
             Engine.SyncTree(this);
         }
 
-
         internal void RaiseDestroyed()
         {
             Action d = Destroyed;
@@ -73,9 +72,8 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type))
                 return type == typeof(RectTransform) && !(tr is RectTransform) ? tr.ReplaceWithRect() : tr;
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type need in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (need != null && GetComponent(need) == null)
-                        AddComponent(need);
+                if (GetComponent(r.m_Type0) == null)
+                    AddComponent(r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             components.Add(c);

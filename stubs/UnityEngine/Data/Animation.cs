@@ -20,7 +20,6 @@ namespace UnityEngine
         [NonSerialized] public readonly List<string> Triggers = new List<string>();
 
         public RuntimeAnimatorController runtimeAnimatorController;
-        public float speed = 1f;
 
         public void SetTrigger(string name) { Triggers.Add(name); }
     }
@@ -56,7 +55,6 @@ namespace UnityEngine
             set => startTime = Time.time - value;
         }
 
-        public void Play() => Play(true);
         public void Play(bool withChildren)
         {
             foreach (ParticleSystem p in Systems(withChildren))
@@ -66,7 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public void Stop() => Stop(true);
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
         {
             foreach (ParticleSystem p in Systems(withChildren))

@@ -18,9 +18,6 @@ namespace UnityEngine
         [Obsolete("Use Random.Range instead")]
         public static int RandomRange(int min, int max) => Range(min, max);
 
-        [Obsolete("Use Random.Range instead")]
-        public static float RandomRange(float min, float max) => Range(min, max);
-
         public static float value => (float)(rng.Next(0, 16777217) / 16777216.0);
     }
 }

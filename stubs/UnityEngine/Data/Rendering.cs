@@ -3,42 +3,20 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
-
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
-        public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
-
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-        public Material(Material source)
-        {
-            shader = source.shader;
-            color = source.color;
-            name = source.name;
-            foreach (var kv in source.floats) floats[kv.Key] = kv.Value;
-        }
-
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
     }
 
     public static class Graphics
     {
-        // Nothing is drawn here, so there are no pixels to copy.
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
     public struct SortingLayer
     {
-        public int id;
-        public string name;
     }
 
     // Component data lives in public fields, so Instantiate copies it like any serialized field.
@@ -47,27 +25,23 @@ namespace UnityEngine
         public bool enabled = true;
         public string sortingLayerName = "Default";
         public int sortingOrder;
-        public Material material;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class SpriteMask : Renderer
     {
-        public Sprite sprite;
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera }
 
     public class Canvas : Behaviour
     {
         public RenderMode renderMode;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public bool overrideSorting;
         public float scaleFactor = 1f;
     }

@@ -22,8 +22,6 @@ namespace UnityEngine
             fields.Add(new Field { name = fieldName, data = Encoding.UTF8.GetBytes(value ?? "") });
         }
 
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
         {
             multipart = true;

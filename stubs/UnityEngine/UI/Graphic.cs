@@ -6,7 +6,6 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public bool raycastTarget = true;
-        public Material material;
 
         public RectTransform rectTransform => transform as RectTransform;
     }
@@ -17,7 +16,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Sliced, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
         public enum Origin180 { Bottom, Left, Top, Right }

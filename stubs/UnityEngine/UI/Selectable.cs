@@ -33,6 +33,5 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public string text = "";
     }
 }
