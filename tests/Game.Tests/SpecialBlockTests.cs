@@ -64,14 +64,15 @@ public class SpecialBlockTests
     public void EachShapeIsMadeOnceInACascadeAndAfterAShuffle()
     {
         var thrown = new List<string>();
+        Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text); };
         using (var run = InLevel(1))
         {
-            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text); };
+            Application.logMessageReceived += onLog;
             run.Do("tap 0 4", "tap 0 5", "wait 3");
         }
         using (var run = HintTests.PlayLevel14())
         {
-            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text); };
+            Application.logMessageReceived += onLog;
             run.Do("wait 3");
         }
         Assert.Empty(thrown);
