@@ -234,6 +234,7 @@ public class BlockBoomerang : SpecialBlock
     /// </summary>
     private void FindTarget()
     {
+        _targetBlock = null;
         _targetSlot = GetTargetBYOrderOfpriority();
         var block = _targetSlot.getBlock();
         // An empty tile can be chosen (random target excludes empty tiles, but tile mode does

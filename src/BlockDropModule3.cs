@@ -725,7 +725,7 @@ public class BlockDropModule3
                    }
                    else
                    {
-                       if(currTile.row + 1 == tile.row)
+                       if(currTile.row == tile.row + 1)
                        {
                            if(MathUtil.GetDistance(block.transform.position, _connectedBlock.transform.position)> 5)
                            {

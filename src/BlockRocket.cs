@@ -394,8 +394,8 @@ public class BlockRocket : SpecialBlock
 
         
 
-        // isGetSplashRowInfo is not reset, so if the downward sweep found paint, the upward sweep
-        // never starts its own paint run.
+        // isGetSplashRowInfo is reset, so the upward sweep starts its own paint run.
+        isGetSplashRowInfo = false;
         if (mdm.IsSplashTile(centerSlot))
         {
             currentSplashTopRow = row;
@@ -497,6 +497,7 @@ public class BlockRocket : SpecialBlock
 
         col = pCol - 1;
         timeSpan = 0f;
+        isGetSplashRowInfo = false;
         if (mdm.IsSplashTile(centerSlot))
         {
             currentSplashLeftCol = col;

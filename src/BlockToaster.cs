@@ -32,7 +32,7 @@ public class BlockToaster : BlockObstacle, IMatchingAroundObs {
             this.ShowIcon();
             EffectFactory.Instance.ReturnEffect(effect.gameObject);
 
-        });
+        }).AddTo(this);
 
         // Collection fires 0.017 s, about one frame at 60 fps, before the effect ends, so the
         // fly-out starts as the first effect leaves.
@@ -45,7 +45,7 @@ public class BlockToaster : BlockObstacle, IMatchingAroundObs {
 
                     MoveToGoalIcon();
                 }
-            });
+            }).AddTo(this);
     }
 
     protected override void MoveToGoalIcon()

@@ -75,8 +75,7 @@ public class BlockWood : BlockObstacle, IMatchingAroundObs, IHPBlock {
     }
 
     private void PlayDamageEffect (string effectName) {
-		// The effect name passed in is not used here.
-		var effect = EffectFactory.Instance.GetEffectByName("FX_WoodB");
+		var effect = EffectFactory.Instance.GetEffectByName(effectName);
 		effect.SetParentWithZeroPos(getConnectedSlot().transform);
 
 		var animLength = 0.9f;

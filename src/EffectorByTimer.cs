@@ -71,7 +71,7 @@ public class EffectorByTimer : MonoBehaviour
 
             // An infinite configured time, or one longer than the clip, is clamped to the clip
             // length, so an effect never waits past its animation.
-            if(float.IsInfinity(customizedTime) || clip.length < customizedTime)
+            if(clip != null && (float.IsInfinity(customizedTime) || clip.length < customizedTime))
                 customizedTime = clip.length;
 
             dicAnimationTime[triggerName] =  customizedTime;

@@ -102,6 +102,8 @@ public class TileHideSofa : TileHideGoal
 		// so a width of 4 flies at a quarter scale.
 		var showIceBreakEffectInterval = 0.467f;
 		var goalCode = _specData.goal_code;
+		var w = _w;
+		var tileCode = code;
 
         moveEffect.transform.SetParent(_connectedSlot.transform);
         moveEffect.transform.position = this.transform.position;
@@ -111,8 +113,8 @@ public class TileHideSofa : TileHideGoal
             .Subscribe(_ => {
 
                 ChangeEffectLayer(moveEffect);
-                var targetScale = 1f / (float)_w;
-                var targetPos = UIIngameTopGoalItem.goalItemPos[_specData.goal_code];
+                var targetScale = 1f / (float)w;
+                var targetPos = UIIngameTopGoalItem.goalItemPos[goalCode];
                 moveEffect.transform.DORotate(new Vector3(0, 0, 0), 0);
                 moveEffect.transform.DOScale(new Vector3(targetScale, targetScale, 1f), 1f);
                 moveEffect.transform.DOMove(targetPos, 1f)
@@ -126,7 +128,7 @@ public class TileHideSofa : TileHideGoal
                         SignalManager<GoalCollectingData>.Notify(SignalTypes.UPDATE_GOAL_BLOCK_DISPLAY, data);
                     });
 
-                if(this.code == "tsf2" ) {
+                if(tileCode == "tsf2" ) {
                     DOTween.Sequence()
                         .Append(moveEffect.transform.DORotate(new Vector3(0, 0, -90), 1f));
                 }
