@@ -161,7 +161,7 @@ public class IngameDataStorage : Singleton<IngameDataStorage>
         this.currentGameModeID = loadedLevelData.game_mode; // 게임모드 읽어옴
 
         // This copies goalBlocks into collectGoals, so goalBlocks must be filled before LevelStart
-        // runs. Codes from an earlier level that are not overwritten stay in collectGoals.
+        // runs. Codes from an earlier level are cleared first.
         initGoalBlocks(); // 골 초가화
     }
 
@@ -181,6 +181,7 @@ public class IngameDataStorage : Singleton<IngameDataStorage>
 
     private void initGoalBlocks()
     {
+        this.collectGoals.Clear();
         foreach (string key in this.goalBlocks.Keys)
         {
             this.collectGoals[key] = this.goalBlocks[key];

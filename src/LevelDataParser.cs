@@ -46,6 +46,7 @@ public class LevelDataParser : MonoBehaviour
         var allDropBlockCodeAndCount = Singleton<MapDataManager>.Instance.allDropBlockCodeAndCount;
         var percentSum = 0;
         allDropBlocks.Clear();
+        allDropBlockCodeAndCount.Clear();
         for (int i = 0; i < rows.Length; i++)
         {
             dicDropRate[i] = new List<BlockCodeAndCount>();

@@ -24,16 +24,16 @@ public class LevelStartPopup : SimplePopup
     {
         Close();
 
-        TutorialManager.Instance.MoveNextStep(Enum_TutorialCode.FirstSlot);
-
-        // The popup is closed and the tutorial advanced before the life check, so both have
-        // already happened when there are no lives left.
+        // The popup is closed before the life check, so it has already closed when there are no
+        // lives left; the tutorial is advanced only once a life is used.
         if (Singleton<LifeSystem>.Instance.UseLife() == false)
         {
             Debug.LogError("라이프 부족");
             Close();
             return;
         }
+
+        TutorialManager.Instance.MoveNextStep(Enum_TutorialCode.FirstSlot);
 
         // The blocker also disables the back button for the duration of the scene switch.
         Singleton<UILoadingBlocker>.Instance.ShowLoadingBlocker();
@@ -74,6 +74,7 @@ public class LevelStartPopup : SimplePopup
         // goal_data is a '/'-separated list of name_count pairs. For example, "A_10/B_5" gives the
         // entries A→"10" and B→"5". The count stays a string and is shown as is.
         string[] lines = goal_data.Split('/');
+        dicGoalData.Clear();
 
         for (int i = 0; i < lines.Length; i++)
         {
@@ -90,10 +91,9 @@ public class LevelStartPopup : SimplePopup
                 string blockName = splitStr[0];
                 string needBlockCount = splitStr[1];
                 Debug.LogFormat("block:{0}, count:{1}", blockName, needBlockCount);
-                // Dictionary.Add throws on a repeated block name. dicGoalData is also never
-                // cleared, so parsing a second time on the same instance throws on the first name
-                // already stored.
-                dicGoalData.Add(blockName, needBlockCount);
+                // A repeated block name keeps its last count; a second parse on the same instance
+                // starts from an empty table.
+                dicGoalData[blockName] = needBlockCount;
             }
         }
     }

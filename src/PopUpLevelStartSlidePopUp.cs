@@ -122,6 +122,7 @@ public class PopUpLevelStartSlidePopUp : PopUpForIngame
         if (!result)
         {
             myLog.LogError("광고 보상 획득 실패.");
+            _useBoost = false;
             return;
         }
 

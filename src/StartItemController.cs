@@ -115,6 +115,7 @@ public class StartItemController : EventDispatcher, IController
     {
         List<TileSlot> allSlotList = MapDataManager.Instance.GetAllSlots();
         List<TileSlot> saveSlots = _targetSlots;
+        saveSlots.Clear();
         for (int i = 0; i < allSlotList.Count; i++)
         {
             var slot = allSlotList[i];

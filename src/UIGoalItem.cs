@@ -25,6 +25,7 @@ public class UIGoalItem : MonoBehaviour
         {
             blockIcons[index].sprite = blockAtlas.GetSprite(blockCode);
             txtGoalAmouts[index].text = collectGoals[blockCode].ToString();
+            txtGoalAmouts[index].gameObject.SetActive(true);
 
             // Text and check icon are keyed by block code so UpdateDisplay can reach them without
             // slot indexes.
@@ -48,10 +49,10 @@ public class UIGoalItem : MonoBehaviour
         foreach (var blockCode in blockCodeKeys)
         {
             _dicGoalAmoundText[blockCode].text = collectGoals[blockCode].ToString();
-            // A goal at or below 0 swaps its count text for the check icon, once only.
-            if (collectGoals[blockCode] <= 0)
+            // A goal at or below 0 swaps its count text for the check icon, once only; a slot
+            // without a check icon keeps its count.
+            if (collectGoals[blockCode] <= 0 && _dicGoalSuccessIcon.ContainsKey(blockCode))
             {
-                // Throws for a goal whose slot had no check icon.
                 var successIconGameobject = _dicGoalSuccessIcon[blockCode].gameObject;
                 if (!successIconGameobject.activeSelf)
                 {

@@ -25,6 +25,7 @@ public class UIIngameTopGoalItem : MonoBehaviour
         {
             blockIcons[index].sprite = blockAtlas.GetSprite(blockCode);
             txtGoalAmouts[index].text = collectGoals[blockCode].ToString();
+            txtGoalAmouts[index].gameObject.SetActive(true);
 
             _dicGoalAmountText[blockCode] = txtGoalAmouts[index];
             // The remaining count is tracked here and changes only through signal deltas.
@@ -50,8 +51,9 @@ public class UIIngameTopGoalItem : MonoBehaviour
         _dicGoalCodeAndLeftCount[data.code] = leftCount;
         
         _dicGoalAmountText[data.code].text = leftCount.ToString();
-        // Reaching 0 or less shows the check icon once and hides the count.
-        if (leftCount <= 0)
+        // Reaching 0 or less shows the check icon once and hides the count; a slot without a check
+        // icon keeps its count.
+        if (leftCount <= 0 && _dicGoalSuccessIcon.ContainsKey(data.code))
         {
             var successIconGameobject = _dicGoalSuccessIcon[data.code].gameObject;
             if (!successIconGameobject.activeSelf)

@@ -27,8 +27,8 @@ public class UIIngameTopScore : MonoBehaviour
         scoreSlider.minValue = 0;
         // The bar runs 20% past the third star, e.g. 1000 points gives a maximum of 1200.
         scoreSlider.maxValue = (float)_score3 * 1.2f;
-        // This subscription is never disposed here.
-        Singleton<ScoreManager>.Instance.totalScore.Subscribe(score => { UpdateDisplay(score); });
+        // The subscription is tied to this object's lifetime through AddTo.
+        Singleton<ScoreManager>.Instance.totalScore.Subscribe(score => { UpdateDisplay(score); }).AddTo(this);
 
         ReplaceMedalIcons();
         UpdateTrophy();

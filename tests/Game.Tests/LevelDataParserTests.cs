@@ -36,4 +36,20 @@ public class LevelDataParserTests
         Assert.Equal(4, storage.goalBlocks[GameDefine.BLOCK_PUDDING_DEFAULT_CODE + "1"]);
         Assert.Equal(3, storage.bringDownMaxCount);
     }
+
+    [Fact]
+    public void ASecondLevelKeepsNoDropRateOrGoalOfTheFirst()
+    {
+        Engine.Reset();
+        var parser = new GameObject("LevelDataParser").AddComponent<LevelDataParser>();
+        var storage = Singleton<IngameDataStorage>.Instance;
+        parser.Parse(new LevelData { drop_block_data = "", drop_rate = "b1_100", goal_data = "b1_10" });
+        storage.LevelStart();
+        parser.Parse(new LevelData { drop_block_data = "", drop_rate = "b2_100", goal_data = "b2_1" });
+        storage.LevelStart();
+
+        Assert.Equal(new[] { "b2" }, Singleton<MapDataManager>.Instance.allDropBlockCodeAndCount.Select(b => b.code));
+        storage.CollectGoal("b2");
+        Assert.True(IngameDataStorage.IS_ALREADY_SUCCESS);
+    }
 }

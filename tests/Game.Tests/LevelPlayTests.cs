@@ -132,6 +132,19 @@ public class LevelPlayTests
     }
 
     [Fact]
+    public void AGoalNameGivenTwiceShowsItsLastCountInTheStartPopup()
+    {
+        using var run = GameRun.AtLevel(1);
+        LevelData level = Crafted(Board, "b1_50/b2_50");
+        level.goal_data = "b1_10/b1_5";
+        DataManager.LevelData.UpdateLevelData(level);
+
+        string popup = run.Do("click LevelStartButton", "wait 1");
+        Assert.Contains("image Goal0Icon b1\n  Goal0Count: 5\n", popup);
+        Assert.Contains("button PlayButton\n", popup);
+    }
+
+    [Fact]
     public void ASwapThatLinesUpThreeScoresSpendsAMoveAndCountsGoals_OneThatDoesNotSwapsBackForFree()
     {
         using var run = GameRun.AtLevel(1);
