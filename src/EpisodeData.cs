@@ -39,10 +39,10 @@ public class EpisodeData : ScriptableObject
     {
         if (listDecorationSlots.Count < selectedSlotItems.Count)
         {
-            // This only logs; every saved entry still needs a matching slot.
+            // This only logs; saved entries past the last slot are skipped.
             Debug.LogErrorFormat("{0}, {1} episode count error", listDecorationSlots.Count, selectedSlotItems.Count);
         }
-        for (int i = 0; i < selectedSlotItems.Count; i++)
+        for (int i = 0; i < selectedSlotItems.Count && i < listDecorationSlots.Count; i++)
         {
             UpdateProgressSlotData(i, selectedSlotItems[i] - 1);
         }

@@ -55,11 +55,8 @@ public class EpisodeProgressInfo
 
     public EpisodeProgressInfo(int nSlotCount)
     {
-        // Holds one entry, -1. The capacity argument adds no entries.
-        selectedSlotItems = new List<int>(nSlotCount)
-        {
-            -1
-        };
+        // Holds one entry, -1, for each slot.
+        selectedSlotItems = new List<int>(System.Linq.Enumerable.Repeat(-1, nSlotCount));
     }
 
     public void UpdateSlotItem(int nSlotNo, int idx)
@@ -169,8 +166,8 @@ public class EpisodeProgressContainer : DataContainerBase
     }
 
     /// <summary>
-    /// Tries the next sub number (+1) before +10. From 10023 it moves to 10024 if that exists, else
-    /// 10033. lastEpisodeCode follows it, which widens IsAbleToEnter.
+    /// Tries the next sub number (+1) before the next episode's first sub. From 10023 it moves to
+    /// 10024 if that exists, else 10031. lastEpisodeCode follows it, which widens IsAbleToEnter.
     /// </summary>
     public bool MoveToNextEpisode()
     {
@@ -184,9 +181,9 @@ public class EpisodeProgressContainer : DataContainerBase
         {
             currentEpisodeCode += 1;
         }
-        else if (dicEpisodeProgressInfo.ContainsKey(currentEpisodeCode + 10))
+        else if (dicEpisodeProgressInfo.ContainsKey(GlobalFunctions.GetEpisodeCode(currentEpisodeNo + 1, 1)))
         {
-            currentEpisodeCode += 10;
+            currentEpisodeCode = GlobalFunctions.GetEpisodeCode(currentEpisodeNo + 1, 1);
         }
         else
         {

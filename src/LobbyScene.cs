@@ -154,6 +154,9 @@ public class LobbyScene : MonoBehaviour
 
 	void OnLoadComplete(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp)
 	{
+		if (resp == null)
+			return;
+
 		JSONObject json = new JSONObject(resp.DataAsText);
 		LevelData myStruct = JsonUtility.FromJson<LevelData>(json[0]["result"].ToString());
 

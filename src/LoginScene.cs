@@ -167,6 +167,9 @@ public class LoginScene : TGFMonoBehaviour
             adID = advertisingId;
             Ready(LoginReadyFlag.ADIDLoaded);
         };
-        Application.RequestAdvertisingIdentifierAsync(callback);
+        if (Application.RequestAdvertisingIdentifierAsync(callback) == false)
+        {
+            Ready(LoginReadyFlag.ADIDLoaded);
+        }
     }
 }

@@ -57,7 +57,7 @@ public class PopupTween : MonoBehaviour
 
         // UITop is reset here to a thin horizontal strip (2.5% height) so it opens like the
         // background, overriding its earlier 1% scale.
-        if (UITop != null) UITop.transform.localScale = new Vector3(0.025f, 1f, 0.1f);
+        if (UITop != null) UITop.transform.localScale = new Vector3(1f, 0.025f, 0.1f);
         if (UITop != null) UITop.transform.DOScale(1f, 0.08f).SetEase(Ease.Linear);
         if (CharFemale != null) CharFemale.transform.DOLocalMoveY(425f, 0.4f).SetEase(Ease.OutCirc);
         // The male character starts 0.08 s after the female, and UiMid and UIBot follow at 0.05 s

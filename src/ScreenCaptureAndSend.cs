@@ -17,6 +17,7 @@ public class ScreenCaptureAndSend : MonoBehaviour
         Texture2D texScreenshot = ScreenCapture.CaptureScreenshotAsTexture();
         // These bytes are JPG-encoded and are sent under the "screenshot" field.
         byte[] pngData = texScreenshot.EncodeToJPG();
+        Destroy(texScreenshot);
 
         // ##WebRequest : Create
         WWWForm form = new WWWForm();

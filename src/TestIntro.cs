@@ -83,6 +83,9 @@ public  class TestIntro : MonoBehaviour
 
     void OnLoadComplete(BestHTTP.HTTPRequest req, BestHTTP.HTTPResponse resp)
     {
+        if (resp == null)
+            return;
+
         Debug.Log(resp.DataAsText);
         JSONObject jsonObject = new JSONObject(resp.DataAsText);
         LevelData data = JsonUtility.FromJson<LevelData>(jsonObject[0]["result"].ToString());

@@ -85,6 +85,7 @@ public class UIBluePrintEffect : UIObjectBase
         goBlocker.SetActive(true);
         this.gameObject.SetActive(true);
 
+        _Front.DOKill();
         _Front.DOMove(Vector3.zero, OpenTweenTime);
 
         //단축키 등록

@@ -71,7 +71,7 @@ public class UICharacterSpeaking : UIObjectWithEffectBase
         }
         else
         {
-            messageBG.rotation = new Quaternion(0.0f, 180.0f, 0.0f, 1.0f);
+            messageBG.rotation = Quaternion.Euler(0.0f, 180.0f, 0.0f);
             characterImage.rectTransform.localPosition = characterLeftPos;
         }
 

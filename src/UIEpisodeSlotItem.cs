@@ -142,6 +142,7 @@ public class UIEpisodeSlotItem : UIObjectWithEffectBase
         }
         else
         {
+            decorationImage.enabled = true;
             decorationImage.SetNativeSize();
         }
 

@@ -30,10 +30,9 @@ public class UISlot_ItemSelectable : UISlotBase
         // Demolition slots skip browsing: they confirm at once with item 99 preselected.
         if (uiSlotItem.MySlotInfo.IsDemolitionSlot())
         {
-            // Runs before nLastSelectedIdx is set to 99, so this confirm uses the previously
-            // stored index.
-            OnSelectObject(999);
+            // nLastSelectedIdx is set to 99 first, so this confirm saves the demolition item.
             nLastSelectedIdx = 99;
+            OnSelectObject(999);
             uiSlotItem.SetSlotImage(99);
         }
         else

@@ -29,12 +29,12 @@ namespace CoverFlow
 
         public override void SetData(object data)
         {
-            // Sorting order is read on every SetData, before the base call, and is the baseline
-            // that CurrentFocused raises and restores.
-            defaultSortingOrder = myCanvas.sortingOrder;
             base.SetData(data);
             if (image == null)
             {
+                // Sorting order is read on the first SetData, before any focus, and is the
+                // baseline that CurrentFocused raises and restores.
+                defaultSortingOrder = myCanvas.sortingOrder;
                 image = GetComponent<Image>();
             }
 

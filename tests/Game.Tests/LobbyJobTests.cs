@@ -210,6 +210,17 @@ public class LobbyJobTests : IDisposable
     }
 
     [Fact]
+    public void ADemolitionSlotConfirmsAtOnceAndSavesTheDemolitionItem()
+    {
+        using var run = LobbyRun.AfterTutorial();
+        UnityEngine.Object.FindObjectOfType<UIEpisodeDataContainer>().mySlotList.Single(s => s.MySlotInfo.itemName == "Fence")
+            .MySlotInfo.slotCategory = (byte)SlotCategoryEnum.Demolition;
+        run.Decorate("Fence");
+        run.Do("wait 2", "click CutsceneNext", "wait 2");
+        Assert.Equal(100, DataManager.EpisodeProgress.CurrentEpisodeProgressInfo.GetSlotItemList()[0]);
+    }
+
+    [Fact]
     public void DecoratingEverySlotPlaysTheEpilogueGrantsTheRewardAndOpensTheNextEpisode()
     {
         using var run = LobbyRun.AfterTutorial();

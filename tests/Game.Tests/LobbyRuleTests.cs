@@ -108,4 +108,15 @@ public class LobbyRuleTests
         Assert.False(progress.MoveToNextEpisode());
         Assert.Equal(10012, progress.currentEpisodeCode);
     }
+
+    [Fact]
+    public void TheLastSubEpisodeLeadsToTheFirstSubOfTheNextEpisode()
+    {
+        Engine.Reset();
+        EpisodeProgressContainer progress = JsonUtility.FromJson<EpisodeProgressContainer>(
+            "{\"currentEpisodeCode\":10012,\"lastEpisodeCode\":10012,\"episodeProgressInfo\":[" +
+            "{\"episodeCode\":10011},{\"episodeCode\":10012},{\"episodeCode\":10021},{\"episodeCode\":10022}]}");
+        Assert.True(progress.MoveToNextEpisode());
+        Assert.Equal(10021, progress.currentEpisodeCode);
+    }
 }

@@ -140,6 +140,18 @@ public class NetworkTests
     }
 
     [Fact]
+    public void AnOfflineLobbyKeepsItsCachedLevelWhenTheDownloadFails()
+    {
+        var thrown = new System.Collections.Generic.List<string>();
+        using var run = new GameRun(withServer: false);
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text); };
+        run.ToLobby();
+        run.Do("wait 1");
+        Assert.Equal("_2_Lobby", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Empty(thrown);
+    }
+
+    [Fact]
     public void TheLevelCacheTakesALevelAtItsGidAndRefusesAGidBeyondTheList()
     {
         using var run = GameRun.AtLevel(1);
