@@ -69,7 +69,7 @@ public class BackButtonHandler : Singleton<BackButtonHandler>
         if (dele == null)
             return;
 
-        Action target = delegates.LastOrDefault(x => (x.Target == dele.Target) && (x.Target == dele.Target));
+        Action target = delegates.LastOrDefault(x => (x.Target == dele.Target) && (x.Method == dele.Method));
         if (target == null)
             return;
 

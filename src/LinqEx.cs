@@ -22,14 +22,16 @@ public static class LinqEx
         // instead of throwing.
         TSource savedItem = default(TSource);
         TCompare maxValue = default(TCompare);
+        bool isFirst = true;
 
         foreach (TSource current in source)
         {
             TCompare tmpValue = selector(current);
-            if (savedItem == null || tmpValue.CompareTo(maxValue) > 0)
+            if (isFirst || tmpValue.CompareTo(maxValue) > 0)
             {
                 maxValue = tmpValue;
                 savedItem = current;
+                isFirst = false;
             }
         }
 
@@ -51,14 +53,16 @@ public static class LinqEx
         // instead of throwing.
         TSource savedItem = default(TSource);
         TCompare minValue = default(TCompare);
+        bool isFirst = true;
 
         foreach(TSource current in source)
         {
             TCompare tmpValue = selector(current);
-            if(savedItem == null || tmpValue.CompareTo(minValue) < 0)
+            if(isFirst || tmpValue.CompareTo(minValue) < 0)
             {
                 minValue = tmpValue;
                 savedItem = current;
+                isFirst = false;
             }
         }
 

@@ -150,8 +150,8 @@ public class NetworkMessageFunctions : NetworkClient
 					Debug.LogError("Net_EpisodeProgressInfo_Result is null");
 				}
                 
-				Singleton<DataManager>.Instance.SetEpisodeDataFromServer(result.data);
-				onComplete(true);
+				Singleton<DataManager>.Instance.SetEpisodeDataFromServer(result?.data);
+				onComplete(result != null);
 			},
 			() =>
 			{
@@ -189,7 +189,7 @@ public class NetworkMessageFunctions : NetworkClient
         {
             Net_ResultBase result = JsonUtility.FromJson<Net_ResultBase>(resultData);
 
-            onComplete(true);
+            onComplete(result != null && result.result);
         },
         () =>
         {

@@ -170,6 +170,7 @@ public class ZipUtil : Singleton<ZipUtil> {
             {
                 result = www.downloadHandler.text;
             }
+            www.Dispose();
 
             callback(result);
         }

@@ -32,17 +32,16 @@ namespace NorlaNex
             {
                 return;
             }
-            // Only an object whose exact type is Exception is logged; any subclass such as
-            // NullReferenceException fails this check and is dropped.
-            if (args.ExceptionObject.GetType() != typeof(Exception))
+            // Only an Exception, or any subclass such as NullReferenceException, is logged.
+            if (!(args.ExceptionObject is Exception))
             {
                 return;
             }
 
             Exception ex = (Exception)args.ExceptionObject; // 예외 오브젝트 추출
             StackTrace st = new StackTrace(ex, true);      // 스택 추출
-            // Only the exception's type name is kept as the message, not its Message text.
-            string message = ex.GetType().ToString();
+            // The message is the exception's type name followed by its Message text.
+            string message = ex.GetType() + ": " + ex.Message;
             string stacktrace = st.ToString();
 
             CaptureLog(message, stacktrace, LogType.Exception);
@@ -78,7 +77,7 @@ namespace NorlaNex
                     SystemInfo.graphicsMemorySize,
                     "",
                     SystemInfo.maxTextureSize,
-                SceneManager.GetActiveScene().ToString(),
+                SceneManager.GetActiveScene().name,
                 Application.unityVersion);
                 builder.AppendLine();
                 Filelogger.ErrorLog(builder.ToString());

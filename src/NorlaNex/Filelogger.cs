@@ -111,8 +111,9 @@ namespace NorlaNex
             if (fileStream.Length > MaxFileSize)
             {
                 fileStream.Close();
-                // The full file is renamed to "<name>.max<N>" and a fresh empty file is started
-                // with the original name.
+                // The full file is renamed to "<name>.max<N>", N past any such file an earlier run
+                // left, and a fresh empty file is started with the original name.
+                while (File.Exists(PathForTempLogFile(String.Format("{0}.max{1}", fileName, maxFileCounter)))) maxFileCounter++;
                 File.Move(PathForTempLogFile(fileName), PathForTempLogFile(String.Format("{0}.max{1}", fileName, maxFileCounter++)));
                 fileStream = new FileStream(PathForTempLogFile(fileName), FileMode.Create, FileAccess.Write);
             }
@@ -139,6 +140,7 @@ namespace NorlaNex
             if (fileStream.Length > MaxFileSize)
             {
                 fileStream.Close();
+                while (File.Exists(PathForDocumentsFile(String.Format("{0}.max{1}", fileName, maxFileCounter)))) maxFileCounter++;
                 File.Move(PathForDocumentsFile(fileName), PathForDocumentsFile(String.Format("{0}.max{1}", fileName, maxFileCounter++)));
                 fileStream = new FileStream(PathForDocumentsFile(fileName), FileMode.Create, FileAccess.Write);
             }

@@ -81,10 +81,7 @@ namespace NorlaNex
 
 					mainController.nextSceneName = nextSceneName;
 
-					if (onFinish != null)
-					{
-						onFinishToLoad = onFinish;
-					}
+					onFinishToLoad = onFinish;
 				}
 			}
 		}

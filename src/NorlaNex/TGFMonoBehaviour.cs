@@ -32,16 +32,14 @@ namespace NorlaNex
 			this.sTag = sTag;
 
 			isLogEnabled = logEnable;
-			// Changes the global Unity logger, affecting every component that logs through it.
-			myLogger.logEnabled = isLogEnabled;
 		}
 
 		/// <summary>
-		/// These methods ignore isLogEnabled and depend only on the global logger flag.
+		/// These methods are silenced by this component's isLogEnabled.
 		/// </summary>
 		public void Log(string msg)
 		{
-			if (myLogger != null)
+			if (myLogger != null && isLogEnabled)
 			{
 				myLogger.Log(sTag, msg);
 			}
@@ -49,7 +47,7 @@ namespace NorlaNex
 
 		public void Log(string format, params object[] args)
 		{
-			if (myLogger != null)
+			if (myLogger != null && isLogEnabled)
 			{
 				myLogger.Log(sTag, string.Format(format, args));
 			}

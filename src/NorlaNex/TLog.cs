@@ -17,9 +17,6 @@ namespace NorlaNex
 			this.sTag = sTag;
 
 			isLogEnabled = logEnable;
-			// This sets logEnabled on the shared Unity logger, so a TLog built with false turns
-			// off all logging through Debug.unityLogger, not just this tag.
-			myLogger.logEnabled = isLogEnabled;
 		}
 
 		/// <summary>

@@ -35,6 +35,7 @@ namespace SRDebugger
         {
             string sign = (i < 0 ? "-" : "");
             double readable = (i < 0 ? -i : i);
+            i = (i < 0 ? -i : i);
             string suffix;
             if (i >= 0x1000000000000000) // Exabyte
             {

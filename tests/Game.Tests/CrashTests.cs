@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using NorlaNex;
 using UnityEngine;
 using Xunit;
 
@@ -24,5 +26,23 @@ public class CrashTests
         Assert.Contains(", Unity Version " + Application.unityVersion, log);
         Assert.DoesNotContain("a plain log", log);
         Assert.DoesNotContain("a warning", log);
+    }
+
+    [Fact]
+    public void AnUnhandledExceptionOfAnyKindAndAnErrorAfterAFullFileLeftBesideAnEarlierOneAreWritten()
+    {
+        using var run = new GameRun();
+        run.ToLobby();
+        string dir = Path.Combine(Application.temporaryCachePath, "Log");
+        typeof(CrashManager).GetMethod("onUncaughtExceptionHandler", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(UnityEngine.Object.FindObjectOfType<CrashManager>(), new object[] { null, new UnhandledExceptionEventArgs(new NullReferenceException(), true) });
+        Assert.Contains("System.NullReferenceException", File.ReadAllText(Path.Combine(dir, "error.txt")));
+
+        // A file set aside by an earlier run, and the error file full again.
+        File.WriteAllText(Path.Combine(dir, "error.txt.max0"), "earlier run");
+        using (FileStream full = File.OpenWrite(Path.Combine(dir, "error.txt"))) full.SetLength(20480001L);
+        Debug.LogError("crash test: after a full file");
+        Assert.Contains(" crash test: after a full file\n", File.ReadAllText(Path.Combine(dir, "error.txt")));
+        Assert.Equal("earlier run", File.ReadAllText(Path.Combine(dir, "error.txt.max0")));
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using NorlaNex.Popup;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -161,6 +162,38 @@ public class LobbyJobTests : IDisposable
         Assert.DoesNotContain("ConfirmButton", screen);
         Assert.StartsWith("slot Fence: IconActivated", LobbyRun.SlotLine(screen, "Fence"));
         Assert.DoesNotContain("popup", screen);
+    }
+
+    [Fact]
+    public void TheBackKeyRunsTheHandlerLeftWhenAnotherOfTheSameObjectIsRemoved()
+    {
+        using var run = LobbyRun.AfterTutorial();
+        string ran = "";
+        Action first = () => ran += "first", second = () => ran += "second";
+        BackButtonHandler.Instance.RegisterEvent(first);
+        BackButtonHandler.Instance.RegisterEvent(second);
+        BackButtonHandler.Instance.RemoveEvent(first);
+        run.Do("key escape");
+        Assert.Equal("second", ran);
+    }
+
+    [Fact]
+    public void APopupShownWhileAnotherAnimatesOutKeepsTheBackgroundAndPlaysInOnce()
+    {
+        using var run = LobbyRun.AfterTutorial();
+        // The options closed and the level start tapped within the 0.2 s the options take to go out.
+        run.Do("click OptionButton", "wait 1");
+        PopupManager.Instance.GetActivePopup().Close();
+        UnityEngine.Object.FindObjectOfType<LobbyScene>().OnLevelStart();
+        Assert.Contains("popup LevelStartPopup", run.Do("wait 1"));
+        Assert.True(PopupLibrary.Instance.PopupBackground.enabled);
+        Assert.True(PopupManager.Instance.AreThereActivePopups);
+
+        // Two shown in one frame: the first goes out at once, the second plays in once, fully in after 0.3 s.
+        PopupManager.Instance.ShowPopup(PopupLibrary.Instance.OptionPopup);
+        GameObject shown = PopupManager.Instance.ShowPopup(PopupLibrary.Instance.OptionPopup);
+        run.Do("wait 0.4");
+        Assert.All(shown.GetComponentsInChildren<Collider2D>(true), c => Assert.True(c.enabled));
     }
 
     [Fact]

@@ -23,4 +23,21 @@ public class StartTests
         run.ToLobby();
         Assert.Equal("_2_Lobby", SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void ASceneSwitchWithoutACallbackDoesNotCallTheOneOfAnEarlierSwitch()
+    {
+        using var run = new GameRun();
+        run.ToLobby();
+        int calls = 0;
+        NorlaNex.SceneController.SwitchScene(EnumSceneNames._1_Login, progress => calls++);
+        run.Do("wait 3");
+        Assert.Equal("_1_Login", SceneManager.GetActiveScene().name);
+        Assert.NotEqual(0, calls);
+
+        calls = 0;
+        run.Do("click StartButton", "wait 2");
+        Assert.Equal("_2_Lobby", SceneManager.GetActiveScene().name);
+        Assert.Equal(0, calls);
+    }
 }

@@ -105,10 +105,11 @@ namespace NorlaNex.Popup
             }
             else
             {
-                // The new popup plays in only after the previous one has finished animating out.
+                // The new popup plays in only after the previous one has finished animating out, and
+                // only if it is still the current one.
                 hidePreviousTween.OnComplete(() =>
                 {
-                    _currentPopup.PlayPopupInAnimation();
+                    if (_currentPopup == popup) popup.PlayPopupInAnimation();
                 });
             }
             return newPopup;
@@ -138,14 +139,14 @@ namespace NorlaNex.Popup
 
             killTween.OnComplete(() =>
             {
-                if (_popups.Count <= 0)
+                if (_popups.Count <= 0 && _currentPopup == null)
                 {
                     AreThereActivePopups = false;
                 }
 
-                // The background is hidden on every close and shown again below if another popup
-                // is popped.
-                PopupLibrary.Instance.HidePopupBackground();
+                // The background is hidden on every close unless a popup was shown during the
+                // animation, and shown again below if another popup is popped.
+                if (_currentPopup == null) PopupLibrary.Instance.HidePopupBackground();
                 popup.OnPopupClosed();
                 UnityEngine.Object.Destroy(popup.gameObject);
                 // Skipped if something became current during the animation, so a popup on the
