@@ -6,7 +6,7 @@ public class BezierMoveTween : MonoBehaviour
     public virtual void PlayBezier(Vector3 @from, Vector3 to, float height, float duration, System.Action onComplete = null, float midRate = 0.5f, bool isLeft = true)
     {
         // With midRate 0.5 this is the midpoint between the two ends.
-        var mid = (to + @from) * midRate;
+        var mid = @from + (to - @from) * midRate;
         var rotation = Quaternion.Euler(0f, 0, 90f);
         var dir = isLeft ? (to - mid).normalized * height
             : (mid - to).normalized * height;

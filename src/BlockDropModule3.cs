@@ -432,7 +432,7 @@ public class BlockDropModule3
         {
             forX = x - xAxis;
         }
-        float height = Mathf.Sqrt(Mathf.Abs(GameDefine.BLOCK_DROP_DISTANCE - forX * forX));
+        float height = Mathf.Sqrt(Mathf.Abs(GameDefine.BLOCK_DROP_DISTANCE * GameDefine.BLOCK_DROP_DISTANCE - forX * forX));
        
         if(float.IsNaN(height)) 
         {

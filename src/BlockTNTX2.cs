@@ -16,6 +16,7 @@ public class BlockTNTX2 : BlockMix, IDiggingBlock
         base.ShowFromPool();
 
         _isDropEnable = false;
+        _isDiggingBoom = false;
     }
 
     public override void Run()
@@ -72,6 +73,7 @@ public class BlockTNTX2 : BlockMix, IDiggingBlock
         var matchingCode = "Block_TActionB2_" + Matching_Code;
 
         GameObjectUtil.SetParentWithZeroPos(effecTransform, transform);
+        _diggingEffect = effecTransform.gameObject;
 
         effector.Play(matchingCode);
     }

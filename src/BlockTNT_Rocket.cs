@@ -365,8 +365,7 @@ public class BlockTNT_Rocket : BlockMix
 
         var oriSlot = mapManager.getTileSlot(pCol, pRow);
 
-        // findFirstRow is not reset before the second arm, so a splash tile found in the upward
-        // arm stops the downward arm from looking for its own.
+        // findFirstRow is reset before the second arm, so each arm looks for its own splash tile.
         var findFirstRow = false;
         if (MapDataManager.IsInBoard(pCol, pRow) && mapManager.IsSplashTile(oriSlot))
         {
@@ -414,6 +413,7 @@ public class BlockTNT_Rocket : BlockMix
 
         curRow = pRow + 2;
         delayTime = 0f;
+        findFirstRow = false;
 
         if (MapDataManager.IsInBoard(pCol, pRow) && mapManager.IsSplashTile(oriSlot))
         {
@@ -517,6 +517,7 @@ public class BlockTNT_Rocket : BlockMix
 
         curCol = pCol - 2;
         delayTime = 0f;
+        findFirstRow = false;
 
         if (MapDataManager.IsInBoard(pCol, pRow) && mapManager.IsSplashTile(oriSlot))
         {

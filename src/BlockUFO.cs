@@ -261,6 +261,7 @@ public class BlockUFO : SpecialBlock
         {
             // The hidden ready effect is returned here because placement will never play it.
             Singleton<EffectFactory>.Instance.ReturnEffect(_placeEffect.gameObject);
+            _placeEffect = null;
             ForceAttack();
             return true;
         }

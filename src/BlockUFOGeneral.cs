@@ -37,7 +37,7 @@ public class BlockUFOGeneral : BlockUFOMix
             slot.OnDamageBy(this);
             count++;
             // The piece is destroyed once, right after the last target is damaged. With no targets
-            // it is never destroyed here.
+            // it is destroyed after the loop.
             if(count == targetSlots.Count)
             {
                 DestroyFromTile();
@@ -47,6 +47,10 @@ public class BlockUFOGeneral : BlockUFOMix
             {
                 slot.AddSplashTile();
             }
+        }
+        if(targetSlots.Count == 0)
+        {
+            DestroyFromTile();
         }
     }
 

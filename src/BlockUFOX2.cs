@@ -100,9 +100,9 @@ public class BlockUFOX2 : BlockMix
             }
         }
 
-        // The return uses the largest delay. Its timer has the same due time as the last wave, so
-        // the order between them depends on the timer scheduling.
-        Observable.Timer(System.TimeSpan.FromSeconds(maxKeySeconds)).Subscribe(_ =>
+        // The return waits one step past the largest delay, so it always comes after the last
+        // wave.
+        Observable.Timer(System.TimeSpan.FromSeconds(maxKeySeconds + 0.01f)).Subscribe(_ =>
         {
             ReturnThis();
         }).AddTo(this);

@@ -141,10 +141,13 @@ public class BlockUFO_Rocket : BlockUFOMix
                                 GameDefine.WILD_LINE_EFFECT_DURATION - 0.05f, 
                                 1.0f, 
                                 () => {
-									// Unlike the arrive effect, rocket creation here has no
-									// on-board check at arrival.
-									this.CreateTheRocket( targetBlock );
-									this.CreateLineArriveEffect( targetBlock );
+									// Rechecked on arrival because the target may have been
+									// removed while the line was travelling.
+									if ( targetBlock.col > -1 )
+									{
+										this.CreateTheRocket( targetBlock );
+										this.CreateLineArriveEffect( targetBlock );
+									}
                                 }
                             );
             _lineEffects.Add( lineEffect.gameObject );

@@ -142,10 +142,14 @@ public class BlockUFO_TNT : BlockUFOMix
                 1,
                 () =>
                 {
-                    // The TNT replaces the target only when the line arrives. The arrive effect is
-                    // then parented to the old block's transform.
-                    CreatTheTNT(targetBlock);
-                    CreateLineArriveEffect(targetBlock);
+                    // The TNT replaces the target only when the line arrives, and only if the
+                    // target is still on the board. The arrive effect is then parented to the old
+                    // block's transform.
+                    if (targetBlock.col > -1)
+                    {
+                        CreatTheTNT(targetBlock);
+                        CreateLineArriveEffect(targetBlock);
+                    }
                 }
                 );
             _lineEffects.Add(lineEffect.gameObject);

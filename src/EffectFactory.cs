@@ -72,10 +72,11 @@ public class EffectFactory : Singleton<EffectFactory>
 
     public void LevelFinish()
     {
-        // This returns each effect to the pool but leaves the tracking list unchanged.
+        // This returns each effect to the pool and empties the tracking list.
         foreach (var effect in _activatedEffect)
         {
             _poolManager.ReturnEffect(effect);
         }
+        _activatedEffect.Clear();
     }
 }

@@ -103,8 +103,7 @@ public static class GameDefine
     public const int CURRENT_MAX_ROW = MAX_ROW - 1;
     public const float TILE_COL_INTERVAL = 1f;
     public const float TILE_ROW_INTERVAL = 1f;
-    // Blocks closer than this collide. It is also used as a squared distance
-    // (Sqrt(BLOCK_DROP_DISTANCE - x*x)), which agrees only at one cell.
+    // Blocks closer than this collide.
     public const float BLOCK_DROP_DISTANCE = 1f;
     public const float DROP_SPEED = 10f;
 

@@ -94,12 +94,13 @@ public class TileSplashEffectControl : MonoBehaviour {
     {
         _tileSplash.ShowIcon();
 
-        // Effects go back to the pool, but _createdEffects is not emptied here, so later plays
-        // keep adding to the same list.
+        // Effects go back to the pool, and _createdEffects is emptied so a later play returns
+        // only its own.
         foreach(GameObject effect in _createdEffects)
         {
             Singleton<EffectFactory>.Instance.ReturnEffect(effect);
         }
+        _createdEffects.Clear();
     }
 
 

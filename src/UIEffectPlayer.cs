@@ -80,6 +80,7 @@ public class UIEffectPlayer : MonoBehaviour
         if (particle.isPlaying)
         {
             StopEffect();
+            return;
         }
 
         DoRecycle();

@@ -16,7 +16,7 @@ public class WaveExplosionPostProcessing : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetMouseButton(0))
+        if (Input.GetMouseButtonDown(0))
         {
             this.radius = -0.2f;
             StartCoroutine(this.COPlay(Input.mousePosition));

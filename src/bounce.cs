@@ -4,7 +4,7 @@ public class Bounce : MonoBehaviour
 {
     private float speed;
 
-    private float acc = 0.05f;
+    private float acc = 3f;
 
     private float velocity;
 
@@ -20,7 +20,7 @@ public class Bounce : MonoBehaviour
         newPos.y = newPos.y + velocity * Time.deltaTime * -1;
         transform.localPosition = newPos;
 
-        velocity += acc;
+        velocity += acc * Time.deltaTime;
 
         if (transform.localPosition.y <= -3f && velocity > 0)
         {

@@ -199,6 +199,69 @@ public class SpecialBlockTests
         }
     }
 
+    // A double TNT's digging effect goes back to the pool with its second blast; the piece, taken
+    // from the pool again and set off, digs as the first time.
+    [Fact]
+    public void DoubleTntReturnsItsDiggingEffectAndDigsAgainWhenReused()
+    {
+        using var run = InLevel(9);
+        run.Do("tap 4 7", "tap 3 7", "wait 1.5");
+        var first = Assert.IsType<BlockTNTX2>(At(3, 7));
+        Transform digging = first.transform.Find("FX_Block_TActionB");
+        run.Do("wait 5");
+        Assert.True(first.IsReturnedPool);
+        Assert.False(digging.gameObject.activeSelf);
+
+        var factory = Singleton<BlockFactory>.Instance;
+        Block again;
+        while (!ReferenceEquals(again = factory.GetBlock(GameDefine.TNTX2), first)) factory.ReturnBlock(again);
+        Slot(4, 4).ChangeBlock(first);
+        first.Run();
+        run.Do("wait 0.5");
+        Assert.NotNull(first.getConnectedSlot());
+    }
+
+    // In splash mode a rocket + TNT mix on an unpainted cell paints past the first painted cell
+    // of each arm of its sweep: the left arm of its row after the right, the upper arm of its
+    // column after the lower.
+    [Fact]
+    public void RocketTntMixInSplashModePaintsEachArmOfItsSweep()
+    {
+        using var run = AtLevel(14);
+        LevelData level = DataManager.LevelData.GetLevelData(14);
+        level.game_mode = GameDefine.SPLASH_MODE;
+        level.goal_data = "tsp_70";
+        level.tile = "7_4_tsp/1_4_tsp/4_1_tsp/4_7_tsp";
+        level.block_data = string.Join("/", from col in Enumerable.Range(0, 9) from row in Enumerable.Range(0, 9)
+            select (col, row) == (4, 4) ? "R0b1" : (col, row) == (4, 5) ? "Tb2" : HintTests.Pattern(col, row));
+        run.ToLevel();
+        run.Do("tap 4 5", "tap 4 4", "wait 3");
+
+        Assert.True(Slot(8, 4).IsSplashTile && Slot(4, 0).IsSplashTile);
+        Assert.True(Slot(0, 4).IsSplashTile, "left arm");
+        Assert.True(Slot(4, 8).IsSplashTile, "upper arm");
+    }
+
+    // A target taken off the board while the UFO's line flies to it is passed over.
+    [Theory]
+    [InlineData(0, 3, 1, 3, 2, 8)] // UFO + rocket of b4; the b4 at (2,8) is its first target
+    [InlineData(6, 3, 7, 3, 4, 8)] // UFO + TNT of b1; the b1 at (4,8)
+    public void UfoMixPassesOverATargetTakenWhileItsLineFlies(int c1, int r1, int c2, int r2, int tc, int tr)
+    {
+        var thrown = new List<string>();
+        Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception) thrown.Add(text); };
+        using var run = InLevel(9);
+        Application.logMessageReceived += onLog;
+        run.Do($"tap {c1} {r1}", $"tap {c2} {r2}", "wait 0.8");
+        Block target = At(tc, tr);
+        target.OnMatching();
+        Assert.True(target.IsReturnedPool);
+        run.Do("wait 3");
+        Application.logMessageReceived -= onLog;
+
+        Assert.Empty(thrown);
+    }
+
     // A UFO swapped with a special turns every block of the special's colour into that special and
     // sets them off; two UFOs hit every cell (a UFO takes no damage, so those stay).
     [Theory]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 using static GameRun;
 
@@ -59,6 +60,26 @@ public class SpecialRuleTests
         Singleton<IngameDataStorage>.Instance.goalBlocks.Clear();
         TileSlot third = Launch();
         Assert.Equal(GameDefine.BLOCK_CUSHION, third.code);
+    }
+
+    // BlockUFO: placed on a cell a flamingo holds, a UFO sets off at once; the ready effect it had
+    // made goes back to the pool and stays there.
+    [Fact]
+    public void UfoPlacedOnAFlamingoLeavesItsReadyEffectInThePool()
+    {
+        using var run = InLevel(12);
+        Assert.IsType<BlockFlamingo>(At(4, 3));
+        var ufo = (BlockUFO)Singleton<BlockFactory>.Instance.GetBlock(GameDefine.UFO);
+        ufo.SetMatchingCode("b1");
+        ufo.gameObject.SetActive(false);
+        ufo.col = 4;
+        ufo.row = 3;
+        ufo.PlayPlaceReadyEffect();
+        Transform ready = Slot(4, 3).transform.Find("FX_Block_W");
+        ufo.PlaceOnBoard();
+        run.Do("wait 3");
+
+        Assert.False(ready.gameObject.activeSelf);
     }
 
     // MixBlockSpawner: whichever of the two was moved, the mix of a UFO and a special takes the
