@@ -35,11 +35,18 @@ public class BlockSpawner : MonoBehaviour
 
     Vector3 initPos;
 
+    protected System.Action<int> _flamingoListener;
+
     void Start()
     {
         _blockFactory = Singleton<BlockFactory>.Instance;
         InitBlockCreationPro();
         AddObserver();
+    }
+
+    void OnDestroy()
+    {
+        SignalManager<int>.RemoveListener(SIGNAL_START_CREATE_FLAMINGO, _flamingoListener);
     }
 
     void AddObserver()
@@ -49,7 +56,7 @@ public class BlockSpawner : MonoBehaviour
         // are cleared.
         if (Singleton<IngameDataStorage>.Instance.IsBringDownMode)
         {
-            SignalManager<int>.AddListener(SIGNAL_START_CREATE_FLAMINGO , (int col) =>
+            SignalManager<int>.AddListener(SIGNAL_START_CREATE_FLAMINGO , _flamingoListener = (int col) =>
             {
                 if(col == _col)
                 qg = true;
@@ -280,7 +287,7 @@ public class BlockSpawner : MonoBehaviour
     }
     
     /// <summary>
-    /// Weighted pick. Weights of 30 and 70 give a total of 100; a roll of 30 or less selects the
+    /// Weighted pick. Weights of 30 and 70 give a total of 100; a roll of 0 to 29 selects the
     /// first code. Without a match it falls back to a uniform random entry.
     /// </summary>
     public string GetBlockCodeByPercent()
@@ -294,7 +301,7 @@ public class BlockSpawner : MonoBehaviour
         {
             currentSum += _blockDropPercents[i].percentage;
 
-            if (rand <= currentSum)
+            if (rand < currentSum)
             {
                 blockCode = _blockDropPercents[i].code;
                 return blockCode;

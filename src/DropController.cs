@@ -173,9 +173,11 @@ public class DropController : Singleton<DropController>, IController, IFlowContr
         if(_standbySpecialBlocks.Count > 0) {
             AudioController.Play("pm_sfx_in_blcok_common_recreation");
         }
+        // The delayed clear takes only this batch, so a special queued meanwhile is still placed.
+        var placedBlocks = new List<SpecialBlock>(_standbySpecialBlocks);
         _standbySpecialBlocks.Clear();
         Observable.Timer(System.TimeSpan.FromSeconds(0.7f)).Subscribe( _ => {
-            _standbySpecialBlocks.Clear();
+            _standbySpecialBlocks.RemoveAll(placedBlocks.Contains);
         });
     }
 

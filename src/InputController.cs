@@ -344,17 +344,17 @@ public class InputController : MonoBehaviour, IController
 		int col = targetTile.col;
 		int row = targetTile.row;
 
-		// Degree bands map to one neighbour each: 46 to 135 steps col up, 136 to 225 row down, 226
-		// to 315 col down, and anything else, including fractions between bands, steps row up.
+		// Degree bands map to one neighbour each: 46 to 135 steps col up, above 135 to 225 row down,
+		// above 225 to 315 col down, and anything else steps row up.
 		if (MathUtil.IsRange(46, 135, degree))
 		{
 			col = col + 1;
 		}
-		else if (MathUtil.IsRange(136, 225, degree))
+		else if (MathUtil.IsRange(135, 225, degree))
 		{
 			row -= 1;
 		}
-		else if (MathUtil.IsRange(226, 315, degree))
+		else if (MathUtil.IsRange(225, 315, degree))
 		{
 			col -= 1;
 		}

@@ -350,7 +350,7 @@ public class MatchingController : MonoBehaviour, IController, IFlowController {
 
                 //2x2에서 플레이어가 가로,세로방향에 있는 블록과 함께 매칭한 경우, 경우에 따라서는 이번 턴에 잡블록 삭제가 되는 경우가 있어
                 //주변 타일만 검사해서 추가한다
-                for (int k = 0; k < _matchingSlots.Count; k++)
+                for (int k = 0; k < tagSlots.Count; k++)
                 {
                     TileSlot compTile = _matchingSlots[k];
                     foreach (TileSlot m4Tile in _mapDataManager.getTileSlot4Dir(compTile))

@@ -420,7 +420,7 @@ public class MixBlockSpawner : MonoBehaviour, IController, IFlowController
         targetSlot.disconnectBlock();
 
         feedSlot.OnMatching();
-        firstSlot.OnMatching();
+        targetSlot.OnMatching();
 
         feedSlot.LockByTime(1.5f);
         targetSlot.LockByTime(1.5f);

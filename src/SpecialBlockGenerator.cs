@@ -16,7 +16,7 @@ public class SpecialBlockGenerator : BlockSpawner
     {
        if(Singleton<IngameDataStorage>.Instance.IsBringDownMode)
         {
-            SignalManager<int>.AddListener(SIGNAL_START_CREATE_FLAMINGO, (col) =>
+            SignalManager<int>.AddListener(SIGNAL_START_CREATE_FLAMINGO, _flamingoListener = (col) =>
             {
                 if (col == _col)
                 {

@@ -255,6 +255,7 @@ public class TileSlot : EventDispatcherGeneric<TileSlot>
     {
         if (currentState == TILE_SLOT_STATE.SLEEP || currentState == TILE_SLOT_STATE.BLOCKING) return;
         this.currentState = TILE_SLOT_STATE.LOCK;
+        this.Lock_Duration = Mathf.Max(this.Lock_Duration, duration);
         if (TimeManager.Contain(this.name))
         {
             var origin = TimeManager.getRemainTime(this.name);

@@ -39,6 +39,23 @@ public class LevelPlayRulesTests
         Assert.Contains("input open", screen);
     }
 
+    // A 2x2 takes the cells of its colour next to the square, not the chain that goes on from them.
+    [Fact]
+    public void ASquareTakesItsNeighboursButNotTheChainBeyondThem()
+    {
+        char[][] board = LevelPlayTests.Board.Select(row => row.ToCharArray()).ToArray();
+        foreach (var (c, r) in new[] { (3, 0), (4, 0), (3, 1), (5, 1), (2, 1), (2, 2), (1, 2), (1, 3) })
+            board[8 - r][c] = '6';
+        using var run = GameRun.AtLevel(1);
+        DataManager.LevelData.UpdateLevelData(LevelPlayTests.Crafted(board.Select(r => new string(r)).ToArray(), "b1_20/b2_20/b3_20/b4_20/b5_20"));
+        run.ToLevel();
+
+        LevelPlayTests.Swap(run, (5, 1, 4, 1, "b6"));
+
+        // The square and (2,1) go; (2,2), (1,2) and (1,3) stay.
+        Assert.Equal(3, Singleton<MapDataManager>.Instance.GetAllSlots().Count(slot => slot.code == "b6"));
+    }
+
     // A level starts with its data's moves and goals; moves count down to zero and no further. Only a
     // goal code counts its goal down, to zero and no further; the level is won once every goal is at zero.
     [Fact]

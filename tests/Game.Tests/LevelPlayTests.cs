@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -164,6 +165,28 @@ public class LevelPlayTests
         Assert.Contains($"Goal{goal}Left: {storage.collectGoals[hit.colour]}\n", after);
         Assert.Contains($"Score: {score}\n", after);
         Assert.Contains("input open", after);
+    }
+
+    // A swipe is pressed on a block and dragged a cell's width; its angle (0 up, clockwise) picks
+    // the neighbour: just past the down-right and down-left diagonals, down and left.
+    [Theory]
+    [InlineData(135.5f, 4, 3)]
+    [InlineData(225.5f, 3, 4)]
+    public void ASwipeSwapsWithTheNeighbourItPointsAt(float degree, int col, int row)
+    {
+        using var run = GameRun.AtLevel(1);
+        run.ToLevel();
+        Block swiped = GameRun.At(4, 4);
+        Vector3 from = Camera.main.WorldToScreenPoint(GameRun.Slot(4, 4).transform.position);
+        float cell = Camera.main.WorldToScreenPoint(GameRun.Slot(5, 4).transform.position).x - from.x;
+        float rad = degree * MathF.PI / 180f;
+        Input.SetMousePosition(from);
+        Input.SetMouseButton(0, true);
+        Engine.Step();
+        Input.SetMousePosition(from + new Vector3(MathF.Sin(rad), MathF.Cos(rad), 0f) * cell);
+        Engine.Step();
+
+        Assert.Same(swiped, GameRun.At(col, row));
     }
 
     [Fact]

@@ -91,6 +91,31 @@ public class SpecialBlockTests
         Assert.Equal("b4", rocket.Matching_Code);
     }
 
+    // A special that a merge hands on just after the last ones were placed is placed as well, once
+    // the merge's locked cells open.
+    [Fact]
+    public void ASpecialReadyJustAfterOneWasPlacedIsPlacedToo()
+    {
+        using var run = InLevel(7);
+        SpecialBlock Ready(int col, int row)
+        {
+            var tnt = (SpecialBlock)Singleton<BlockFactory>.Instance.GetBlock(GameDefine.TNT);
+            tnt.SetMatchingCode("b6");
+            tnt.gameObject.SetActive(false);
+            (tnt.col, tnt.row) = (col, row);
+            DropController.Instance.AddPlaceReadySpecialBlock(tnt);
+            Singleton<GameManager>.Instance.executeLogic(LOGIC_SEQUENCE.DROP, default(ObserverData), false);
+            return tnt;
+        }
+        Ready(0, 0);
+        run.Do("wait 0.3");
+        var second = Ready(8, 8);
+        Slot(8, 8).LockByTime(0.5f);
+        run.Do("wait 2");
+
+        Assert.Same(second, At(8, 8));
+    }
+
     // Job 2 (level 8): set off by a swap, a rocket sweeps its whole column and shakes the board.
     [Fact]
     public void RocketSwappedIntoAMatchClearsItsColumnAndShakesTheBoard()
@@ -282,5 +307,18 @@ public class SpecialBlockTests
             Assert.All(targets, t => Assert.Contains((t.Item1, t.Item2, turnedInto), watch.Held));
         else
             watch.AllHit(notUfos);
+    }
+
+    // Both cells of a UFO mix take the hit of the match: the ice under the moved special's cell breaks.
+    [Fact]
+    public void UfoMovedOntoASpecialBreaksTheIceUnderTheSpecialsNewCell()
+    {
+        using var run = AtLevel(9);
+        DataManager.LevelData.GetLevelData(9).tile_cover_data += "/0_3_ti1";
+        run.ToLevel();
+        Assert.NotNull(Slot(0, 3).GetConnectedTileCover());
+        run.Do("tap 0 3", "tap 1 3");
+
+        Assert.Null(Slot(0, 3).GetConnectedTileCover());
     }
 }
