@@ -31,6 +31,7 @@ public class MapAppearAndDisAppearEffect : EventDispatcher
     private void CollectTargetSlotsByDistance(TileSlot standardSlot)
     {
         List<TileSlot> allSlots = Singleton<MapDataManager>.Instance.GetAllSlots();
+        _targetSlotList.Clear();
 
         foreach(TileSlot s in allSlots)
         {
