@@ -36,6 +36,9 @@ public class HintController : MonoBehaviour, IController
     // 힌트 이펙트 개체
     private List<GameObject> _hintEffects = new List<GameObject>();
 
+    // 힌트 펄스 시퀀스
+    private List<Sequence> _hintSequences = new List<Sequence>();
+
     // 커맨드를 문자열 연결하기 위한 유틸리티
     private StringBuilder _triggerBuilder = new StringBuilder();
 
@@ -598,6 +601,7 @@ public class HintController : MonoBehaviour, IController
             seq.Append(hintTarget.transform.DOScale(new Vector3(1, 1, 1), 0.2f));
             seq.Append(hintTarget.transform.DOScale(new Vector3(0.8f, 0.8f, 1), 0.2f));
             seq.Append(hintTarget.transform.DOScale(new Vector3(1, 1, 1), 0.2f));
+            _hintSequences.Add(seq);
         }
     }
 
@@ -614,6 +618,14 @@ public class HintController : MonoBehaviour, IController
         }
 
         _hintEffects.Clear();
+
+        // A pulse cut short is completed, so its block is back at full size.
+        foreach (var seq in _hintSequences)
+        {
+            seq.Kill(true);
+        }
+
+        _hintSequences.Clear();
     }
 
     private string GetTrigger(Block block)
