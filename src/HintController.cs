@@ -592,6 +592,7 @@ public class HintController : MonoBehaviour, IController
         _inputController.HideTouchEffect();
 
         _hintEffects.Clear();
+        _hintSequences.Clear();
 
         foreach (var hintTarget in hintTargets)
         {
