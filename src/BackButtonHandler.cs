@@ -60,8 +60,8 @@ public class BackButtonHandler : Singleton<BackButtonHandler>
     {
         if (delegates.Any())
         {
-            Action a = delegates.LastOrDefault();
-            delegates.Remove(a);
+            Action lastEvent = delegates.LastOrDefault();
+            delegates.Remove(lastEvent);
         }
     }
     public void RemoveEvent(Action dele)
@@ -79,10 +79,10 @@ public class BackButtonHandler : Singleton<BackButtonHandler>
     {
         while (delegates.Count > 0)
         {
-            Action a = delegates.LastOrDefault();
-            Debug.Log(a.ToString());
-            a.Invoke();
-            delegates.Remove(a);
+            Action lastEvent = delegates.LastOrDefault();
+            Debug.Log(lastEvent.ToString());
+            lastEvent.Invoke();
+            delegates.Remove(lastEvent);
         }
     }
     #endregion
@@ -118,9 +118,9 @@ public class BackButtonHandler : Singleton<BackButtonHandler>
 
                     if (delegates.Any())
                     {
-                        Action a = delegates.LastOrDefault();
-                        delegates.Remove(a);
-                        a.Invoke();
+                        Action lastEvent = delegates.LastOrDefault();
+                        delegates.Remove(lastEvent);
+                        lastEvent.Invoke();
 
                         yield return wait;
                         continue;
