@@ -87,13 +87,13 @@ public class LocalPushNotification : MonoBehaviour
 
         // Seconds left until 24 hours after registration: registered 10000 seconds ago gives 86400
         // - 10000 = 76400 seconds.
-        long elapsedTime = 86400 - (GlobalFunctions.ToUnixTime(DateTime.UtcNow) - DataManager.UserInfo.regDate);
+        long secondsLeftOfFirstDay = 86400 - (GlobalFunctions.ToUnixTime(DateTime.UtcNow) - DataManager.UserInfo.regDate);
 
         // A zero or negative result means the first 24 hours have passed, so the fallback delay of
         // 43200 seconds is used.
-        if (elapsedTime > 0)
+        if (secondsLeftOfFirstDay > 0)
         {
-            SetNewUserNotification((int)elapsedTime);
+            SetNewUserNotification((int)secondsLeftOfFirstDay);
         }
         else
         {
