@@ -122,8 +122,8 @@ namespace NorlaNex
             StreamWriter log = new StreamWriter(fileStream);
             // Each entry is prefixed with a millisecond timestamp, for example "20240131
             // 09:05:07.123 message".
-            string logTime = string.Format("{0} {1}", DateTime.Now.ToString("yyyyMMdd HH:mm:ss.fff"), logmsg);
-            log.WriteLine(logTime);
+            string logLine = string.Format("{0} {1}", DateTime.Now.ToString("yyyyMMdd HH:mm:ss.fff"), logmsg);
+            log.WriteLine(logLine);
             log.Close();
 
             fileStream.Close();
@@ -146,8 +146,8 @@ namespace NorlaNex
             }
 
             StreamWriter log = new StreamWriter(fileStream);
-            string logTime = string.Format("{0} {1}", DateTime.Now.ToString("yyyyMMdd HH:mm:ss.fff"), logmsg);
-            log.WriteLine(logTime);
+            string logLine = string.Format("{0} {1}", DateTime.Now.ToString("yyyyMMdd HH:mm:ss.fff"), logmsg);
+            log.WriteLine(logLine);
             log.Close();
 
             fileStream.Close();
