@@ -76,14 +76,14 @@ public class DataManager : Singleton<DataManager>
     /// </summary>
     public void InitAllData()
     {
-        LoadDataFromCache<GameLevelDataContainer>(false, "cacheLevelData.dat", (ret) =>
+        LoadDataFromCache<GameLevelDataContainer>(DefineValues.LevelDataCompression, DefineValues.DEF_LevelDataCacheFileName, (ret) =>
         {
             gameLevelData = ret;
 
             Ready(DataManagerReadyFlag.GameLevelData);
         });
 
-        LoadDataFromCache<UserInfoContainer>(false, "cacheUserInfo.dat", (ret) =>
+        LoadDataFromCache<UserInfoContainer>(DefineValues.UserInfoCompression, DefineValues.DEF_UserInfoCacheFileName, (ret) =>
         {
             userInfoContainer = ret;
 
@@ -99,14 +99,14 @@ public class DataManager : Singleton<DataManager>
             Ready(DataManagerReadyFlag.UserInfo);
         });
 
-        LoadDataFromCache<GameInfoContainer>(false, "cacheGameInfo.dat", (ret) =>
+        LoadDataFromCache<GameInfoContainer>(DefineValues.GameInfoCompression, DefineValues.DEF_GameInfoCacheFileName, (ret) =>
         {
             gameInfo = ret;
 
             Ready(DataManagerReadyFlag.GameInfo);
         });
 
-        LoadDataFromCache<EpisodeProgressContainer>(false, "cacheEpisodeProgress.dat", (ret) =>
+        LoadDataFromCache<EpisodeProgressContainer>(DefineValues.EpisodeProgressCompression, DefineValues.DEF_EpisodeProgressCacheFileName, (ret) =>
          {
              episodeProgress = ret;
 
@@ -172,7 +172,7 @@ public class DataManager : Singleton<DataManager>
 
     private void LoadDataFromCache<T>(bool isCompressed, string fileName, Action<T> callback)
     {
-        string pathToPersistentData = Path.Combine(Application.persistentDataPath, fileName).ToString();
+        string pathToPersistentData = Path.Combine(Application.persistentDataPath, fileName);
 
         string pathToLoad = string.Empty;
 
@@ -184,7 +184,7 @@ public class DataManager : Singleton<DataManager>
         }
         else
         {
-            pathToLoad = Path.Combine(Application.streamingAssetsPath, fileName).ToString();
+            pathToLoad = Path.Combine(Application.streamingAssetsPath, fileName);
         }
 
         if (isCompressed)
