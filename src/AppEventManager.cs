@@ -158,10 +158,10 @@ public static class AppEventManager
 
         // Example: counter 3 and step "Intro" give "03.Intro". D2 pads only to two digits, so from
         // 100 on, text sorting of STEP breaks.
-        string str = string.Format("{0:D2}.{1}", cutscentCounter, step);
+        string stepText = string.Format("{0:D2}.{1}", cutscentCounter, step);
 
         dicParam.Clear();
-        dicParam.Add("STEP", str);
+        dicParam.Add("STEP", stepText);
         dicParam.Add("PLAYER_UID", SystemInfo.deviceUniqueIdentifier);
         dicParam.Add("TIME_ELAPSED_SINCE_LAUNCH_IN_SECONDS", Mathf.RoundToInt(Time.realtimeSinceStartup));
         dicParam.Add("PLATFORM", Singleton<SettingValues>.Instance.DeviceType);

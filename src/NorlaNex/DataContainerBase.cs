@@ -30,16 +30,16 @@ namespace NorlaNex
 			// JsonUtility serializes the fields of the runtime subclass, so whatever a derived
 			// container declares as serializable is written; the NonSerialized log and file name
 			// stay out of the JSON.
-			string s = JsonUtility.ToJson(this);
+			string json = JsonUtility.ToJson(this);
 			if (compression) 
 			{
 				// With compression on, the file holds ZipUtil output of the UTF-8 JSON rather than
 				// plain text, so a reader must match this flag.
-				ZipUtil.CompressBytesToFile(Encoding.UTF8.GetBytes(s), filePath, 1);
+				ZipUtil.CompressBytesToFile(Encoding.UTF8.GetBytes(json), filePath, 1);
 			}
 			else
 			{
-				File.WriteAllText(filePath, s);
+				File.WriteAllText(filePath, json);
 			}
 		}
 	}
