@@ -28,7 +28,7 @@ namespace NorlaNex
 
 		// 싱글턴
 		private static SceneController mainController = null;
-		public static bool IsActivated { get { return mainController != (SceneController)null; } }
+		public static bool IsActivated { get { return mainController != null; } }
 		public static bool IsSwitching { get { return (mainController != null) && mainController.isSwitching == true; } }
 		public static EnumSceneNames ThisSceneName
 		{
