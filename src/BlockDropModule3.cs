@@ -283,8 +283,7 @@ public class BlockDropModule3
                     Vector3 dropBlockPos = _connectedBlock.transform.position;
                     if(MathUtil.GetDistance(blockPos,dropBlockPos) < GameDefine.BLOCK_DROP_DISTANCE)
                     {
-                        float xAxis = dropBlockPos.x;
-                        float height = GetHeight(xAxis, blockPos.x);
+                        float height = GetHeight(dropBlockPos.x, blockPos.x);
                         Vector2 pos = new Vector2(dropBlockPos.x, block.transform.position.y + height);
                         _connectedBlock.transform.position = pos;
                         velocity = 0;
@@ -340,10 +339,10 @@ public class BlockDropModule3
     /// </summary>
     bool CheckNextToBlocCollision()
     {
-        TileSlot rightDiaBlock = GetRightDiaBlock();
-        if (rightDiaBlock != null && !rightDiaBlock.IsEmpty())
+        TileSlot rightDiaSlot = GetRightDiaSlot();
+        if (rightDiaSlot != null && !rightDiaSlot.IsEmpty())
         {
-            Block rightTargetBlock = rightDiaBlock.getBlock();
+            Block rightTargetBlock = rightDiaSlot.getBlock();
             if (!IsBounceState(rightTargetBlock))
             {
                 if (CheckCollisionBlock(rightTargetBlock))
@@ -354,10 +353,10 @@ public class BlockDropModule3
             }
         }
 
-        TileSlot leftDiaBlock = GetLeftDiaBlock();
-        if (leftDiaBlock != null && !leftDiaBlock.IsEmpty())
+        TileSlot leftDiaSlot = GetLeftDiaSlot();
+        if (leftDiaSlot != null && !leftDiaSlot.IsEmpty())
         {
-            Block leftTargetBlock = leftDiaBlock.getBlock();
+            Block leftTargetBlock = leftDiaSlot.getBlock();
             if (!IsBounceState(leftTargetBlock))
             {
                 if (CheckCollisionBlock(leftTargetBlock))
@@ -370,7 +369,7 @@ public class BlockDropModule3
         return false;
     }
 
-    TileSlot GetRightDiaBlock()
+    TileSlot GetRightDiaSlot()
     {
         int col = _connectedBlock.col + 1;
         int row = _connectedBlock.row - 1;
@@ -378,7 +377,7 @@ public class BlockDropModule3
         return Singleton<MapDataManager>.Instance.getTileSlot(col, row);
     }
 
-    TileSlot GetLeftDiaBlock()
+    TileSlot GetLeftDiaSlot()
     {
         int col = _connectedBlock.col - 1;
         int row = _connectedBlock.row - 1;
@@ -390,8 +389,7 @@ public class BlockDropModule3
     {
         float xAxis = _connectedBlock.transform.position.x;
 
-        float x = xAxis;
-        float height = GetHeight(x, targetBlock.transform.position.x);
+        float height = GetHeight(xAxis, targetBlock.transform.position.x);
         Vector2 pos = new Vector2(xAxis, targetBlock.transform.position.y + height);
         _connectedBlock.transform.position = pos;
     }
@@ -419,20 +417,20 @@ public class BlockDropModule3
     /// Gives the vertical offset that keeps the two points at the drop distance for a given
     /// horizontal gap. The Abs keeps the square root from failing when the gap is larger.
     /// </summary>
-    float GetHeight(float xAxis, float x)
+    float GetHeight(float xAxis, float targetX)
     {
-        float forX = 0;
+        float gapX = 0;
         float xAbs = Mathf.Abs(xAxis);
-        float targetXAbs = Mathf.Abs(x);
+        float targetXAbs = Mathf.Abs(targetX);
         if (xAbs > targetXAbs)
         {
-            forX = xAxis - x;
+            gapX = xAxis - targetX;
         }
         else
         {
-            forX = x - xAxis;
+            gapX = targetX - xAxis;
         }
-        float height = Mathf.Sqrt(Mathf.Abs(GameDefine.BLOCK_DROP_DISTANCE * GameDefine.BLOCK_DROP_DISTANCE - forX * forX));
+        float height = Mathf.Sqrt(Mathf.Abs(GameDefine.BLOCK_DROP_DISTANCE * GameDefine.BLOCK_DROP_DISTANCE - gapX * gapX));
        
         if(float.IsNaN(height)) 
         {
