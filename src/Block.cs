@@ -277,7 +277,7 @@ public class Block  : EventDispatcher
 
     public BlockCover GetBlockCover()
     {
-        return _blockCover as BlockCover;
+        return _blockCover;
     }
 
     public void DisconnectBlockCover()
@@ -478,9 +478,9 @@ public class Block  : EventDispatcher
 
         // Grows to the max scale over 70% of the flight, then shrinks over the last 30%, and
         // resets to the original scale for pool reuse.
-        Sequence s = DOTween.Sequence();
-        s.Append(moveBlock.transform.DOScale(new Vector3(max_scale,max_scale,1), duration * 0.7f));
-        s.Append(moveBlock.transform.DOScale(new Vector3(scale, scale, 1), duration * 0.3f)).OnComplete(() =>
+        Sequence scaleSequence = DOTween.Sequence();
+        scaleSequence.Append(moveBlock.transform.DOScale(new Vector3(max_scale,max_scale,1), duration * 0.7f));
+        scaleSequence.Append(moveBlock.transform.DOScale(new Vector3(scale, scale, 1), duration * 0.3f)).OnComplete(() =>
         {
             moveBlock.transform.localScale = orgScale;
           
