@@ -46,9 +46,7 @@ public class BlockRocket : SpecialBlock
             // row rocket, e.g. a column rocket with code "3" uses "R0_3".
             iconName = iconName + "_" + _matching_code;
 
-            var sprite = specData.blockAtlas.GetSprite(iconName);
-
-            _icon.sprite = sprite;
+            _icon.sprite = specData.blockAtlas.GetSprite(iconName);
         }
     }
 
@@ -80,11 +78,11 @@ public class BlockRocket : SpecialBlock
                 _currentDirection = int.Parse(directionCode.ToString());
                 break;
             case 'r':
-                // Random.Range with int arguments excludes the upper bound, so i is 0 or 1. Here 0
-                // maps to ROW, the reverse of the '0' case above, which maps to COL.
-                int i = UnityEngine.Random.Range(0, 2);
-                _currentDirection = i;
-                _direction = i == 0 ? BLOCK_ROCKET_DIRECTION.ROW : BLOCK_ROCKET_DIRECTION.COL;
+                // Random.Range with int arguments excludes the upper bound, so randomDirection is 0
+                // or 1. Here 0 maps to ROW, the reverse of the '0' case above, which maps to COL.
+                int randomDirection = UnityEngine.Random.Range(0, 2);
+                _currentDirection = randomDirection;
+                _direction = randomDirection == 0 ? BLOCK_ROCKET_DIRECTION.ROW : BLOCK_ROCKET_DIRECTION.COL;
                 break;
         }
     }
@@ -131,7 +129,7 @@ public class BlockRocket : SpecialBlock
 
         // PlaceEffectComplete runs on a fixed 0.5 s timer rather than on effect completion, so a
         // longer animation still hands over at 0.5 s.
-        var d = Observable.Timer(System.TimeSpan.FromSeconds(0.5f)).Subscribe(_ => {
+        Observable.Timer(System.TimeSpan.FromSeconds(0.5f)).Subscribe(_ => {
             PlaceEffectComplete();
         });
 
@@ -157,7 +155,7 @@ public class BlockRocket : SpecialBlock
             DropController.Instance.DecreaseDropLockCount();
         });
 
-        var d = Observable.Timer(System.TimeSpan.FromSeconds(0.5f)).Subscribe(_ => {
+        Observable.Timer(System.TimeSpan.FromSeconds(0.5f)).Subscribe(_ => {
            PlaceEffectComplete();
         });
 
