@@ -89,7 +89,7 @@ public class BlockTNT : SpecialBlock, IDiggingBlock
             EffectFactory.Instance.ReturnEffect(effector.gameObject);
         });
 
-        var d = Observable.Timer(System.TimeSpan.FromSeconds(0.5f)).Subscribe(_ => {
+        Observable.Timer(System.TimeSpan.FromSeconds(0.5f)).Subscribe(_ => {
             PlaceEffectComplete();
         });
 
@@ -112,7 +112,7 @@ public class BlockTNT : SpecialBlock, IDiggingBlock
 
         // The hand-over timer here is 0.36 s, shorter than the 0.5 s used for start-item
         // placement.
-        var d = Observable.Timer(System.TimeSpan.FromSeconds(0.36f)).Subscribe(_ => {
+        Observable.Timer(System.TimeSpan.FromSeconds(0.36f)).Subscribe(_ => {
            PlaceEffectComplete();
         });
 
@@ -199,11 +199,10 @@ public class BlockTNT : SpecialBlock, IDiggingBlock
     public bool RunEnableState()
     {
         // The SUPER check is redundant; only IDLE passes.
-        bool result = (
+        return (
             currentState != BLOCK_STATE.SUPER
             && currentState == BLOCK_STATE.IDLE
             );
-        return result;
 
         
     }
@@ -327,12 +326,11 @@ public class BlockTNT : SpecialBlock, IDiggingBlock
         effector.AddOnCompleteListener(()=> {
             effector.RemoveListener();
 
-            string effectCommand2 = "Block_TActionB2_" + Matching_Code;
-            effector.Play(effectCommand2);
+            effector.Play("Block_TActionB2_" + Matching_Code);
         });
 
         effector.Play(effectCommand);
-        _diggingEffect = effector as Effector;
+        _diggingEffect = effector;
 
     }
 
