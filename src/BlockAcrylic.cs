@@ -35,8 +35,7 @@ public class BlockAcrylic : BlockCover, IMatchingAroundObs, IHPBlock
     /// </summary>
     public override void SetIcon(string spriteName)
     {
-        string iconName = GetNextSpriteName();
-        base.SetIcon(iconName);
+        base.SetIcon(GetNextSpriteName());
     }
 
     public void OnMatchingAround()

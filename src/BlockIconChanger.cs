@@ -10,7 +10,6 @@ public class BlockIconChanger : MonoBehaviour
     /// </summary>
     public void SetIcon(Block block)
     {
-        var c = block.GetIcon();
-        icon.sprite = c;
+        icon.sprite = block.GetIcon();
     }
 }

@@ -44,8 +44,7 @@ public class BlockPudding : BlockCover, IMatchingAroundObs, IHPBlock
     public override void SetIcon(string spriteName)
     {
         // The sprite name is rebuilt from code and HP, so any name passed in is discarded.
-        var nextSpriteName = GetNextSpriteName();
-        base.SetIcon(nextSpriteName);
+        base.SetIcon(GetNextSpriteName());
     }
 
     public void OnMatchingAround()

@@ -53,8 +53,7 @@ public class BlockRope : BlockCover, IMatchingDirectObs, IHPBlock
 
     public override void SetIcon(string spriteName)
     {
-        var nextSpriteName = GetNextSpriteName();
-        base.SetIcon(nextSpriteName);
+        base.SetIcon(GetNextSpriteName());
     }
 
     private void Damage()

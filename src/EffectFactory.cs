@@ -38,8 +38,7 @@ public class EffectFactory : Singleton<EffectFactory>
 
     public GameObject GetTestEffect()
     {
-        GameObject effect = GameObject.Instantiate(effectTestPrefab);
-        return effect;
+        return GameObject.Instantiate(effectTestPrefab);
     }
 
 
