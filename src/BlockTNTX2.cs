@@ -38,11 +38,11 @@ public class BlockTNTX2 : BlockMix, IDiggingBlock
         var effecTransform = Singleton<EffectFactory>.Instance.GetEffectByName("FX_Block_TxTAction");
         var effector = effecTransform.GetComponent<Effector>();
 
-        var matchingCode = "Block_TxTAction" + Matching_Code;
+        var effectCommand = "Block_TxTAction" + Matching_Code;
         var tSlot = Singleton<MapDataManager>.Instance.getTileSlot(col, row);
 
         GameObjectUtil.SetParentWithZeroPos(effecTransform, _connectedSlot.transform);
-        effector.Play(matchingCode);
+        effector.Play(effectCommand);
         effector.AddOnCompleteListener(() =>
         {
             effector.RemoveListener();
@@ -70,12 +70,12 @@ public class BlockTNTX2 : BlockMix, IDiggingBlock
         var effecTransform = Singleton<EffectFactory>.Instance.GetEffectByName("FX_Block_TActionB");
         var effector = effecTransform.GetComponent<Effector>();
 
-        var matchingCode = "Block_TActionB2_" + Matching_Code;
+        var effectCommand = "Block_TActionB2_" + Matching_Code;
 
         GameObjectUtil.SetParentWithZeroPos(effecTransform, transform);
         _diggingEffect = effecTransform.gameObject;
 
-        effector.Play(matchingCode);
+        effector.Play(effectCommand);
     }
 
     private void Die()

@@ -110,8 +110,8 @@ public class BlockTNT_Rocket : BlockMix
         GameObjectUtil.SetParentWithZeroPos(effectActionTransform, tSlot.transform);
 
         var effector = effectActionTransform.GetComponent<Effector>();
-        var matchingCode = "Block_RxTAction_" + Matching_Code;
-        effector.Play(matchingCode);
+        var effectCommand = "Block_RxTAction_" + Matching_Code;
+        effector.Play(effectCommand);
     }
 
     /// <summary>
@@ -122,12 +122,12 @@ public class BlockTNT_Rocket : BlockMix
     {
         var mapManager = Singleton<MapDataManager>.Instance;
         // The splash state of the centre is read once, before any neighbour takes damage.
-        var directionBlocks = mapManager.getAround8TileSlot(_connectedSlot);
+        var aroundSlots = mapManager.getAround8TileSlot(_connectedSlot);
         var isSplashSlot = mapManager.IsSplashTile(_connectedSlot);
 
-        for (var i = 0; i < directionBlocks.Count; i++)
+        for (var i = 0; i < aroundSlots.Count; i++)
         {
-            var aroundSlot = directionBlocks[i];
+            var aroundSlot = aroundSlots[i];
             aroundSlot.LockByTime(2.5f);
 
             var block = aroundSlot.getBlock();
