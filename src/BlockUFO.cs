@@ -212,13 +212,13 @@ public class BlockUFO : SpecialBlock
         var effectName = "FX_Block_W";
         var obj = Singleton<EffectFactory>.Instance.GetEffectByName(effectName);
         var tileSlot = Singleton<MapDataManager>.Instance.getTileSlot(col, row);
-        var _effector = obj.GetComponent<Effector>();
+        var effector = obj.GetComponent<Effector>();
         var trigger = "Block_W_" + Matching_Code + 'b';
         obj.SetParent(tileSlot.transform);
         obj.transform.localPosition = new Vector2(0,0);
-        _effector.AddOnCompleteListener(() => {
-            _effector.RemoveListener();
-            Singleton<EffectFactory>.Instance.ReturnEffect(_effector.gameObject);
+        effector.AddOnCompleteListener(() => {
+            effector.RemoveListener();
+            Singleton<EffectFactory>.Instance.ReturnEffect(effector.gameObject);
         });
         
         // The placement is marked complete after 0.5 s, without waiting for the effect to finish.
@@ -226,7 +226,7 @@ public class BlockUFO : SpecialBlock
                 PlaceEffectComplete();
             });
         
-        _effector.Play(trigger);
+        effector.Play(trigger);
         
     }
     
@@ -256,8 +256,8 @@ public class BlockUFO : SpecialBlock
 
     protected bool CheckIsThereFlamingo()
     {
-        var tile = Singleton<MapDataManager>.Instance.getTileSlot(col, row).getBlock();
-        if(tile is BlockFlamingo)
+        var block = Singleton<MapDataManager>.Instance.getTileSlot(col, row).getBlock();
+        if(block is BlockFlamingo)
         {
             // The hidden ready effect is returned here because placement will never play it.
             Singleton<EffectFactory>.Instance.ReturnEffect(_placeEffect.gameObject);
@@ -291,19 +291,19 @@ public class BlockUFO : SpecialBlock
         if(targetBlock.col > -1)
         {
             var obj = Singleton<EffectFactory>.Instance.GetEffectByName("FX_Block_WActionTail");
-            var effector = obj.GetComponent<Follower>();
-            var el = Singleton<MapDataManager>.Instance.getTileSlot(_lastCol, _lastRow);
-            if (GameObjectUtil.ISNull(el))
+            var follower = obj.GetComponent<Follower>();
+            var startSlot = Singleton<MapDataManager>.Instance.getTileSlot(_lastCol, _lastRow);
+            if (GameObjectUtil.ISNull(startSlot))
             {
-                // The log message says this must not be null. Execution still goes on and uses el
+                // The log message says this must not be null. Execution still goes on and uses startSlot
                 // below.
                 Debug.Log("null 이면 안됨");
             }
-            obj.SetParent(el.transform);
+            obj.SetParent(startSlot.transform);
             obj.localPosition = Vector2.zero;
             // The line travels for 0.05 s less than the full line duration, so the arrive effect
             // starts before the strike timer fires.
-            effector.SetTarget(el.transform, targetBlock.transform, GameDefine.WILD_LINE_EFFECT_DURATION - 0.05f,1.0f, () => {
+            follower.SetTarget(startSlot.transform, targetBlock.transform, GameDefine.WILD_LINE_EFFECT_DURATION - 0.05f,1.0f, () => {
                 CreateLineArriveEffect(targetBlock);    
             });
             _lineEffects.Add(obj.gameObject);
@@ -403,27 +403,27 @@ public class BlockUFO : SpecialBlock
         {
             for (var col = GameDefine.CURRENT_MIN_COL; col < maxCol; col++)
             {
-                var t = map.getTileSlot(col, row);
-                if (IsTarget(t))
+                var slot = map.getTileSlot(col, row);
+                if (IsTarget(slot))
                 {
-                    _targetBlocks.Add(t.getBlock());
+                    _targetBlocks.Add(slot.getBlock());
                 }
             }
         }
     }
-    private bool IsTarget(TileSlot t)
+    private bool IsTarget(TileSlot slot)
     {
         // A tile counts as a target only if it is non-null, non-empty, has a colour code equal to
         // this block's code, and holds a matching block.
-        if(GameObjectUtil.ISNull(t) || t.IsEmpty() || string.IsNullOrEmpty(t.Matching_code))
+        if(GameObjectUtil.ISNull(slot) || slot.IsEmpty() || string.IsNullOrEmpty(slot.Matching_code))
         {
             return false;
         }
-        if(!t.Matching_code.Equals(_matching_code))
+        if(!slot.Matching_code.Equals(_matching_code))
         {
             return false;
         }
-        if(!t.getBlock().IsMatchingBlock)
+        if(!slot.getBlock().IsMatchingBlock)
         {
             return false;
         }
