@@ -47,14 +47,14 @@ public class BlockUFO_Boomerang : BlockUFOMix
 	void CreateVibrateEffect()
 	{		
 		TileSlot connetedSlot = Singleton<MapDataManager>.Instance.getTileSlot( col, row );
-		Transform _eBoom = Singleton<EffectFactory>.Instance.GetEffectByName("FX_Block_W");
-		GameObjectUtil.SetParentWithZeroPos( _eBoom, connetedSlot.transform );
-		Effector _eff = _eBoom.GetComponent<Effector>();
+		Transform effectTransform = Singleton<EffectFactory>.Instance.GetEffectByName("FX_Block_W");
+		GameObjectUtil.SetParentWithZeroPos( effectTransform, connetedSlot.transform );
+		Effector effector = effectTransform.GetComponent<Effector>();
 		// Play is deferred one frame after the pooled effect is parented.
 		Observable.TimerFrame(1).Subscribe(_ => {
-			_eff.Play("Block_Wa");
+			effector.Play("Block_Wa");
 		});
-		_vibrateEffect = _eff;
+		_vibrateEffect = effector;
 
 		AudioController.Play( "pm_sfx_in_wild_loop" );
 	}
@@ -131,12 +131,12 @@ public class BlockUFO_Boomerang : BlockUFOMix
 	{
 		if ( targetBlock.col != -1 )
 		{
-			Transform _eBoomAction = Singleton<EffectFactory>.Instance.GetEffectByName("FX_Block_WActionBIlde");
-			GameObjectUtil.SetParentWithZeroPos( _eBoomAction, targetBlock.transform );
-			Effector _effAction = _eBoomAction.GetComponent<Effector>();
+			Transform arriveEffect = Singleton<EffectFactory>.Instance.GetEffectByName("FX_Block_WActionBIlde");
+			GameObjectUtil.SetParentWithZeroPos( arriveEffect, targetBlock.transform );
+			Effector effector = arriveEffect.GetComponent<Effector>();
 			string trigger = GetArriveEffectTrigger( targetBlock );
-			_effAction.Play( trigger );
-			_lineArriveEffects.Add( _eBoomAction.gameObject );
+			effector.Play( trigger );
+			_lineArriveEffects.Add( arriveEffect.gameObject );
 		}
 	}
 
@@ -261,10 +261,10 @@ public class BlockUFO_Boomerang : BlockUFOMix
 		{
 			for ( int j = GameDefine.CURRENT_MIN_COL; j <= maxCol; ++j )
 			{
-				TileSlot data = mapDataManager.getTileSlot( j, i );
-				if ( this.IsTarget( data ) )
+				TileSlot targetSlot = mapDataManager.getTileSlot( j, i );
+				if ( this.IsTarget( targetSlot ) )
 				{
-					_targetBlocks.Add( data.getBlock() );
+					_targetBlocks.Add( targetSlot.getBlock() );
 				}
 			}
 		}
