@@ -22,10 +22,10 @@ public class BlockBoomerang : SpecialBlock
     public override void SetMatchingCode(string code)
     {
         base.SetMatchingCode(code);
-        var tempStings = new StringBuilder();
-        tempStings.Append("B_");
-        tempStings.Append(code);
-        _icon.sprite = specData.blockAtlas.GetSprite(tempStings.ToString());
+        var spriteName = new StringBuilder();
+        spriteName.Append("B_");
+        spriteName.Append(code);
+        _icon.sprite = specData.blockAtlas.GetSprite(spriteName.ToString());
     }
 
 
@@ -221,11 +221,11 @@ public class BlockBoomerang : SpecialBlock
         effector.Play(effectName);
 
         Vector3 destPos = _targetSlot.transform.position;
-        // The curve's control point sits at 70% of the path; Attack runs from the tween's
+        // The flight takes 0.7 s and bows 1 unit sideways; Attack runs from the tween's
         // completion callback, so damage lands when the flight ends.
-        float per = 0.7f; // 70%
-        float speed = 1f;
-        tween.PlayBezier(fromTile.transform.position, destPos,speed, per, () => { Attack(col, row); }, 0.5f);
+        float duration = 0.7f;
+        float height = 1f;
+        tween.PlayBezier(fromTile.transform.position, destPos,height, duration, () => { Attack(col, row); }, 0.5f);
     }
 
     /// <summary>
@@ -321,19 +321,19 @@ public class BlockBoomerang : SpecialBlock
     {
         MapDataManager map = Singleton<MapDataManager>.Instance;
         List<TileSlot> list = Singleton<MapDataManager>.Instance.GetAllSlots();
-        var flameBlocks = new List<Block>();
+        var flamingoBlocks = new List<Block>();
         for (int i = 0; i < list.Count; i++)
         {
             var block = list[i].getBlock();
             if(block is BlockFlamingo)
             {
-                flameBlocks.Add(block);
+                flamingoBlocks.Add(block);
             }
         }
-        flameBlocks.Shuffle();
-        for (int i = 0; i < flameBlocks.Count; i++)
+        flamingoBlocks.Shuffle();
+        for (int i = 0; i < flamingoBlocks.Count; i++)
         {
-            var flamingo = flameBlocks[i];
+            var flamingo = flamingoBlocks[i];
             var col = flamingo.col;
             // Scans from the tile just below each flamingo down to the minimum row, returning the
             // first eligible block, so the nearest block under a flamingo in shuffled order is hit
