@@ -28,10 +28,10 @@ public class TileHideGoal : Tile {
 
         for (int col = this.col; col < right; col++) {
             for (int row = this.row; row > bottom; row--) {
-                var t = map.getTileSlot(col, row);
-                if (t != null) {
-                    CollectionUtil.AddUnique<TileSlot>(_connectedAllSlots, t);
-                    t.ConnectTileModeGoalTle(this);
+                var rangeSlot = map.getTileSlot(col, row);
+                if (rangeSlot != null) {
+                    CollectionUtil.AddUnique<TileSlot>(_connectedAllSlots, rangeSlot);
+                    rangeSlot.ConnectTileModeGoalTle(this);
                 }
             }
         }

@@ -14,9 +14,9 @@ public class TileSplash : Tile
         AudioController.Play("pm_sfx_ob_floor_tile");
     }
 
-    public void PlaySplashEffect(SPLASH_LOCATION_TYPE t)
+    public void PlaySplashEffect(SPLASH_LOCATION_TYPE type)
     {
-        this.GetComponent<TileSplashEffectControl>().Play(t, this);
+        this.GetComponent<TileSplashEffectControl>().Play(type, this);
     }
 
     public void PlaySplashEffect(TileSlot slot)
@@ -54,18 +54,18 @@ public class TileSplash : Tile
     /// </summary>
     SPLASH_LOCATION_TYPE GetLocationType()
     {
-        var res = IsTopSplash(this.col, this.row);
-        var res2 = IsDownSplash(this.col, this.row);
+        var hasTop = IsTopSplash(this.col, this.row);
+        var hasDown = IsDownSplash(this.col, this.row);
         
-        if(!res && !res2)
+        if(!hasTop && !hasDown)
         {
             return SPLASH_LOCATION_TYPE.ONLY;
         }
-        else if(!res)
+        else if(!hasTop)
         {
             return SPLASH_LOCATION_TYPE.TOP;
         }
-        else if(!res2)
+        else if(!hasDown)
         {
             return SPLASH_LOCATION_TYPE.BOTTOM;
         }
@@ -91,26 +91,26 @@ public class TileSplash : Tile
 
     void ReplaceIcon(TileSplash tile)
     {
-        var t = IsTopSplash(tile.col, tile.row);
-        var d = IsDownSplash(tile.col, tile.row);
-        string s = string.Empty;
-        if(!t && !d)
+        var hasTop = IsTopSplash(tile.col, tile.row);
+        var hasDown = IsDownSplash(tile.col, tile.row);
+        string iconName = string.Empty;
+        if(!hasTop && !hasDown)
         {
-            s = "tsp";
+            iconName = "tsp";
         }
-        else if(!t)
+        else if(!hasTop)
         {
-            s = "tsp3";
+            iconName = "tsp3";
         }
-        else if(!d)
+        else if(!hasDown)
         {
-            s = "tsp2";
+            iconName = "tsp2";
         }
         else
         {
-            s = "tsp4";
+            iconName = "tsp4";
         }
-        tile.SetIcon(s);
+        tile.SetIcon(iconName);
     }
 
     //위에 블록이 있는가
