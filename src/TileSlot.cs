@@ -258,10 +258,10 @@ public class TileSlot : EventDispatcherGeneric<TileSlot>
         this.Lock_Duration = Mathf.Max(this.Lock_Duration, duration);
         if (TimeManager.Contain(this.name))
         {
-            var origin = TimeManager.getRemainTime(this.name);
+            var remainTime = TimeManager.getRemainTime(this.name);
             // Overlapping locks keep the longer remaining time: a 1s lock with 3s left leaves 3s,
             // a 5s lock raises it to 5s.
-            if (duration > origin)
+            if (duration > remainTime)
             {
                 TimeManager.RefreshTime(this.name, duration);
             }
@@ -381,10 +381,10 @@ public class TileSlot : EventDispatcherGeneric<TileSlot>
         {
             // A cover absorbs the side hit; the block itself is only notified when no such cover
             // is present.
-            var block = this._connectedBlock.GetBlockCover();
-            if (block != null && block is IMatchingAroundObs)
+            var cover = this._connectedBlock.GetBlockCover();
+            if (cover != null && cover is IMatchingAroundObs)
             {
-                (block as IMatchingAroundObs).OnMatchingAround();
+                (cover as IMatchingAroundObs).OnMatchingAround();
             }
             else if (this._connectedBlock is IMatchingAroundObs)
             {
@@ -680,8 +680,7 @@ public class TileSlot : EventDispatcherGeneric<TileSlot>
         // A cover needs a block to sit on, so an empty cell first gets a random block.
         if (GameObjectUtil.ISNull(this._connectedBlock))
         {
-            var tmpBlock = BlockFactory.Instance.GetRandomBlock();
-            this.AddBlock(tmpBlock);
+            this.AddBlock(BlockFactory.Instance.GetRandomBlock());
         }
         this._connectedBlock.AddBlockCover(block as BlockCover);
     }
