@@ -29,12 +29,12 @@ public class TileFactory : Singleton<TileFactory>
 	{
 		if (code.Length > 3)
 		{
-			var prefixOf3 = code.Substring(0, 4);
-			if (prefixOf3.Equals(GameDefine.TILE_HIDE_SOFA_CODE1))
+			var prefixOf4 = code.Substring(0, 4);
+			if (prefixOf4.Equals(GameDefine.TILE_HIDE_SOFA_CODE1))
 			{
 				return GameDefine.TILE_HIDE_SOFA_CODE1;
 			}
-			if (prefixOf3.Equals(GameDefine.TILE_HIDE_SOFA_CODE2))
+			if (prefixOf4.Equals(GameDefine.TILE_HIDE_SOFA_CODE2))
 			{
 				return GameDefine.TILE_HIDE_SOFA_CODE2;
 			}

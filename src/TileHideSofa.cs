@@ -128,7 +128,7 @@ public class TileHideSofa : TileHideGoal
                         SignalManager<GoalCollectingData>.Notify(SignalTypes.UPDATE_GOAL_BLOCK_DISPLAY, data);
                     });
 
-                if(tileCode == "tsf2" ) {
+                if(tileCode == GameDefine.TILE_HIDE_SOFA_CODE2 ) {
                     DOTween.Sequence()
                         .Append(moveEffect.transform.DORotate(new Vector3(0, 0, -90), 1f));
                 }
@@ -159,7 +159,7 @@ public class TileHideSofa : TileHideGoal
         {
             sb.Append("B_G");
             // Type B uses half the width, so a width of 4 gives G2.
-            var num = (int)_w / 2;
+            var num = _w / 2;
             sb.Append(num.ToString());
         }
         return sb.ToString();
