@@ -102,13 +102,13 @@ public class BoardShaker : MonoBehaviour
     /// </summary>
     private void SetPosition(float x,float y)
     {
-        Vector3 po;
+        Vector3 localPos;
         for (int i = 0; i < listShakeTargets.Count; i++)
         {
-            po = listShakeTargets[i].localPosition;
-            po.x = x;
-            po.y = y;
-            listShakeTargets[i].localPosition = po;
+            localPos = listShakeTargets[i].localPosition;
+            localPos.x = x;
+            localPos.y = y;
+            listShakeTargets[i].localPosition = localPos;
         }
     }
 }

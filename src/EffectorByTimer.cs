@@ -54,11 +54,11 @@ public class EffectorByTimer : MonoBehaviour
     {
         var clips = _animator.runtimeAnimatorController.animationClips;
 
-        var e = triggerAndEndTimeDic.GetEnumerator();
-        while (e.MoveNext())
+        var enumerator = triggerAndEndTimeDic.GetEnumerator();
+        while (enumerator.MoveNext())
         {
-            var triggerName = e.Current.Key;
-            float customizedTime = e.Current.Value;
+            var triggerName = enumerator.Current.Key;
+            float customizedTime = enumerator.Current.Value;
 
             // The clip for a trigger is found by the name "FX_" plus the trigger name, so clip
             // names and dictionary keys must agree.
