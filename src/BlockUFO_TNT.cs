@@ -104,14 +104,14 @@ public class BlockUFO_TNT : BlockUFOMix
                     currentLineCount++;
                     if (currentLineCount == _targetBlocks.Count)
                     {
-                        Observable.Timer(System.TimeSpan.FromSeconds(.5f)).Subscribe(a =>
+                        Observable.Timer(System.TimeSpan.FromSeconds(.5f)).Subscribe(___ =>
                         {
                             RemoveAllLineEffect();
                             RemoveAllLineArriveEffect();
                             RunTNTs();
                             // The closing effect starts 0.1 s before the shoot duration ends,
                             // counted from when the TNTs start.
-                            Observable.Timer(System.TimeSpan.FromSeconds(GameDefine.WILD_SHOOT_EFFECT_DURATION - .1f)).Subscribe(b =>
+                            Observable.Timer(System.TimeSpan.FromSeconds(GameDefine.WILD_SHOOT_EFFECT_DURATION - .1f)).Subscribe(____ =>
                             {
                                 PlayBoomEffect();
                             });
