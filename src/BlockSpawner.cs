@@ -31,7 +31,7 @@ public class BlockSpawner : MonoBehaviour
     /// <summary>
     /// Set when a flamingo is requested for this column; the next getCode takes it and clears it.
     /// </summary>
-    protected bool qg;
+    protected bool _isFlamingoRequested;
 
     Vector3 initPos;
 
@@ -59,7 +59,7 @@ public class BlockSpawner : MonoBehaviour
             SignalManager<int>.AddListener(SIGNAL_START_CREATE_FLAMINGO , _flamingoListener = (int col) =>
             {
                 if(col == _col)
-                qg = true;
+                _isFlamingoRequested = true;
             });
         }
         else
@@ -149,7 +149,7 @@ public class BlockSpawner : MonoBehaviour
         {
             string code = getCode();
             // "br" or an empty code spawns nothing this step.
-            if (string.IsNullOrEmpty(code)||code.Equals("br"))
+            if (string.IsNullOrEmpty(code)||code.Equals(GameDefine.BLOCK_RANDOM))
             {
                 return;
             }
@@ -183,9 +183,9 @@ public class BlockSpawner : MonoBehaviour
     /// </summary>
     protected virtual string getCode()
     {
-        if (qg)
+        if (_isFlamingoRequested)
         {
-            qg = false;
+            _isFlamingoRequested = false;
             return GameDefine.BLOCK_FLAMINGO;
         }
         string code = string.Empty;
@@ -197,7 +197,7 @@ public class BlockSpawner : MonoBehaviour
         {
             code = GetBlockCodeByPercent();
         }
-        if (code.Equals("br"))
+        if (code.Equals(GameDefine.BLOCK_RANDOM))
         {
             return GetBlockCodeByPercent();
         }
@@ -214,9 +214,9 @@ public class BlockSpawner : MonoBehaviour
             var prevBlock = _droppingBlock;
             var targetTile = FindTargetTile();
             _droppingBlock = _queue.Dequeue();
-            var temp = _droppingBlock.transform.localPosition;
-            temp.x = this.transform.localPosition.x;
-            _droppingBlock.transform.localPosition = temp;
+            var dropPos = _droppingBlock.transform.localPosition;
+            dropPos.x = this.transform.localPosition.x;
+            _droppingBlock.transform.localPosition = dropPos;
             _connectedSlot.disconnectBlock();
             targetTile.connectBlock(_droppingBlock);
             float velocity = 0;
