@@ -35,7 +35,7 @@ public class ShuffleChecker : EventDispatcher, IController, IFlowController
     /// Unlike CheckHost, nothing runs next when a move exists, and the reshuffle counter is not
     /// reset.
     /// </summary>
-    public void JustShuffleChecπkNotNextLogic()
+    public void JustShuffleCheckNotNextLogic()
     {
         Refresh();
         
@@ -131,11 +131,11 @@ public class ShuffleChecker : EventDispatcher, IController, IFlowController
         var blockPos = block.transform.position;
         // The mid point sits 0.5 units behind the start, away from the target. Start (0,0) and
         // target (2,0) give (-0.5,0).
-        var sumPos = (destPos - blockPos).normalized * -0.5f + blockPos;
+        var midPos = (destPos - blockPos).normalized * -0.5f + blockPos;
 
         //  위로갔다가 내려오는 느낌으로 mid 좌표 계산
         var sequence = DOTween.Sequence();
-        sequence.Append(block.transform.DOMove(sumPos, 0.2f));
+        sequence.Append(block.transform.DOMove(midPos, 0.2f));
         sequence.Append(block.transform.DOMove(destPos, 0.4f));
         sequence.onComplete = () =>
         {
@@ -279,13 +279,13 @@ public class ShuffleChecker : EventDispatcher, IController, IFlowController
     {
         if (IsSwapEnable(fTile, sTile))
         {
-            var tempBlock = fTile.getBlock();
-            var tempBlock2 = sTile.getBlock();
+            var fBlock = fTile.getBlock();
+            var sBlock = sTile.getBlock();
             fTile.disconnectBlock();
             sTile.disconnectBlock();
 
-            fTile.connectBlock(tempBlock2);
-            sTile.connectBlock(tempBlock);
+            fTile.connectBlock(sBlock);
+            sTile.connectBlock(fBlock);
             return true;
         }
 
