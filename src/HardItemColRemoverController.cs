@@ -50,7 +50,7 @@ public class HardItemColRemoverController : HardItemController
             TileSlot targetTileSlot = mapData.getTileSlot(i, targetRow);
             targetTileSlot.LockByTime(GameDefine.ROCKET_LOCK_TIME);
 
-            Observable.Timer(TimeSpan.FromSeconds(timeCounter)).Subscribe(_selectedSlot => 
+            Observable.Timer(TimeSpan.FromSeconds(timeCounter)).Subscribe(_ => 
             {
                 targetTileSlot.OnDamgeByItem(this);
             });
@@ -80,7 +80,7 @@ public class HardItemColRemoverController : HardItemController
             }
             
 
-            Observable.Timer(TimeSpan.FromSeconds(timeCounter)).Subscribe(_selectedSlot => 
+            Observable.Timer(TimeSpan.FromSeconds(timeCounter)).Subscribe(_ => 
             {
                 targetTileSlot.LockByTime(GameDefine.ROCKET_LOCK_TIME);
                 // The counter is only read when the delayed callback runs, so each tile on the

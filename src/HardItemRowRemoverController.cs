@@ -50,7 +50,7 @@ public class HardItemRowRemoverController : HardItemController
         {
             TileSlot targetTileSlot = mapData.getTileSlot(targetCol, i);
 
-            Observable.Timer(TimeSpan.FromSeconds(timeCounter)).Subscribe(_selectedSlot => 
+            Observable.Timer(TimeSpan.FromSeconds(timeCounter)).Subscribe(_ => 
             {
                 targetTileSlot.LockByTime(GameDefine.ROCKET_LOCK_TIME);
                 targetTileSlot.OnDamgeByItem(this);
@@ -80,7 +80,7 @@ public class HardItemRowRemoverController : HardItemController
                 isSplashUnderRowStart = true;
             }
                 
-            Observable.Timer(TimeSpan.FromSeconds(timeCounter)).Subscribe(_selectedSlot => 
+            Observable.Timer(TimeSpan.FromSeconds(timeCounter)).Subscribe(_ => 
             {
                 targetTileSlot.LockByTime(GameDefine.ROCKET_LOCK_TIME);
                 // Each tile on the splash run adds splash when its delayed callback fires and
