@@ -347,14 +347,14 @@ public class HintController : MonoBehaviour, IController
     #endregion
     #region 매칭 조건 체크
 
-    private bool IsHintEnable(TileSlot t)
+    private bool IsHintEnable(TileSlot slot)
     {
-        if (GameObjectUtil.ISNull(t) || t.IsEmpty())
+        if (GameObjectUtil.ISNull(slot) || slot.IsEmpty())
         {
             return false;
         }
 
-        var block = t.getBlock();
+        var block = slot.getBlock();
 
         return block.IsDropEnableBlock && (block.IsMatchingBlock || block is SpecialBlock);
     }
@@ -439,29 +439,29 @@ public class HintController : MonoBehaviour, IController
     private bool LoopFor2By2Matching(List<TileSlot> list, TileSlot keySlot, string code)
     {
         // 기준 슬롯을 포함한 매칭 개수
-        int checkFlag = 1;
+        int matchCount = 1;
 
         // true = 2X2 Matching 성공
-        bool isCheck = false;
+        bool isMatching = false;
 
         foreach (var pSlot in list)
         {
             // Matching Check
             if (!pSlot.Equals(keySlot) && IsMatching(pSlot, code))
             {
-                checkFlag++;
+                matchCount++;
 
                 // The count starts at 1 for the key. A count of 4 means the other three tiles in
                 // the quadrant match, which completes the 2x2 square.
-                if (checkFlag >= 4)
+                if (matchCount >= 4)
                 {
-                    isCheck = true;
+                    isMatching = true;
                 }
             }
         }
 
         // 2by2 가 매칭되면 인접한 4방향에서 추가로 매칭되는 슬롯을 찾는다.
-        if (isCheck)
+        if (isMatching)
         {
             // Only one neighbouring matching tile is added, and then the method returns. This adds
             // a fifth block to the hint when one exists.
@@ -477,13 +477,13 @@ public class HintController : MonoBehaviour, IController
                     if (IsMatching(keySlot, target) && list.Contains(target) == false)
                     {
                         list.Add(target);
-                        return isCheck;
+                        return isMatching;
                     }
                 }
             }
         }
 
-        return isCheck;
+        return isMatching;
     }
 
     private bool Check3By3(List<Block> rowMatchings, List<Block> colMatchings)
