@@ -79,10 +79,10 @@ public class InputController : MonoBehaviour, IController
 	/// Undoes a swap that formed no match: the block links are exchanged back first so the board
 	/// data matches before the blocks animate home.
 	/// </summary>
-	void OnMatchingFail(List<TileSlot> p)
+	void OnMatchingFail(List<TileSlot> swappedSlots)
 	{
-		TileSlot firstTile = p[0];
-		TileSlot secondTile = p[1];
+		TileSlot firstTile = swappedSlots[0];
+		TileSlot secondTile = swappedSlots[1];
 		Block fBlock = firstTile.getBlock();
 		Block sBlock = secondTile.getBlock();
 		firstTile.disconnectBlock();
@@ -207,23 +207,23 @@ public class InputController : MonoBehaviour, IController
 		if (GameObjectUtil.ISNull(tile)) return false;
 		if (GameObjectUtil.ISNull(tile.getBlock())) return false;
 
-		Block b = tile.getBlock();
+		Block block = tile.getBlock();
 
 		// 커버가 남아있는지
-		if (GameObjectUtil.ISNotNull(b.GetBlockCover())) return false;
+		if (GameObjectUtil.ISNotNull(block.GetBlockCover())) return false;
 		
 		// UFO 블록, 매칭 대상 블록인지
-		return b.IsMatchingBlock || b is BlockUFO|| b.IsDropEnableBlock;
+		return block.IsMatchingBlock || block is BlockUFO|| block.IsDropEnableBlock;
 	}
 	
 	private void ShowTouchEffect(TileSlot slot)
 	{
 		HideTouchEffect();
-		Block b = slot.getBlock();
-		b.transform.localScale = new Vector3(1.2f, 1.2f, 1.0f);
-		b.ChangeLayer("Block", 2);
+		Block block = slot.getBlock();
+		block.transform.localScale = new Vector3(1.2f, 1.2f, 1.0f);
+		block.ChangeLayer("Block", 2);
 		
-		_lastSelectedBlock = b;
+		_lastSelectedBlock = block;
 		_touchEffect.gameObject.SetActive(true);
 		_touchEffect.transform.localPosition = slot.transform.localPosition;
 	}
@@ -248,16 +248,16 @@ public class InputController : MonoBehaviour, IController
 								RepeatUntilDestroy(this).
 								Subscribe(move => 
 								{
-									var t = GetDownSelectedTile();
-									Vector3 tilePoint = Camera.main.WorldToScreenPoint(t.transform.position);
+									var downTile = GetDownSelectedTile();
+									Vector3 tilePoint = Camera.main.WorldToScreenPoint(downTile.transform.position);
 									// The finger must travel TILE_COL_INTERVAL times the scaled
 									// threshold from the pressed tile's screen centre before the
 									// drag counts as a swipe toward a neighbour.
 									if (Vector2.Distance(tilePoint, move) >= GameDefine.TILE_COL_INTERVAL * slideDetectWidthByPixel)
 									{
 										float degree = MathUtil.GetDegreeBetweenTwoPoint(move, tilePoint);
-										TileSlot tileSlot = GetTileByDegree(degree, t);
-										if (tileSlot != null) CheckSelectedTiles(t, tileSlot);
+										TileSlot tileSlot = GetTileByDegree(degree, downTile);
+										if (tileSlot != null) CheckSelectedTiles(downTile, tileSlot);
 									}
 								}).
 								AddTo(this);
