@@ -281,15 +281,15 @@ public class ComboChecker : MonoBehaviour, IController
     }
 
     //key slot의 4 방향이  key slot matching_code인 경우 true (십 일 ㅗ ㅏ ㅓ 모양)
-    private bool CheckCrossMatching(TileSlot t)
+    private bool CheckCrossMatching(TileSlot slot)
     {
         bool isCross = false;
-        List<TileSlot> ts = Singleton<MapDataManager>.Instance.getTileSlot4Dir(t);
-        if (ts.Count >= 4)
+        List<TileSlot> aroundSlots = Singleton<MapDataManager>.Instance.getTileSlot4Dir(slot);
+        if (aroundSlots.Count >= 4)
         {
-            foreach (var item in ts)
+            foreach (var item in aroundSlots)
             {
-                if (item.Matching_code != t.Matching_code)
+                if (item.Matching_code != slot.Matching_code)
                 {
                     isCross = false;
                     break;
@@ -315,24 +315,24 @@ public class ComboChecker : MonoBehaviour, IController
         if (_matching_type == MATCHING_TYPE.DEFAULT) return;
         var matchingSlots = _matchingSlots.OrderBy(t => t.col).ToList();
         //장애물이 아닌 블럭 중에서 가장 아래에 놓인 블럭부터 체크한다
-        TileSlot lowestNotObstaclSlot = null;
+        TileSlot highestNotObstacleSlot = null;
         for (int i = 0; i < matchingSlots.Count; i++)
         {
             var tile = matchingSlots[i];
             // Each rejected slot is stored and the method calls itself again. The recursion depth
             // is at most the size of the match.
             if (_hasLayerdObtacleTiles.Contains(tile)) continue;
-            if (lowestNotObstaclSlot == null)
+            if (highestNotObstacleSlot == null)
             {
-                lowestNotObstaclSlot = tile;
+                highestNotObstacleSlot = tile;
             }
-            else if (tile.row > lowestNotObstaclSlot.row)
+            else if (tile.row > highestNotObstacleSlot.row)
             {
-                lowestNotObstaclSlot = tile;
+                highestNotObstacleSlot = tile;
             }
         }
 
-        if (GameObjectUtil.ISNull(lowestNotObstaclSlot))
+        if (GameObjectUtil.ISNull(highestNotObstacleSlot))
         {
             //전부 장애물 블럭으로 체크된 경우, 폭탄 매칭을 허용하지 않는다
             if (IsAllTntInMatchingBlocks(matchingSlots))
@@ -347,15 +347,15 @@ public class ComboChecker : MonoBehaviour, IController
             return;
         }
 
-        var tileBlock = lowestNotObstaclSlot.getBlock();
+        var tileBlock = highestNotObstacleSlot.getBlock();
         if (GameObjectUtil.ISNotNull(tileBlock.GetBlockCover()) || tileBlock is BlockTNT)
         {
-            CollectionUtil.AddUnique(_hasLayerdObtacleTiles, lowestNotObstaclSlot);
+            CollectionUtil.AddUnique(_hasLayerdObtacleTiles, highestNotObstacleSlot);
             FindKeySlot();
         }
         else
         {
-            _keySlot = lowestNotObstaclSlot;
+            _keySlot = highestNotObstacleSlot;
         }
     }
 
