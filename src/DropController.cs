@@ -59,13 +59,13 @@ public class DropController : Singleton<DropController>, IController, IFlowContr
         block.PlayPlaceReadyEffect();
         _standbySpecialBlocks.Add(block);
     }
-    public void AddDiggingTNT(IDiggingBlock go)
+    public void AddDiggingTNT(IDiggingBlock tnt)
     {
-        CollectionUtil.AddUnique(diggingTNTS, go);
+        CollectionUtil.AddUnique(diggingTNTS, tnt);
     }
-    public void RemoveDiggingTNT(BlockTNT go)
+    public void RemoveDiggingTNT(BlockTNT tnt)
     {
-        diggingTNTS.Remove((IDiggingBlock)go);
+        diggingTNTS.Remove(tnt);
     }
    
 
@@ -163,8 +163,7 @@ public class DropController : Singleton<DropController>, IController, IFlowContr
                 }
                 else if (block is BlockUFO)
                 {
-                    var ufo = block as BlockUFO;
-                    ufo.ForceAttack();
+                    (block as BlockUFO).ForceAttack();
                 }
             }
             specialBlock.PlaceOnBoard();
