@@ -406,8 +406,8 @@ public class MatchingController : MonoBehaviour, IController, IFlowController {
                 // Picks a random matched column for the new flamingo; _matchingSlots always holds
                 // at least the key slot here.
                 int randomnIndex = Random.Range(0, _matchingSlots.Count);
-                int tempCol = _matchingSlots[randomnIndex].col;
-                SignalManager<int>.Notify(BlockSpawner.SIGNAL_START_CREATE_FLAMINGO, tempCol);
+                int flamingoCol = _matchingSlots[randomnIndex].col;
+                SignalManager<int>.Notify(BlockSpawner.SIGNAL_START_CREATE_FLAMINGO, flamingoCol);
             }
         }
     }

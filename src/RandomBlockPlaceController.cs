@@ -141,17 +141,17 @@ public class RandomBlockPlaceController
     {
         // Checks all four 2x2 windows that touch the slot, using the code about to be placed
         // instead of the block currently in the slot.
-        List<TileSlot> startSlot = _mapDataManager.GetRightUnderClockWiseTile(keySlot, checkedTileFor2by2);
-        if (LoopFor2By2Matching(startSlot, keySlot, code)) return true;
+        List<TileSlot> squareSlots = _mapDataManager.GetRightUnderClockWiseTile(keySlot, checkedTileFor2by2);
+        if (LoopFor2By2Matching(squareSlots, keySlot, code)) return true;
 
-        startSlot = _mapDataManager.GetRightTopClockWiseTile(keySlot, checkedTileFor2by2);
-        if (LoopFor2By2Matching(startSlot, keySlot, code)) return true;
+        squareSlots = _mapDataManager.GetRightTopClockWiseTile(keySlot, checkedTileFor2by2);
+        if (LoopFor2By2Matching(squareSlots, keySlot, code)) return true;
 
-        startSlot = _mapDataManager.GetLeftUnderClockWiseTile(keySlot, checkedTileFor2by2);
-        if (LoopFor2By2Matching(startSlot, keySlot, code)) return true;
+        squareSlots = _mapDataManager.GetLeftUnderClockWiseTile(keySlot, checkedTileFor2by2);
+        if (LoopFor2By2Matching(squareSlots, keySlot, code)) return true;
 
-        startSlot = _mapDataManager.GetLeftTopClockWiseTile(keySlot, checkedTileFor2by2);
-        if (LoopFor2By2Matching(startSlot, keySlot, code)) return true;
+        squareSlots = _mapDataManager.GetLeftTopClockWiseTile(keySlot, checkedTileFor2by2);
+        if (LoopFor2By2Matching(squareSlots, keySlot, code)) return true;
 
         return false;
     }

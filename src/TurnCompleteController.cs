@@ -56,8 +56,8 @@ public class TurnCompleteController : EventDispatcher, IController, IFlowControl
             }
             // Left = min(max count, goal) minus flamingos on board, floored at 0. Max 5, goal 8
             // and 2 on board give 3.
-            var fc = Mathf.Min(_bringDownMaxCount, totalFlamingoCount);
-            LEFT_FLAMINGO_COUNT = Mathf.Max(0, fc - bringDownObjectCnt);
+            var flamingoCap = Mathf.Min(_bringDownMaxCount, totalFlamingoCount);
+            LEFT_FLAMINGO_COUNT = Mathf.Max(0, flamingoCap - bringDownObjectCnt);
         }
     }
     /// <summary>
