@@ -316,7 +316,7 @@ public class MixBlockSpawner : MonoBehaviour, IController, IFlowController
         var mergeDirection = GetDirectionName(selBlock, subBlock);
 
         // 방향과 방향성이 부여된 머지 대상 블록 코드를 합성한다.
-        string mergingHint = triggerHName + GetDirectionName(selBlock, subBlock);
+        string mergeTrigger = triggerHName + GetDirectionName(selBlock, subBlock);
 
         // 방향에 따른 이펙트 위치
         if (mergeDirection.Equals("U"))
@@ -337,7 +337,7 @@ public class MixBlockSpawner : MonoBehaviour, IController, IFlowController
         }
 
         // effect 시작
-        effector.Play(mergingHint);
+        effector.Play(mergeTrigger);
     }
 
     /// <summary>
@@ -390,39 +390,39 @@ public class MixBlockSpawner : MonoBehaviour, IController, IFlowController
     /// <summary>
     /// 최종 결과로 WildTNT, WildRocket, WildBomerrang 을 만든다.
     /// </summary>
-    /// <param name="b1"></param>
-    /// <param name="b2"></param>
+    /// <param name="block1"></param>
+    /// <param name="block2"></param>
     /// <param name="targetCode"></param>
     /// <param name="matchingCode"></param>
-    private void CreateUFOMixBlock(Block b1, Block b2, string targetCode, string matchingCode)
+    private void CreateUFOMixBlock(Block block1, Block block2, string targetCode, string matchingCode)
     {
-        Block feedBlock, targetBlock;
+        Block ufoBlock, targetBlock;
 
-        if (b1 is BlockUFO)
+        if (block1 is BlockUFO)
         {
-            feedBlock = b1;
-            targetBlock = b2;
+            ufoBlock = block1;
+            targetBlock = block2;
         }
         else
         {
-            feedBlock = b2;
-            targetBlock = b1;
+            ufoBlock = block2;
+            targetBlock = block1;
         }
 
         // 선택된 슬롯과 연결된 슬롯
-        TileSlot firstSlot = b1.getConnectedSlot();
+        TileSlot firstSlot = block1.getConnectedSlot();
 
-        TileSlot feedSlot = feedBlock.getConnectedSlot();
+        TileSlot ufoSlot = ufoBlock.getConnectedSlot();
         TileSlot targetSlot = targetBlock.getConnectedSlot();
 
         // 끊는다
-        feedSlot.disconnectBlock();
+        ufoSlot.disconnectBlock();
         targetSlot.disconnectBlock();
 
-        feedSlot.OnMatching();
+        ufoSlot.OnMatching();
         targetSlot.OnMatching();
 
-        feedSlot.LockByTime(1.5f);
+        ufoSlot.LockByTime(1.5f);
         targetSlot.LockByTime(1.5f);
 
         // 새 블록 생성 후 연결
@@ -440,8 +440,8 @@ public class MixBlockSpawner : MonoBehaviour, IController, IFlowController
         wildMixBlock.SetMatchingCode(matchingCode);
 
         PlayMergeEffect(
-            b1,
-            b2,
+            block1,
+            block2,
             firstSlot,
             "FX_Block_RxR",
             "Block_RxR_",
@@ -453,8 +453,8 @@ public class MixBlockSpawner : MonoBehaviour, IController, IFlowController
         );
 
         // 사용된 블록 환원
-        _blockFactory.ReturnBlock(b1);
-        _blockFactory.ReturnBlock(b2);
+        _blockFactory.ReturnBlock(block1);
+        _blockFactory.ReturnBlock(block2);
     }
 
     /// <summary>
