@@ -56,18 +56,18 @@ public class BlockPlaceController : MonoBehaviour, IController
             {
                 float xPos = x * GameDefine.TILE_COL_INTERVAL;
                 float yPos = y * GameDefine.TILE_ROW_INTERVAL;
-                GameObject gameObject = Instantiate(tile_prefab);
-                TileSlot tileSlot = gameObject.GetComponent<TileSlot>();
+                GameObject tileObject = Instantiate(tile_prefab);
+                TileSlot tileSlot = tileObject.GetComponent<TileSlot>();
 
                 Coordi coordi = default(Coordi);
                 coordi.col = x;
                 coordi.row = y;
 
                 tileSlot.setCoordi(coordi);
-                gameObject.transform.SetParent(blockBoard.transform);
-                gameObject.transform.localPosition = new Vector2(xPos, yPos);
+                tileObject.transform.SetParent(blockBoard.transform);
+                tileObject.transform.localPosition = new Vector2(xPos, yPos);
                 mapDataManager.addTileSlot(tileSlot);
-                gameObject.gameObject.SetActive(false);
+                tileObject.gameObject.SetActive(false);
             }
         }
     }
@@ -155,9 +155,9 @@ public class BlockPlaceController : MonoBehaviour, IController
 
                 if(Singleton<IngameDataStorage>.Instance.IsBringDownMode)
                 {
-                    Component myComponent = Singleton<EffectFactory>.Instance.GetEffectByName("FX_Generator");
-                    GameObjectUtil.SetParentWithZeroPos(myComponent.transform, slot.transform);
-                    myComponent.transform.localPosition = new Vector2(0, 1);
+                    Component generatorEffect = Singleton<EffectFactory>.Instance.GetEffectByName("FX_Generator");
+                    GameObjectUtil.SetParentWithZeroPos(generatorEffect.transform, slot.transform);
+                    generatorEffect.transform.localPosition = new Vector2(0, 1);
                 }
             }
         }
@@ -418,10 +418,10 @@ public class BlockPlaceController : MonoBehaviour, IController
    
 
 
-        Component myComponent = Singleton<EffectFactory>.Instance.GetEffectByName("FX_BringdownWater");
-        myComponent.transform.SetParent(Singleton<BlockBoard>.Instance.transform);
-        myComponent.transform.localScale = new Vector3(xScale, 1, 1);
-        myComponent.transform.localPosition = new Vector2(xCenter, yCenter);
+        Component waterEffect = Singleton<EffectFactory>.Instance.GetEffectByName("FX_BringdownWater");
+        waterEffect.transform.SetParent(Singleton<BlockBoard>.Instance.transform);
+        waterEffect.transform.localScale = new Vector3(xScale, 1, 1);
+        waterEffect.transform.localPosition = new Vector2(xCenter, yCenter);
     }
 
 
@@ -537,14 +537,14 @@ public class BlockPlaceController : MonoBehaviour, IController
         string[] covers = Singleton<IngameDataStorage>.Instance.loadedLevelData.block_cover_data.Split('/');
         MapDataManager mapDataManager = Singleton<MapDataManager>.Instance;
 
-        foreach (string covrInfo in covers)
+        foreach (string coverInfo in covers)
         {
-            string[] iofos = covrInfo.Split('_');
-            if(iofos.Length > 1)
+            string[] values = coverInfo.Split('_');
+            if(values.Length > 1)
             {
-                int x = int.Parse(iofos[0]);
-                int y = int.Parse(iofos[1]);
-                string code = iofos[2];
+                int x = int.Parse(values[0]);
+                int y = int.Parse(values[1]);
+                string code = values[2];
 
                 Block block = Singleton<BlockFactory>.Instance.GetBlock(code);
                 mapDataManager.getTileSlot(x, y).AddBlockCover(block);
@@ -559,7 +559,7 @@ public class BlockPlaceController : MonoBehaviour, IController
         for (int i = 0; i < GameDefine.MAX_COL; i++)
         {
             BlockSpawner spawner = _blockSpawners[i];
-            TileSlot slot = _mapDataManager.getTileSlot(i, 8);
+            TileSlot slot = _mapDataManager.getTileSlot(i, GameDefine.CURRENT_MAX_ROW);
             spawner.ConnectSlot(slot);
         }
     }
