@@ -176,22 +176,17 @@ public class SpecialBlockSpawner : MonoBehaviour, IController, IFlowController
 
     private SpecialBlock CreateBoomerang()
     {
-        BlockBoomerang newBoomerang = _blockFactory.GetBlock(GameDefine.BOOMERANG).GetComponent<BlockBoomerang>();
-        return newBoomerang;
+        return _blockFactory.GetBlock(GameDefine.BOOMERANG).GetComponent<BlockBoomerang>();
     }
 
     private SpecialBlock CreateUFO()
     {
-        BlockUFO newUFO = _blockFactory.GetBlock(GameDefine.UFO).GetComponent<BlockUFO>();
-
-        return newUFO;
+        return _blockFactory.GetBlock(GameDefine.UFO).GetComponent<BlockUFO>();
     }
 
     private SpecialBlock CreateTNT()
     {
-        BlockTNT newTNT = _blockFactory.GetBlock(GameDefine.TNT).GetComponent<BlockTNT>();
-
-        return newTNT;
+        return _blockFactory.GetBlock(GameDefine.TNT).GetComponent<BlockTNT>();
     }
 
     private SpecialBlock CreateRocket(BLOCK_ROCKET_DIRECTION dir)

@@ -64,7 +64,7 @@ public class StartItemController : EventDispatcher, IController
             var matchingCode = factory.GetRandomMatchingCode();
             // Range with int bounds excludes 2, so each direction has a one-in-two chance.
             var direction =
-                (BLOCK_ROCKET_DIRECTION) (UnityEngine.Random.Range(0, 2) == 0
+                (UnityEngine.Random.Range(0, 2) == 0
                     ? BLOCK_ROCKET_DIRECTION.COL
                     : BLOCK_ROCKET_DIRECTION.ROW);
 
