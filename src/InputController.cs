@@ -90,9 +90,9 @@ public class InputController : MonoBehaviour, IController
 		firstTile.connectBlock(sBlock);
 		secondTile.connectBlock(fBlock);
 
-		sBlock.transform.DOMove(firstTile.transform.position, 0.2f);
+		sBlock.transform.DOMove(firstTile.transform.position, GameDefine.SWAP_DURATION);
 		sBlock.ChangeLayer("Block", 2);
-		fBlock.transform.DOMove(secondTile.transform.position, 0.2f).OnComplete(() =>
+		fBlock.transform.DOMove(secondTile.transform.position, GameDefine.SWAP_DURATION).OnComplete(() =>
 		{
 			sBlock.ChangeLayer("Block", 0);
 			// The turn is marked complete only after the bounce-back finishes, so touch input
