@@ -118,7 +118,7 @@ public class BlockPreviewIconController : Singleton<BlockPreviewIconController>
     /// </summary>
     public void CheckSpecialBlockAdjacency()
     {
-        EffectFactory _effectFactory = Singleton<EffectFactory>.Instance;
+        EffectFactory effectFactory = Singleton<EffectFactory>.Instance;
 
         List<TileSlot> catchSlots = _mapDataManager._mapTileSlot1D;
         foreach (var s in catchSlots)

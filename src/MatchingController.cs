@@ -283,7 +283,7 @@ public class MatchingController : MonoBehaviour, IController, IFlowController {
     private void GoToMakeSpecialBlock()
     {
         ObserverData data = new ObserverData();
-        SpecialBlockMakeData stdMakeBlock = new SpecialBlockMakeData() {
+        SpecialBlockMakeData makeData = new SpecialBlockMakeData() {
                 keySlot = _keySlot,
                 matchingSlots = _matchingSlots,
                 colStreak = _colStreak,
@@ -293,7 +293,7 @@ public class MatchingController : MonoBehaviour, IController, IFlowController {
                 isCombo = false
         };
 
-        data.addParams(stdMakeBlock);
+        data.addParams(makeData);
         Singleton<GameManager>.Instance.executeLogic(LOGIC_SEQUENCE.SPECIAL_BLOCK_MAKE,data, false);
     }
 
