@@ -74,7 +74,7 @@ public class IngameCheat : MonoBehaviour {
     public void CreateRope()
     {
         var tileSlot = Singleton<MapDataManager>.Instance.getTileSlot(5, 5);
-        var ropeBlock = Singleton<BlockFactory>.Instance.GetBlock("oro");
+        var ropeBlock = Singleton<BlockFactory>.Instance.GetBlock(GameDefine.BLOCK_ROPE_DEFAULT_CODE);
         tileSlot.AddBlockCover(ropeBlock);
     }
 
@@ -96,7 +96,7 @@ public class IngameCheat : MonoBehaviour {
     {
         var tileSlot = Singleton<MapDataManager>.Instance.getTileSlot(5, 5);
 
-        var block = Singleton<BlockFactory>.Instance.GetBlock("ocu");
+        var block = Singleton<BlockFactory>.Instance.GetBlock(GameDefine.BLOCK_CUSHION);
         tileSlot.DestroyBlock();
         tileSlot.connectBlock(block);
 
