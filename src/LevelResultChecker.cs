@@ -95,7 +95,7 @@ public class LevelResultChecker : MonoBehaviour, IController, IFlowController
         // Rounds play time up to a multiple of ten seconds: 41 becomes 50, 40 stays 40, 0 stays 0.
         play_time_sec = ((play_time_sec + 9) / 10) * 10;
         // time_gold_given is the finale score minus 500.
-        AppEventManager.AppEvent_LEVEL_CLEARED(loadedLevelData.gid, loadedLevelData.game_mode, score, score-500, play_time_sec);
+        AppEventManager.AppEvent_LEVEL_CLEARED(loadedLevelData.gid, loadedLevelData.game_mode, score, score-FinaleController.DEF_DefaultClearRewardCoin, play_time_sec);
         NetworkMessageFunctions.Net_GamePlayEnd(loadedLevelData.gid, Singleton<ScoreManager>.Instance.totalScore.Value, true, (bool result) => { });
     }
 
