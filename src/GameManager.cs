@@ -89,11 +89,11 @@ public class GameManager : Singleton<GameManager>
             DataManager.StatisticInfo.LevelStart();
 
 
-            int _temp_gid = levelData.gid;
+            int gid = levelData.gid;
 
             // The funnel step number is 5 + gid + (gid - 1); gid 1 gives "06.Level Started1" and
             // gid 3 gives "10.Level Started3".
-            AppEventManager.AppEvent_INITIAL_LAUNCH_FUNNEL(string.Format("{0:D2}.Level Started{1}", 5 + _temp_gid + (_temp_gid - 1), _temp_gid));
+            AppEventManager.AppEvent_INITIAL_LAUNCH_FUNNEL(string.Format("{0:D2}.Level Started{1}", 5 + gid + (gid - 1), gid));
             AppEventManager.AppEvent_LEVEL_STARTED(levelData.gid, levelData.game_mode);
         }
 
@@ -222,20 +222,20 @@ public class GameManager : Singleton<GameManager>
 
     void AllTileAndBlockAppearEffect()
     {
-        var iComplete = Singleton<BlockBoard>.Instance.GetComponent<MapAppearAndDisAppearEffect>();
+        var mapAppearEffect = Singleton<BlockBoard>.Instance.GetComponent<MapAppearAndDisAppearEffect>();
 
         EventDispatcher.ListenerDelegate callBack = null;
         // The listener removes itself first, so the appear effect's completion triggers the drop
         // only once.
         callBack = (type) =>
         {
-            iComplete.RemoveEventListener(EventDispatcher.COMPLETE, callBack);
+            mapAppearEffect.RemoveEventListener(EventDispatcher.COMPLETE, callBack);
             getController<BlockPlaceController>().PlaceBringdownWaterEffect();
             CheckEmptySlotAndDrop();
         };
 
-        iComplete.AddEventListener(EventDispatcher.COMPLETE, callBack);
-        iComplete.LevelStart();
+        mapAppearEffect.AddEventListener(EventDispatcher.COMPLETE, callBack);
+        mapAppearEffect.LevelStart();
     }
 
 
