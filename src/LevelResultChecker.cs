@@ -52,11 +52,11 @@ public class LevelResultChecker : MonoBehaviour, IController, IFlowController
             var goalAmount = goal.Value;
             // Indexes collectGoals with every goal key, so each key in goalBlocks must also be in
             // collectGoals or the lookup throws.
-            var currentCollected = goalDic[blockName];
+            var leftToCollect = goalDic[blockName];
 
             // collectGoals holds what is still left to collect, so any value above zero means the
             // level is not yet cleared.
-            if (currentCollected > 0)
+            if (leftToCollect > 0)
             {
                 isAllcleared = false;
                 break;
