@@ -36,9 +36,9 @@ public class UIIngameTopController : MonoBehaviour
 
     private void SetLevel()
     {
-        int chapter_num = _ingameDataStorage.loadedLevelData.gid;
+        int gid = _ingameDataStorage.loadedLevelData.gid;
         // Shows the level's gid, e.g. 12 gives "Lv12".
-        txtLevel.text = "Lv" + chapter_num;
+        txtLevel.text = "Lv" + gid;
     }
 
     private void SetMove()
