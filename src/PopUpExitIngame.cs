@@ -19,19 +19,19 @@ public class PopUpExitIngame : PopUpForIngame
 
     private void PlayDisappearBoardEffect()
     {
-        var appear = Singleton<BlockBoard>.Instance.GetComponent<MapAppearAndDisAppearEffect>();
+        var mapDisappearEffect = Singleton<BlockBoard>.Instance.GetComponent<MapAppearAndDisAppearEffect>();
 
         //Signal 패턴으로 하기위해 함수참조는 변수로 잡아둠
         EventDispatcher.ListenerDelegate callBack = null;
 
         callBack = (type) =>
         {
-            appear.RemoveEventListener(EventDispatcher.COMPLETE, callBack);
+            mapDisappearEffect.RemoveEventListener(EventDispatcher.COMPLETE, callBack);
 
             Singleton<GameManager>.Instance.levelFinish();
         };
 
-        appear.AddEventListener(EventDispatcher.COMPLETE, callBack);
-        appear.LevelFinish();
+        mapDisappearEffect.AddEventListener(EventDispatcher.COMPLETE, callBack);
+        mapDisappearEffect.LevelFinish();
     }
 }

@@ -84,11 +84,11 @@ public class PopUpForIngame : DefaultPopup
         var height = Screen.height + _rect.height * 0.5f;
         var pos = new Vector3(0, -height, 1);
 
-        Sequence appearSequence = DOTween.Sequence();
-        appearSequence.Append(transform
+        Sequence disappearSequence = DOTween.Sequence();
+        disappearSequence.Append(transform
                               .DOLocalMove(pos, 0.4f));
 
-        return appearSequence;
+        return disappearSequence;
     }
 
     //-------------------------------------
