@@ -36,12 +36,12 @@ public class UIContinuePopUpGoalItem : MonoBehaviour
     {
         int index = 0;
         // Slots follow dictionary order; more goals than list entries would index past the end.
-        foreach (var v in collectedGoals)
+        foreach (var goal in collectedGoals)
         {
-            IconGoalList[index].sprite = blockAtlas.GetSprite(v.Key); 
+            IconGoalList[index].sprite = blockAtlas.GetSprite(goal.Key); 
             IconGoalList[index].SetNativeSize();
             // A count above 0 means the goal is still open, so the uncleared mark shows.
-            if (v.Value > 0)
+            if (goal.Value > 0)
             {
                 IconClearList[index].enabled = false;
                 IconUnClearList[index].enabled = true;

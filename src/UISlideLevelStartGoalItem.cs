@@ -17,11 +17,11 @@ public class UISlideLevelStartGoalItem : MonoBehaviour
     public void SetData(Dictionary<string, int> collectedGoals)
     {
         int index = 0;
-        foreach (var v in collectedGoals)
+        foreach (var goal in collectedGoals)
         {
-            IconGoalList[index].sprite = blockAtlas.GetSprite(v.Key);
+            IconGoalList[index].sprite = blockAtlas.GetSprite(goal.Key);
             IconGoalList[index].SetNativeSize();
-            txtGoalAmouts[index].text = v.Value.ToString();
+            txtGoalAmouts[index].text = goal.Value.ToString();
 
             index++;
         }
