@@ -210,12 +210,12 @@ public class GameManager : Singleton<GameManager>
                                .GetComponent<PopUpLevelStartSlidePopUp>()
                                .OnPopupClosedAction = OnCloseLevelStart;
 
-        AudioController.PlayMusic("pm_in_start_popup_jingle");
+        AudioController.PlayMusic(DefineValues.BGM_PopUp_Level_Start);
     }
 
     void OnCloseLevelStart()
     {
-        AudioController.PlayMusic("BGM_Ingame");
+        AudioController.PlayMusic(DefineValues.BGM_Ingame);
         AllTileAndBlockAppearEffect();
     }
 

@@ -146,7 +146,7 @@ public class LevelResultChecker : MonoBehaviour, IController, IFlowController
         popUp.OnPopupClosedAction = () => { PlayDisappearBoardEffect(); };
 
         AudioController.StopMusic(1f);
-        AudioController.PlayMusic("pm_in_popup_clear_jingle", 1f);
+        AudioController.PlayMusic(DefineValues.BGM_PopUp_Level_Clear, 1f);
     }
 
     private void LevelFail()
@@ -173,7 +173,7 @@ public class LevelResultChecker : MonoBehaviour, IController, IFlowController
         }
 
         AudioController.StopMusic(1f);
-        AudioController.PlayMusic("pm_in_popup_fail_jingle", 1f);
+        AudioController.PlayMusic(DefineValues.BGM_PopUp_Level_Fail, 1f);
 
         ShowContinuePopUp();
     }

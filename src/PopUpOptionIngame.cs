@@ -48,8 +48,8 @@ public class PopUpOptionIngame : PopUpForIngame
             AudioController.SetCategoryVolume("BGM", 100.0f);
             // Starts the in-game music only if it is not already playing, so turning it on again
             // does not restart the track.
-            if (!AudioController.IsPlaying("BGM_Ingame"))
-                AudioController.PlayMusic("BGM_Ingame", 1f, 0, 0);
+            if (!AudioController.IsPlaying(DefineValues.BGM_Ingame))
+                AudioController.PlayMusic(DefineValues.BGM_Ingame, 1f, 0, 0);
         }
         else
         {
