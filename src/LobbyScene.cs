@@ -99,8 +99,7 @@ public class LobbyScene : MonoBehaviour
 
 		if (loginCanvas != null)
 		{
-            var app = "03. Loading Resources Finished";
-            AppEventManager.AppEvent_INITIAL_LAUNCH_FUNNEL(app);
+            AppEventManager.AppEvent_INITIAL_LAUNCH_FUNNEL("03. Loading Resources Finished");
             Destroy(loginCanvas);
 		}
 		NetworkMessageFunctions.Net_SwitchEpisode(GlobalFunctions.GetEpisodeCode(episodeNo, episodeSubNo));
@@ -158,9 +157,9 @@ public class LobbyScene : MonoBehaviour
 			return;
 
 		JSONObject json = new JSONObject(resp.DataAsText);
-		LevelData myStruct = JsonUtility.FromJson<LevelData>(json[0]["result"].ToString());
+		LevelData levelData = JsonUtility.FromJson<LevelData>(json[0]["result"].ToString());
 
-		DataManager.LevelData.UpdateLevelData(myStruct);
+		DataManager.LevelData.UpdateLevelData(levelData);
 	}
 	#endregion 함수
 }
