@@ -16,7 +16,7 @@ public class ScreenCaptureAndSend : MonoBehaviour
 
         Texture2D texScreenshot = ScreenCapture.CaptureScreenshotAsTexture();
         // These bytes are JPG-encoded and are sent under the "screenshot" field.
-        byte[] pngData = texScreenshot.EncodeToJPG();
+        byte[] jpgData = texScreenshot.EncodeToJPG();
         Destroy(texScreenshot);
 
         // ##WebRequest : Create
@@ -24,14 +24,14 @@ public class ScreenCaptureAndSend : MonoBehaviour
         form.AddField("level", level.ToString());
         form.AddField("version", isDev ? "development" : "production");
         form.AddField("app_name_abbrev", appName);
-        form.AddBinaryData("screenshot", pngData);
+        form.AddBinaryData("screenshot", jpgData);
 
-        using (UnityWebRequest w = UnityWebRequest.Post(uri, form))
+        using (UnityWebRequest request = UnityWebRequest.Post(uri, form))
         {
-            yield return w.SendWebRequest();
-            if (w.isNetworkError || w.isHttpError)
+            yield return request.SendWebRequest();
+            if (request.isNetworkError || request.isHttpError)
             {
-                Debug.LogError(w.error);
+                Debug.LogError(request.error);
                 onComplete(false);
             }
             else
