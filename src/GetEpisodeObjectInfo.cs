@@ -11,16 +11,16 @@ public class GetEpisodeObjectInfo : MonoBehaviour
     public void ShowInfo()
     {
         var tr = transform;
-        var list = new SortedDictionary<string, Vector3>();
+        var spritePositions = new SortedDictionary<string, Vector3>();
         for(var i=0;i< tr.childCount; i++)
         {
             var child = tr.GetChild(i);
-            list.Add(child.GetComponent<Image>().sprite.name, child.localPosition);
+            spritePositions.Add(child.GetComponent<Image>().sprite.name, child.localPosition);
         }
 
-        foreach(var key in list.Keys)
+        foreach(var key in spritePositions.Keys)
         {
-            Debug.LogFormat("{0} {1}", key, list[key]);
+            Debug.LogFormat("{0} {1}", key, spritePositions[key]);
         }
     }
 }

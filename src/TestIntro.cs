@@ -39,10 +39,10 @@ public  class TestIntro : MonoBehaviour
 
     void EndInputLevel(string level)
     {
-        var item = int.Parse(level);
-        if (item == 0)
-            item = 1;
-        LoadGameData(item);
+        var levelNo = int.Parse(level);
+        if (levelNo == 0)
+            levelNo = 1;
+        LoadGameData(levelNo);
     }
 
     public void SetStartItem(string iid)
