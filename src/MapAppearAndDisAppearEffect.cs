@@ -33,20 +33,20 @@ public class MapAppearAndDisAppearEffect : EventDispatcher
         List<TileSlot> allSlots = Singleton<MapDataManager>.Instance.GetAllSlots();
         _targetSlotList.Clear();
 
-        foreach(TileSlot s in allSlots)
+        foreach(TileSlot slot in allSlots)
         {
-            if (s.currentState != TILE_SLOT_STATE.BLOCKING)
+            if (slot.currentState != TILE_SLOT_STATE.BLOCKING)
             {
                 // Squared distance is used without a square root, so the delay grows with the
                 // square of distance. For example, an offset of (3,4) gives key 25, which means a
                 // 0.25 s wait.
-                int dis = Mathf.FloorToInt((s.transform.localPosition - standardSlot.transform.localPosition).sqrMagnitude);
-                if (!_dicTargetSlots.ContainsKey(dis))
+                int sqrDistance = Mathf.FloorToInt((slot.transform.localPosition - standardSlot.transform.localPosition).sqrMagnitude);
+                if (!_dicTargetSlots.ContainsKey(sqrDistance))
                 {
-                    _dicTargetSlots[dis] = new List<TileSlot>();
+                    _dicTargetSlots[sqrDistance] = new List<TileSlot>();
                 }
-                _dicTargetSlots[dis].Add(s);
-                _targetSlotList.Add(s);
+                _dicTargetSlots[sqrDistance].Add(slot);
+                _targetSlotList.Add(slot);
             }
         }
     }

@@ -154,67 +154,67 @@ public class MapDataManager : Singleton<MapDataManager>
         return IsInBoard(col, row) && _mapTileSlotDictionary.ContainsKey(col) ? _mapTileSlotDictionary[col][row] : null;
     }
 
-    public List<TileSlot> GetRightUnderClockWiseTile(TileSlot t, List<TileSlot> result)
+    public List<TileSlot> GetRightUnderClockWiseTile(TileSlot tile, List<TileSlot> result)
     {
-        Coordi[] array = new Coordi[3]
+        Coordi[] offsets = new Coordi[3]
         {
             new Coordi(1, 0),
             new Coordi(1, -1),
             new Coordi(0, -1)
         };
 
-        return Get2By2TilesByDirection(array, t, result);
+        return Get2By2TilesByDirection(offsets, tile, result);
     }
 
-    public List<TileSlot> GetLeftUnderClockWiseTile(TileSlot t, List<TileSlot> result)
+    public List<TileSlot> GetLeftUnderClockWiseTile(TileSlot tile, List<TileSlot> result)
     {
-        Coordi[] array = new Coordi[3]
+        Coordi[] offsets = new Coordi[3]
         {
             new Coordi(0, -1),
             new Coordi(-1, -1),
             new Coordi(-1, 0)
         };
 
-        return Get2By2TilesByDirection(array, t, result);
+        return Get2By2TilesByDirection(offsets, tile, result);
     }
 
-    public List<TileSlot> GetLeftTopClockWiseTile(TileSlot t, List<TileSlot> result)
+    public List<TileSlot> GetLeftTopClockWiseTile(TileSlot tile, List<TileSlot> result)
     {
-        Coordi[] array = new Coordi[3]
+        Coordi[] offsets = new Coordi[3]
         {
             new Coordi(-1, 0),
             new Coordi(-1, 1),
             new Coordi(0, 1)
         };
 
-        return Get2By2TilesByDirection(array, t, result);
+        return Get2By2TilesByDirection(offsets, tile, result);
     }
 
-    public List<TileSlot> GetRightTopClockWiseTile(TileSlot t, List<TileSlot> result)
+    public List<TileSlot> GetRightTopClockWiseTile(TileSlot tile, List<TileSlot> result)
     {
-        Coordi[] array = new Coordi[3]
+        Coordi[] offsets = new Coordi[3]
         {
             new Coordi(0, 1),
             new Coordi(1, 1),
             new Coordi(1, 0)
         };
 
-        return Get2By2TilesByDirection(array, t, result);
+        return Get2By2TilesByDirection(offsets, tile, result);
     }
 
 
-    List<TileSlot> Get2By2TilesByDirection(Coordi[] coordis, TileSlot t, List<TileSlot> result)
+    List<TileSlot> Get2By2TilesByDirection(Coordi[] coordis, TileSlot tile, List<TileSlot> result)
     {
         // result is cleared and reused; the returned list is the same list, holding the start tile
         // first. AddUnique is called with null for off-board cells.
         result.Clear();
-        result.AddUnique(t);
+        result.AddUnique(tile);
 
         for (int i = 0; i < coordis.Length; i++)
         {
-            var c = coordis[i];
-            var targetCol = c.col + t.col;
-            var targetRow = c.row + t.row;
+            var offset = coordis[i];
+            var targetCol = offset.col + tile.col;
+            var targetRow = offset.row + tile.row;
             var slot = getTileSlot(targetCol, targetRow);
             result.AddUnique(slot);
         }
@@ -222,7 +222,7 @@ public class MapDataManager : Singleton<MapDataManager>
         return result;
     }
 
-    public List<TileSlot> getTileSlot4Dir(TileSlot t)
+    public List<TileSlot> getTileSlot4Dir(TileSlot tile)
     {
         List<TileSlot> _tile4Dir = new List<TileSlot>(4);
         //slot에서 col-1, col+1, row-1, row+1을 해서 주변 슬롯 검색
@@ -233,8 +233,8 @@ public class MapDataManager : Singleton<MapDataManager>
                 //col과 row에 0이 들어가면 가운데가 됨으로 배제 .
                 if (Mathf.Abs(col + row) == 1)
                 {
-                    int _col = t.col + col;
-                    int _row = t.row + row;
+                    int _col = tile.col + col;
+                    int _row = tile.row + row;
                     if (IsInBoard(_col, _row))
                     {
                         TileSlot aroundSlot = getTileSlot(_col, _row);
@@ -247,7 +247,7 @@ public class MapDataManager : Singleton<MapDataManager>
         return _tile4Dir;
     }
 
-    public List<TileSlot> getAround8TileSlot(TileSlot t)
+    public List<TileSlot> getAround8TileSlot(TileSlot tile)
     {
         Coordi[] indices = new Coordi[]
         {
@@ -265,8 +265,8 @@ public class MapDataManager : Singleton<MapDataManager>
         for (var i = 0; i < indices.Length; i++)
         {
             Coordi index = indices[i];
-            int col = t.col + index.col;
-            int row = t.row + index.row;
+            int col = tile.col + index.col;
+            int row = tile.row + index.row;
 
             if (IsInBoard(col, row))
             {
