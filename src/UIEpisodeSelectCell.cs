@@ -74,16 +74,16 @@ public class UIEpisodeSelectCell : UICoverflowCellBase
             // focused, to confirm.
             if (AmIFocused && System.Math.Abs(FlowIndexOffset) < 0.01f)
             {
-                EpisodeProgressInfo temp = (EpisodeProgressInfo)Data;
+                EpisodeProgressInfo episodeInfo = (EpisodeProgressInfo)Data;
                 // Episodes past the last reached code swallow the tap entirely, so no event fires.
-                if (DataManager.EpisodeProgress.lastEpisodeCode < temp.episodeCode)
+                if (DataManager.EpisodeProgress.lastEpisodeCode < episodeInfo.episodeCode)
                 {
                     return;
                 }
 
                 param.IsConfirmation = true;
-                param.episodeID = temp.episodeNo;
-                param.episodeSubID = temp.episodeSubNo;
+                param.episodeID = episodeInfo.episodeNo;
+                param.episodeSubID = episodeInfo.episodeSubNo;
                 Debug.LogFormat("포커싱된 상태에서 선택 완료됨. : {0}, {1}", FlowIndexOffset, Snap);
             }       
             Debug.Log("click : " + Index);

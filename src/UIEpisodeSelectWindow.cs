@@ -27,7 +27,7 @@ public class UIEpisodeSelectWindow : UIObject
     }
 
     // 윈도우 오픈. 리스트를 집어 넣고, 특정 객체를 시작으로 표시함.
-    public void OpenEpisodeSelectWindow(List<EpisodeProgressInfo> episodeProgressInfo, Action<int, int> actionSwtchWindow)
+    public void OpenEpisodeSelectWindow(List<EpisodeProgressInfo> episodeProgressInfo, Action<int, int> onSwitchEpisode)
     {
         // Data is replaced before refreshing so existing cells show the new list.
         CreateCells(episodeProgressInfo);
@@ -42,7 +42,7 @@ public class UIEpisodeSelectWindow : UIObject
 
         RegisterCloseButtonEvent(OnClose);
 
-        coverFlow.RegClickEvent(actionSwtchWindow);
+        coverFlow.RegClickEvent(onSwitchEpisode);
 
         // The carousel opens centred on the current episode.
         coverFlow.SelectCellIndex(DataManager.EpisodeProgress.GetCurrentEpisodeIndex());

@@ -9,9 +9,9 @@ public abstract class UISlotBase : UIState
 {
     protected UIEpisodeSlotItem uiSlotItem;
 
-    public UISlotBase(UIEpisodeSlotItem di, EnumEpisodeSlotState slotState) : base((int)slotState)
+    public UISlotBase(UIEpisodeSlotItem slotItem, EnumEpisodeSlotState slotState) : base((int)slotState)
     {
-        uiSlotItem = di;
+        uiSlotItem = slotItem;
 
         onCloseByButton = () => 
         {

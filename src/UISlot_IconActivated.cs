@@ -12,8 +12,8 @@ using NorlaNex.Pooling;
 /// </summary>
 public class UISlot_IconActivated : UISlotBase
 {
-    public UISlot_IconActivated(UIEpisodeSlotItem di, EnumEpisodeSlotState slotState)
-        : base(di, slotState)
+    public UISlot_IconActivated(UIEpisodeSlotItem slotItem, EnumEpisodeSlotState slotState)
+        : base(slotItem, slotState)
     {
     }
 

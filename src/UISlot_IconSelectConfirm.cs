@@ -11,7 +11,7 @@ public class UISlot_IconSelectConfirm : UISlotBase
     UIDragDrop uiDragDrop = null;
     UIEffectPlayer effectPlayer = null;
 
-    public UISlot_IconSelectConfirm(UIEpisodeSlotItem di, EnumEpisodeSlotState slotState) : base(di, slotState)
+    public UISlot_IconSelectConfirm(UIEpisodeSlotItem slotItem, EnumEpisodeSlotState slotState) : base(slotItem, slotState)
     {
         uiDragDrop = uiSlotItem.goIconSelectable.GetComponentInChildren<UIDragDrop>();
         if (uiDragDrop == null)
@@ -37,8 +37,8 @@ public class UISlot_IconSelectConfirm : UISlotBase
         // 조건부 교통정리
         if (false == DataManager.UserInfo.IsEnoughToSpendCoin(uiSlotItem.MySlotInfo.price))
         {
-            UIEffectPlayer temp = ParticlePoolManager.Instance.Particle_NotEnoughCoin.Spawn(Vector3.zero, uiSlotItem.transform);
-            temp.PlayEffect(true);
+            UIEffectPlayer notEnoughCoinEffect = ParticlePoolManager.Instance.Particle_NotEnoughCoin.Spawn(Vector3.zero, uiSlotItem.transform);
+            notEnoughCoinEffect.PlayEffect(true);
             return;
         }
 

@@ -16,8 +16,8 @@ public class UISlot_ItemSelectable : UISlotBase
 
     int nLastSelectedIdx = 0;
 
-    public UISlot_ItemSelectable(UIEpisodeSlotItem di, EnumEpisodeSlotState slotState, DeleBoolReturnType playCutscene)
-        : base(di, slotState)
+    public UISlot_ItemSelectable(UIEpisodeSlotItem slotItem, EnumEpisodeSlotState slotState, DeleBoolReturnType playCutscene)
+        : base(slotItem, slotState)
     {
         this.playCutscene = playCutscene;
     }

@@ -14,8 +14,8 @@ public class UISlot_ItemSelected : UISlotBase
 {
     int nLastSelectedIdx = 0;
 
-    public UISlot_ItemSelected(UIEpisodeSlotItem di, EnumEpisodeSlotState slotState)
-        : base(di, slotState)
+    public UISlot_ItemSelected(UIEpisodeSlotItem slotItem, EnumEpisodeSlotState slotState)
+        : base(slotItem, slotState)
     {
 
     }

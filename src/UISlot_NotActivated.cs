@@ -13,8 +13,8 @@ using NorlaNex.Pooling;
 /// </summary>
 public class UISlot_NotActivated : UISlotBase
 {
-    public UISlot_NotActivated(UIEpisodeSlotItem di, EnumEpisodeSlotState slotState)
-        : base(di, slotState)
+    public UISlot_NotActivated(UIEpisodeSlotItem slotItem, EnumEpisodeSlotState slotState)
+        : base(slotItem, slotState)
     {
 
     }
