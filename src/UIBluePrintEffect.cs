@@ -47,28 +47,28 @@ public class UIBluePrintEffect : UIObjectBase
 
         Vector3 vDir = _Front.localPosition;
 
-        float _Angle = Mathf.Atan2(vDir.y, vDir.x) * 180 / Mathf.PI;
+        float frontAngle = Mathf.Atan2(vDir.y, vDir.x) * 180 / Mathf.PI;
 
         // The fold is updated only while _Front sits in the first quadrant relative to its parent.
         // Otherwise the last pose is kept.
-        if (!(_Angle > 0 && _Angle < 90))
+        if (!(frontAngle > 0 && frontAngle < 90))
         {
             return;
         }
 
         // The page rotates by twice the offset from vertical. At 60° that gives (90 - 60) * -2 =
         // -60°.
-        float Angle = ((90 - _Angle) * -2);
+        float pageAngle = ((90 - frontAngle) * -2);
 
-        _Front.eulerAngles = new Vector3(0, 0, Angle);
+        _Front.eulerAngles = new Vector3(0, 0, pageAngle);
 
         // The mask sits at the midpoint between the back and the front at half the angle, which
         // forms the fold line. The gradient is turned 90° from it.
         _BackMask.position = (_Back.position + _Front.position) * 0.5f;
-        _BackMask.eulerAngles = new Vector3(0, 0, Angle * 0.5f);
+        _BackMask.eulerAngles = new Vector3(0, 0, pageAngle * 0.5f);
 
         _GradOutter.position = _BackMask.position;
-        _GradOutter.eulerAngles = new Vector3(0, 0, Angle * 0.5f + 90);
+        _GradOutter.eulerAngles = new Vector3(0, 0, pageAngle * 0.5f + 90);
 
         _Back.position = Vector3.zero;
         _Back.eulerAngles = Vector3.zero;

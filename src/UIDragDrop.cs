@@ -38,17 +38,17 @@ public class UIDragDrop : MonoBehaviour
     {
         // 0 to 3 is the screen quadrant of the drop area. Anything other than 0, 1 or 3 keeps the
         // authored layout of case 2.
-        int result = ScreenSize.GetWhereAmIOnScreen(targetDropArea.transform.position);
-        CalcPosition(result);
+        int quadrant = ScreenSize.GetWhereAmIOnScreen(targetDropArea.transform.position);
+        CalcPosition(quadrant);
 
         // The drag start is captured after the quadrant offset, and every drag end snaps back to
         // this position.
         dragBeginPosition = dragDropRectTransform.anchoredPosition;
     }
 
-    void CalcPosition(int nPos)
+    void CalcPosition(int quadrant)
     {
-        switch (nPos)
+        switch (quadrant)
         {
 
             case 0: //좌하
