@@ -63,7 +63,7 @@ public class LifeInfo
                 unlimitedLifeEndDate = -1;
 
             //update amount of life  1800 sec -> 30 min
-            const int RechargeIntevalSecond = 1800;
+            const int RechargeIntevalSecond = DefineValues.LIFE_GENERATION_TIME;
 
             // With 4000 s elapsed: 2 lives and 400 s left over. If remainTime is 300, it is 400 or
             // less, so one more life is added and remainTime becomes 1800+300-400 = 1700.
@@ -73,7 +73,7 @@ public class LifeInfo
             if (addLifeCount > 0)
                 AddLife(addLifeCount);
 
-            if (life_count >= 5)
+            if (life_count >= DefineValues.MAX_LIFE)
             {
                 SetAsMaxLife();
             }
@@ -99,9 +99,9 @@ public class LifeInfo
     {
         lock (lockObject)
         {
-            remainTime = 1800;
+            remainTime = DefineValues.LIFE_GENERATION_TIME;
 
-            life_count = 5;
+            life_count = DefineValues.MAX_LIFE;
 
             lastUpdatedDate = -1;
         }
@@ -110,7 +110,7 @@ public class LifeInfo
     {
         life_count += nCount;
 
-        if (life_count >= 5)
+        if (life_count >= DefineValues.MAX_LIFE)
         {
             SetAsMaxLife();
         }
@@ -133,7 +133,7 @@ public class LifeInfo
 
         // At full lives the refill timer restarts from now, so the next life comes 1800 s after
         // this use.
-        if (life_count >= 5)
+        if (life_count >= DefineValues.MAX_LIFE)
         {
             UpdateLifeInfo();
         }

@@ -66,7 +66,7 @@ public class LifeSystem : Singleton<LifeSystem>
     {
         // Adding is refused once five lives are held; below that, nCount is passed on unchecked,
         // so 4 lives plus 3 reaches 7.
-        if(lifeData.life_count >= 5)
+        if(lifeData.life_count >= DefineValues.MAX_LIFE)
         {
             return false;
         }

@@ -37,7 +37,7 @@ public class TutorialStepInfo : MonoBehaviour
             }
 
             // Adds 50 on every call, so running a step twice stacks the offset.
-            showingObjects[i].sortingOrder += 50;        //DND 카드보다 높는 sorting order를 준다.
+            showingObjects[i].sortingOrder += DefineValues.TutorialSortingOrderPlus;        //DND 카드보다 높는 sorting order를 준다.
         }
     }
 

@@ -158,7 +158,7 @@ public class UIEpisodeDataContainer : MonoBehaviour
 
         slotPriority = refreshedSlotPriotiry.ToList();
         
-        int nArrSize = 3;
+        int nArrSize = DefineValues.SlotItemShowingNum;
         if (slotPriority.Count > 0)
         {
             if(slotPriority[0] == 1001113)

@@ -34,7 +34,7 @@ public class UILifeTimer : MonoBehaviour
             {
                 UIShowUnlimitedLife();
             }
-            else if(Singleton<LifeSystem>.Instance.CurrentLifeCount >= 5)
+            else if(Singleton<LifeSystem>.Instance.CurrentLifeCount >= DefineValues.MAX_LIFE)
             {
                 UIShowMaxLife();
             }
